@@ -1,0 +1,576 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using LitJson;
+using Boo.Lang.Runtime;
+using UnityScript.Lang;
+using SocketIO;
+
+[System.Serializable]
+public class sceneProfile : MonoBehaviour
+{
+	public Poker poker;
+	
+	public SocketIOComponent socket;
+	
+	public JSONObject usr;
+	
+	public bool playMoney;
+	
+	public GameObject vHistory;
+	
+	public bool group = true;
+	
+	public GameObject vHand;
+	
+	public GameObject vCashOut;
+	
+	public int cashAmount = (int)0;
+	
+	public virtual void  Awake()
+	{
+		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
+		{
+			((UIButton) ((UIButton) GameObject.Find("btnLogout").GetComponent(typeof(UIButton)))).isEnabled = false;
+		}
+		
+		EventDelegate.Add(((UIProgressBar) (UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashOutAmount));
+		socket = (SocketIOComponent) ((SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent"));
+		socket.On("open", this.TestOpen);
+		socket.On("error", this.TestError);
+		socket.On("close", this.TestClose);
+		socket.On("gotProfile", this.gotProfile);
+		socket.On("gotHistory", this.gotHistory);
+		poker = new Poker();
+		poker.Init();
+		StartCoroutine(poker.GetLang("CANCEL", "btnNotifyBack/StaticText"));
+		string loadVocab = PlayerPrefs.GetString("loadVocab");
+		string[] arr = loadVocab.Split(new char[] {','});
+		string strText = string.Empty;
+		strText = arr[UnityEngine.Random.Range(0, arr.Length)];
+		((UILabel) ((UILabel) GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)))).text = (string) arr[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(arr))];
+	}
+	
+	public virtual void  Start()
+	{
+		usr = new JSONObject(JSONObject.Type.OBJECT);
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
+		usr.AddField("username", PlayerPrefs.GetString("playerName"));
+		usr.AddField("playerMove", string.Empty);
+		usr.AddField("joinGame", string.Empty);
+		usr.AddField("msg", string.Empty);
+		usr.AddField("data", string.Empty);
+		usr.AddField("socketId", socket.sid);
+		usr.AddField("language", PlayerPrefs.GetString("playerLanguage"));
+		usr.AddField("gameID", string.Empty);
+		UIEventListener.Get(GameObject.Find("btnBack")).onClick = new UIEventListener.VoidDelegate(go => this.btnBack());
+		UIEventListener.Get(GameObject.Find("btnLanguage")).onClick = new UIEventListener.VoidDelegate(go => this.btnLanguage());
+		UIEventListener.Get(GameObject.Find("btnSend")).onClick = new UIEventListener.VoidDelegate(go => this.btnSend());
+		UIEventListener.Get(GameObject.Find("btnCashOut")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashOut());
+		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = new UIEventListener.VoidDelegate(go => this.btnLogout());
+		UIEventListener.Get(GameObject.Find("btnHandHistory")).onClick = new UIEventListener.VoidDelegate(go => this.btnHandHistory());
+		UIEventListener.Get(GameObject.Find("btnRealMoney")).onClick = new UIEventListener.VoidDelegate(this.btnRealMoney);
+		UIEventListener.Get(GameObject.Find("btnPlayMoney")).onClick = new UIEventListener.VoidDelegate(this.btnPlayMoney);
+		UIEventListener.Get(GameObject.Find("pnlHistory/BG")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseHistory());
+		UIEventListener.Get(GameObject.Find("viewHand/btnClose")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseHand());
+		UIEventListener.Get(GameObject.Find("cashout_button")).onClick = new UIEventListener.VoidDelegate(go => this.btnCash());
+		UIEventListener.Get(GameObject.Find("pnlCashOut/btnCashoutClose")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashoutClose());
+		if (PlayerPrefs.GetString("playerLanguage") != "en" && PlayerPrefs.GetString("playerLanguage") != string.Empty)
+		{
+			((UISprite) ((UISprite) GameObject.Find("btnLanguage").GetComponent(typeof(UISprite)))).spriteName = PlayerPrefs.GetString("playerLanguageIcon");
+			((UILabel) ((UILabel) GameObject.Find("btnLanguage/Static").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerLanguageTitle");
+		}
+		
+		vHistory = GameObject.Find("pnlHistory");
+		TweenPosition.Begin(vHistory, 0, new Vector3(-19, -17, 0));
+		NGUITools.SetActive(vHistory, false);
+		vHand = GameObject.Find("viewHand");
+		TweenPosition.Begin(vHand, 0, new Vector3(456, -524, 0));
+		NGUITools.SetActive(vHand, false);
+		vCashOut = GameObject.Find("pnlCashOut");
+		TweenPosition.Begin(vCashOut, 0, new Vector3(-260, -120, 0));
+		NGUITools.SetActive(vCashOut, false);
+		getUser();
+	}
+	
+	public virtual void  setCashOutAmount()
+	{
+		string cPercent = ((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text;
+		if (cPercent == "0.10")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "bolomjgui !!!";
+			cashAmount = 0;
+		}
+		else if (cPercent == "0.20")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "20,000";
+			cashAmount = 20000;
+		}
+		else if (cPercent == "0.30")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "30,000";
+			cashAmount = 30000;
+		}
+		else if (cPercent == "0.40")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "40,000";
+			cashAmount = 40000;
+		}
+		else if (cPercent == "0.50")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "50,000";
+			cashAmount = 50000;
+		}
+		else if (cPercent == "0.60")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "60,000";
+			cashAmount = 60000;
+		}
+		else if (cPercent == "0.70")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "70,000";
+			cashAmount = 70000;
+		}
+		else if (cPercent == "0.80")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "80,000";
+			cashAmount = 80000;
+		}
+		else if (cPercent == "0.90")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "90,000";
+			cashAmount = 90000;
+		}
+		else if (cPercent == "1.00")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "100,000";
+			cashAmount = 100000;
+		}
+		else if (cPercent == "0.00")
+		{
+			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "bolomjgui !!!";
+			cashAmount = 0;
+		}
+		
+	}
+	
+	public virtual void  btnCashOut()
+	{
+		NGUITools.SetActive(vCashOut, true);
+	}
+	
+	public virtual void  btnCashoutClose()
+	{
+		NGUITools.SetActive(vCashOut, false);
+	}
+	
+	public virtual void  btnCash()
+	{
+		Debug.Log("My cash button clicked ... ");
+		Debug.Log(RuntimeServices.op_Addition("playerName ===== >>>", PlayerPrefs.GetString("playerName")));
+		Debug.Log(RuntimeServices.op_Addition("account number ===== >>>", ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput)))).value));
+		Debug.Log(RuntimeServices.op_Addition("account name ===== >>>", ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput)))).value));
+		Debug.Log(RuntimeServices.op_Addition("cashAmount == ", cashAmount));
+		string pName = PlayerPrefs.GetString("playerName");
+		string cNumber = ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput)))).value;
+		string cName = ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput)))).value;
+		cName = md5functions.Md5Sum("CASHOUT_SECRET_PLACEHOLDER");
+		int len = cNumber.Length;
+		Debug.Log(RuntimeServices.op_Addition("khanbank dansnii urt == ", len));
+		float pAmount = poker.strToFloat(PlayerPrefs.GetString("playerBankAmount"));
+		Debug.Log(RuntimeServices.op_Addition("player bank amount == ", pAmount));
+		if (len == (int)10 && !(pAmount <= cashAmount) && 0 < cashAmount)
+		{
+			StartCoroutine(getPosition(cNumber, cName, pName, cashAmount));
+		}
+		
+	}
+	
+	public virtual IEnumerator getPosition(object cNumber, object cName, object pName, object cashAmount)
+	{
+		NGUITools.SetActive(vCashOut, false);
+		Debug.Log("************************************* --------------- *************************************");
+		string accountParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cNumber));
+		string bankNameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cName));
+		string nameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(pName));
+		string amountParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cashAmount));
+		var www = new UnityEngine.WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("https://www.cardroom.example/account/cash_out_add.php?bank=", 1), "&bank_account="), accountParam), "&bank_name="), bankNameParam), "&name="), nameParam), "&amount="), amountParam));
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Debug.Log(RuntimeServices.op_Addition("There was an error getting the position : ", www.error));
+		}
+		else
+		{
+			Debug.Log(www.text);
+		}
+		
+		btnBack();
+	}
+	
+	public virtual void  getUser()
+	{
+		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
+		{
+			usr.SetField("data", RuntimeServices.op_Addition("&username=", PlayerPrefs.GetString("playerProfile")));
+		}
+		else
+		{
+			usr.SetField("data", RuntimeServices.op_Addition("&username=", PlayerPrefs.GetString("playerName")));
+		}
+		
+		socket.Emit("get_profile", usr);
+	}
+	
+	public virtual void  gotProfile(SocketIOEvent e)
+	{
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotProfile received: ", e.name), " "), e.data));
+		if ((object) e != (object) (null))
+		{
+			JsonData profile = (JsonData) JsonMapper.ToObject(e.data.ToString());
+			try
+			{
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerHandsPlayed").GetComponent(typeof(UILabel)))).text = profile["response"]["handsplayed"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerHandsWon").GetComponent(typeof(UILabel)))).text = profile["response"]["handsperc"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel)))).text = profile["response"]["playerName"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerBank").GetComponent(typeof(UILabel)))).text = profile["response"]["playerBank"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel)))).text = profile["response"]["playerRank"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerTPlayed").GetComponent(typeof(UILabel)))).text = profile["response"]["tournamentsplayed"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerTWon").GetComponent(typeof(UILabel)))).text = profile["response"]["tournamentswon"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblPlayerGold").GetComponent(typeof(UILabel)))).text = profile["response"]["playerGold"].ToString();
+				((UILabel) ((UILabel) GameObject.Find("lblCountry").GetComponent(typeof(UILabel)))).text = profile["response"]["countryName"].ToString();
+				if (profile["response"]["country"].ToString() == string.Empty)
+				{
+					((UISprite) ((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite)))).spriteName = PlayerPrefs.GetString("playerLanguage");
+				}
+				else
+				{
+					((UISprite) ((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite)))).spriteName = profile["response"]["country"].ToString();
+				}
+				
+				PlayerPrefs.SetString("loadVocab", profile["response"]["loadVocab"].ToString());
+				((UILabel) ((UILabel) GameObject.Find("lblLevel").GetComponent(typeof(UILabel)))).text = profile["response"]["playerLevel"].ToString();
+				((UIProgressBar) ((UISlider) GameObject.Find("prgLevel").GetComponent(typeof(UISlider)))).value = poker.strToFloat(profile["response"]["playerLevelPrg"].ToString());
+				PlayerPrefs.SetString("playerAvatar", profile["response"]["playerAvatar"].ToString());
+				StartCoroutine(poker.ApplyLang());
+				Debug.Log(RuntimeServices.op_Addition("profile2 ", PlayerPrefs.GetString("playerName")));
+			}
+			catch (Exception )
+			{
+			}
+		}
+		
+	}
+	
+	public virtual void  gotHistory(SocketIOEvent e)
+	{
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotHistory received: ", e.name), " "), e.data));
+		if ((object) e != (object) (null))
+		{
+			JsonData history = (JsonData) JsonMapper.ToObject(e.data.ToString());
+			GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
+			IEnumerator iterator;
+			for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+			{
+				Transform child = (Transform) iterator.Current;
+				UnityEngine.Object.Destroy(child.gameObject);
+			}
+			
+			try
+			{
+				IEnumerator iterator2;
+				for (iterator2 = UnityRuntimeServices.GetEnumerator(history["response"]); iterator2.MoveNext(); )
+				{
+					JsonData row = (JsonData) iterator2.Current;
+					Debug.Log(row.ToString());
+					GameObject from = null;
+					GameObject to = null;
+					if (group)
+					{
+						Debug.Log(row["daykey"].ToString());
+						from = GameObject.Find("pnlHistory/btnHistoryGroupRow");
+						to = NGUITools.AddChild(gridHistory, from);
+						((genericRow) to.transform.GetComponent(typeof(genericRow))).key = (string) row["daykey"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel)))).text = (string) row["day"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Hands").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["hands"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalBet"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalWinAmount"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("Total").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalWin"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bank"].ToString()));
+						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenDay);
+					}
+					else
+					{
+						from = GameObject.Find("pnlHistory/btnHistoryDayRow");
+						to = NGUITools.AddChild(gridHistory, from);
+						((genericRow) to.transform.GetComponent(typeof(genericRow))).data = (JsonData) row;
+						((UILabel) ((UILabel) GameObject.Find("dayBarTitile/Day").GetComponent(typeof(UILabel)))).text = (string) row["day"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel)))).text = (string) row["dayTime"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Table").GetComponent(typeof(UILabel)))).text = (string) row["tablename"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("Jackpot").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
+						((UILabel) ((UILabel) to.transform.Find("Status").GetComponent(typeof(UILabel)))).text = (string) row["status"].ToString();
+						((UILabel) ((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+						if (playMoney)
+						{
+							((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["playMoneyChips"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+						}
+						else
+						{
+							((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winpot"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+						}
+						
+						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenHand);
+					}
+					
+				}
+			}
+			catch (Exception err)
+			{
+				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
+			}
+			
+			((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).Reposition();
+		}
+		
+	}
+	
+	public virtual void  btnOpenDay(GameObject go)
+	{
+		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
+		IEnumerator iterator;
+		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+		{
+			Transform child = (Transform) iterator.Current;
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+		
+		((UISprite) ((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite)))).color = Color.clear;
+		((UISprite) ((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite)))).color = Color.white;
+		group = false;
+		if (playMoney)
+		{
+			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition("&byday=&datekey=", ((genericRow) go.GetComponent(typeof(genericRow))).key), "&playMoney=1"));
+		}
+		else
+		{
+			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition("&byday=&datekey=", ((genericRow) go.GetComponent(typeof(genericRow))).key), "&playMoney=0"));
+		}
+		
+		socket.Emit("get_history", usr);
+	}
+	
+	public virtual void  btnOpenHand(GameObject go)
+	{
+		JsonData row = ((genericRow) go.GetComponent(typeof(genericRow))).data;
+		NGUITools.SetActive(vHand, true);
+		((UILabel) ((UILabel) GameObject.Find("lblTableName").GetComponent(typeof(UILabel)))).text = (string) row["tablename"].ToString();
+		((UILabel) ((UILabel) GameObject.Find("lblTime").GetComponent(typeof(UILabel)))).text = (string) row["dayTime"].ToString();
+		((UILabel) ((UILabel) GameObject.Find("lblGameNo").GetComponent(typeof(UILabel)))).text = (string) RuntimeServices.op_Addition(RuntimeServices.op_Addition(row["gameId"].ToString(), "-"), row["gameNo"].ToString());
+		if (row["isPlayMoney"].ToString() == "1")
+		{
+			((UILabel) ((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel)))).text = "Play Money";
+		}
+		else
+		{
+			((UILabel) ((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel)))).text = "Real Money";
+		}
+		
+		((UILabel) ((UILabel) GameObject.Find("lblTableCards").GetComponent(typeof(UILabel)))).text = (string) row["tablecards"].ToString();
+		((UILabel) ((UILabel) GameObject.Find("lblMyCards").GetComponent(typeof(UILabel)))).text = (string) row["cards"].ToString();
+		((UILabel) ((UILabel) GameObject.Find("lblStatus").GetComponent(typeof(UILabel)))).text = (string) row["status"].ToString();
+		((UILabel) ((UILabel) GameObject.Find("lblBet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
+		((UILabel) ((UILabel) GameObject.Find("lblJackpot").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
+		if (UnityBuiltins.parseFloat(row["winAmount"].ToString()) == 0)
+		{
+			((UILabel) ((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(RuntimeServices.op_Addition("-", row["bet"].ToString())));
+		}
+		else
+		{
+			((UILabel) ((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()) - UnityBuiltins.parseFloat(row["bet"].ToString()));
+		}
+		
+	}
+	
+	public virtual void  btnCloseHand()
+	{
+		NGUITools.SetActive(vHand, false);
+	}
+	
+	public virtual void  btnRealMoney(GameObject go)
+	{
+		playMoney = false;
+		((UISprite) ((UISprite) go.GetComponent(typeof(UISprite)))).spriteName = "btnTabOn";
+		((UISprite) ((UISprite) GameObject.Find("btnPlayMoney").GetComponent(typeof(UISprite)))).spriteName = "btnTabOff";
+		btnHandHistory();
+	}
+	
+	public virtual void  btnPlayMoney(GameObject go)
+	{
+		playMoney = true;
+		((UISprite) ((UISprite) go.GetComponent(typeof(UISprite)))).spriteName = "btnTabOn";
+		((UISprite) ((UISprite) GameObject.Find("btnRealMoney").GetComponent(typeof(UISprite)))).spriteName = "btnTabOff";
+		btnHandHistory();
+	}
+	
+	public virtual void  btnHandHistory()
+	{
+		group = true;
+		NGUITools.SetActive(vHistory, true);
+		((UISprite) ((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite)))).color = Color.white;
+		((UISprite) ((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite)))).color = Color.clear;
+		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
+		IEnumerator iterator;
+		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+		{
+			Transform child = (Transform) iterator.Current;
+			UnityEngine.Object.Destroy(child.gameObject);
+		}
+		
+		if (playMoney)
+		{
+			usr.SetField("data", "&byday=true&playMoney=1");
+		}
+		else
+		{
+			usr.SetField("data", "&byday=true&playMoney=0");
+		}
+		
+		socket.Emit("get_history", usr);
+	}
+	
+	public virtual void  btnCloseHistory()
+	{
+		NGUITools.SetActive(vHistory, false);
+	}
+	
+	public virtual void  btnSend()
+	{
+		unbindSocket();
+		Application.LoadLevel("TransferChips");
+	}
+	
+	public virtual void  btnBack()
+	{
+		PlayerPrefs.SetString("playerProfile", string.Empty);
+		Debug.Log(RuntimeServices.op_Addition("profile ", PlayerPrefs.GetString("playerName")));
+		unbindSocket();
+		Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
+	}
+	
+	public virtual void  btnLogout()
+	{
+		if (PlayerPrefs.GetInt("guest") == (int)0)
+		{
+			Logout();
+		}
+		else
+		{
+			unbindSocket();
+			Application.LoadLevel("Register");
+		}
+		
+	}
+	
+	public virtual void  Logout()
+	{
+		usr.SetField("data", RuntimeServices.op_Addition("&action=logout&usr=", PlayerPrefs.GetString("playerName")));
+		socket.Emit("get_login", usr);
+		unbindSocket();
+		Application.LoadLevel("Login");
+	}
+	
+	public virtual void  btnLanguage()
+	{
+		unbindSocket();
+		Application.LoadLevel("Language");
+	}
+	
+	public virtual IEnumerator loadAvatar(string avatar)
+	{
+		Texture2D tex = default(Texture2D);
+		string url = string.Empty;
+		if (avatar.IndexOf(".jpg") > 0)
+		{
+			url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
+		}
+		else
+		{
+			url = RuntimeServices.op_Addition(RuntimeServices.op_Addition("https://graph.facebook.com/", avatar), "/picture?type=large");
+		}
+		
+		var www = new UnityEngine.WWW(url);
+		yield return www;
+		try
+		{
+			tex = www.texture;
+		}
+		catch (Exception )
+		{
+			Debug.Log("Failed to load image");
+		}
+		
+		((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = tex;
+		UnityEngine.Texture2D mask = Resources.Load<UnityEngine.Texture2D>("avatar_mask");
+		UnityEngine.Shader shader = UnityEngine.Shader.Find("MaskedTexture");
+		if (((UnityEngine.Object) shader) != ((UnityEngine.Object) null))
+		{
+			UnityEngine.Material material = new UnityEngine.Material((UnityEngine.Shader) shader);
+			if (((UnityEngine.Object) tex) != ((UnityEngine.Object) null))
+			{
+				material.mainTexture = (UnityEngine.Texture) tex;
+			}
+			else
+			{
+				((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = Resources.Load<Texture2D>("fail_pic");
+			}
+			
+			if (avatar == string.Empty)
+			{
+				((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = Resources.Load<Texture2D>("fail_pic");
+			}
+			
+			material.SetTexture("_Mask", (UnityEngine.Texture) mask);
+			((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).material = material;
+		}
+		
+	}
+	
+	public virtual void  TestOpen(SocketIOEvent e)
+	{
+		usr.SetField("socketId", socket.sid);
+		socket.Emit("get_sync", usr);
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Open received: ", e.name), " "), e.data));
+	}
+	
+	public virtual void  TestError(SocketIOEvent e)
+	{
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Error received: ", e.name), " "), e.data));
+		Debug.Log(e);
+	}
+	
+	public virtual void  TestClose(SocketIOEvent e)
+	{
+		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Close received: ", e.name), " "), e.data));
+	}
+	
+	public virtual void  unbindSocket()
+	{
+		socket.Off("open", this.TestOpen);
+		socket.Off("gotProfile", this.gotProfile);
+		socket.Off("gotHistory", this.gotHistory);
+		socket.Off("error", this.TestError);
+		socket.Off("close", this.TestClose);
+	}
+	
+	public virtual string CurrencyFormat(float number)
+	{
+		return number.ToString("n0");
+	}
+	
+	public virtual void  Main()
+	{
+	}
+}

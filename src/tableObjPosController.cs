@@ -1,0 +1,256 @@
+using UnityEngine;
+
+/// <summary>
+/// Moves one seat's objects around the table so the local player's seat turns to the same screen
+/// position, and places its cards, action marker and gift next to it.
+/// </summary>
+[System.Serializable]
+public class tableObjPosController : MonoBehaviour
+{
+    public int x;
+    public int y;
+    public int card1x;
+    public int card1y;
+    public int card2x;
+    public int card2y;
+    public int actionx;
+    public int actiony;
+    public int giftx;
+    public int gifty;
+    public int pos;
+    public int tarPos = -1;
+
+    public virtual void Start()
+    {
+    }
+
+    public virtual void shift()
+    {
+        // At a 5-seat table only even positions are used, so odd positions stay where they are and
+        // their wrap range is 10 instead of 9.
+        if (PlayerPrefs.GetString("seats") == "5")
+        {
+            if (pos == 1 || pos == 3 || pos == 5 || pos == 7) return;
+            // Seat position 4 is the spot for the local player. With myPos 1 and pos 0, tarPos is
+            // 3; with myPos 8 and pos 2, tarPos is -1 and wraps to 8.
+            tarPos = 4 - (GameObject.Find("UI Root").GetComponent<scenePoker>().myPos - 1) + pos;
+            if (tarPos >= 10) tarPos -= 10;
+            if (tarPos < 0) tarPos += 10;
+        }
+        else
+        {
+            tarPos = 4 - (GameObject.Find("UI Root").GetComponent<scenePoker>().myPos - 1) + pos;
+            if (tarPos >= 9) tarPos -= 9;
+            if (tarPos < 0) tarPos += 9;
+        }
+
+        // Each tween replaces the last one on this object, so only the final target seat decides
+        // where the object ends up.
+        if (pos < tarPos)
+        {
+            for (int i = pos + 1; i <= tarPos; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+        }
+        else
+        {
+            // Moving past seat 8 wraps through seat 0 before reaching tarPos.
+            for (int i = pos + 1; i <= 8; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+
+            TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit0").GetComponent<tableObjPosController>().x, GameObject.Find("btnSit0").GetComponent<tableObjPosController>().y, 0));
+            for (int i = 1; i <= tarPos; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+        }
+
+        this.setRelativePos();
+    }
+
+    /// <summary>
+    /// Runs the shift backwards to return the object to its own seat, then clears tarPos so offsets
+    /// use its own coordinates again.
+    /// </summary>
+    public virtual void shiftBack()
+    {
+        if (PlayerPrefs.GetString("seats") == "5")
+        {
+            if (pos == 1 || pos == 3 || pos == 5 || pos == 7) return;
+        }
+        if (tarPos < pos)
+        {
+            for (int i = tarPos + 1; i <= pos; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+        }
+        else
+        {
+            for (int i = tarPos + 1; i <= 8; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+
+            TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit0").GetComponent<tableObjPosController>().x, GameObject.Find("btnSit0").GetComponent<tableObjPosController>().y, 0));
+            for (int i = 1; i <= pos; i++)
+                TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
+        }
+
+        tarPos = -1;
+        this.setRelativePos();
+    }
+
+    /// <summary>
+    /// Places the cards, action marker and gift relative to the seat the object currently shows,
+    /// which is tarPos while shifted and pos otherwise.
+    /// </summary>
+    public virtual void setRelativePos()
+    {
+        if (PlayerPrefs.GetString("seats") == "5")
+        {
+            if (pos == 1 || pos == 3 || pos == 5 || pos == 7) return;
+        }
+        int xx;
+        int yy;
+        int seatIndex;
+        if (tarPos == -1)
+        {
+            xx = x;
+            yy = y;
+            seatIndex = pos;
+        }
+        else
+        {
+            xx = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().x;
+            yy = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().y;
+            seatIndex = tarPos;
+        }
+
+        // Offsets differ for each seat so the cards and action marker point toward the table
+        // centre; the gift offset is the same for every seat.
+        int n = seatIndex;
+        if (n == 0)
+        {
+            // card1
+            card1x = xx - 60;
+            card1y = yy - 81;
+            // action
+            actionx = xx - 76;
+            actiony = yy - 117;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 1)
+        {
+            // card1
+            card1x = xx - 84;
+            card1y = yy - 63;
+            // action
+            actionx = xx - 100;
+            actiony = yy - 109;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 2)
+        {
+            // card1
+            card1x = xx - 108;
+            card1y = yy + 13;
+            // action
+            actionx = xx - 177;
+            actiony = yy - 45;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 3)
+        {
+            // card1
+            card1x = xx - 50;
+            card1y = yy + 80;
+            // action
+            actionx = xx - 151;
+            actiony = yy + 57;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 4)
+        {
+            // card1
+            card1x = xx - 68;
+            card1y = yy + 80;
+            // action
+            actionx = xx + 109;
+            actiony = yy + 33;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 5)
+        {
+            // card1
+            card1x = xx + 34;
+            card1y = yy + 72;
+            // action
+            actionx = xx + 68;
+            actiony = yy + 50;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 6)
+        {
+            // card1
+            card1x = xx + 96;
+            card1y = yy - 1;
+            // action
+            actionx = xx + 104;
+            actiony = yy - 40;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 7)
+        {
+            // card1
+            card1x = xx + 68;
+            card1y = yy - 76;
+            // action
+            actionx = xx + 45;
+            actiony = yy - 110;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+        else if (n == 8)
+        {
+            // card1
+            card1x = xx - 32;
+            card1y = yy - 92;
+            // action
+            actionx = xx + 23;
+            actiony = yy - 116;
+            // gift
+            giftx = xx - 57;
+            gifty = yy - 15;
+        }
+
+        // The second card sits 10 units to the right of the first, at the same height.
+        card2x = card1x + 10;
+        card2y = card1y;
+        // The action marker is reset using the seat index actually shown, not the original pos.
+        GameObject.Find("UI Root").GetComponent<scenePoker>().ResetAction(seatIndex);
+    }
+
+    public virtual void Main()
+    {
+    }
+}
+
+/// <summary>
+/// One queued entry pairing a username with a time tag and a seat position.
+/// </summary>
+[System.Serializable]
+public class queueItem
+{
+    public string username;
+    public int timeTag;
+    public int pos;
+}
