@@ -128,7 +128,7 @@ public class Poker : MonoBehaviour
         // must carry a UILabel, or the cast below fails.
         var objects = Resources.FindObjectsOfTypeAll<GameObject>();
 
-        for (int length = ((Array) objects).Length; i < length; i++)
+        for (int length = ((System.Array) objects).Length; i < length; i++)
         {
             // Destroyed objects compare false through Unity's bool operator and are skipped.
             if (!objects[i])

@@ -13,7 +13,7 @@ using System.Text;
 public class sceneLogin : MonoBehaviour {
 		
 	/* NGUI */	
-	NGUITools csNGUITools;
+	object csNGUITools;
 	
 	/* Login - Create Account */
 	public object isLogin;						// Login Or Creating New Rec
