@@ -15,6 +15,8 @@ const state = {
   accounts: {},   // by lower-case name
   owners: {},     // uid -> account name: the account that uid made or last logged in with
   nextId: 1,
+  tables: {},     // by gameID
+  nextTable: 1000,
 };
 
 const events = {};
@@ -50,11 +52,25 @@ function makeAccount(fields) {
 
 for (const a of seed.accounts || []) makeAccount(a);
 
+/** A table: its settings, and seats[i] null or the seated player. */
+function makeTable(fields) {
+  const t = Object.assign({
+    id: state.nextTable++, name: '', type: 's', maxPlayers: 9, sb: 50, bb: 100, tablelow: 1000,
+    tablelimit: 10000, speed: 25, playMoney: 0, storeId: '1',
+  }, fields);
+  t.seats = t.seats || new Array(9).fill(null);
+  state.tables[t.id] = t;
+  return t;
+}
+
+for (const t of seed.tables || []) makeTable(t);
+
 const ctx = {
   state,
   query,
   findAccount,
   makeAccount,
+  makeTable,
   /** Registers the handler of a socket event: fn(socket, usr, q), q being usr.data parsed. */
   on(name, fn) { events[name] = fn; },
   /** Registers an HTTP path (a RegExp on the path): fn(q, req, body) gives the reply. */
@@ -71,7 +87,11 @@ const ctx = {
       playerBank: String(acc.bank), playerBankAmount: String(acc.bank), playerRank: String(acc.rank),
       playerAvatar: acc.avatar, playerLevel: String(acc.level),
       playerLevelPrg: String((acc.levelPoints % 1000) / 1000), playerLevelPoints: String(acc.levelPoints),
-      playerDealerId: String(acc.dealerId), loadVocab: '0',
+      playerDealerId: String(acc.dealerId), loadVocab: 'Finding a table...,Shuffling the cards...',
+      language: acc.language, playerGold: String(acc.gold || 0), country: acc.country,
+      countryName: acc.country, handsplayed: String(acc.handsPlayed || 0),
+      handsperc: String(acc.handsPlayed ? Math.round(100 * (acc.handsWon || 0) / acc.handsPlayed) : 0),
+      tournamentsplayed: String(acc.tournamentsPlayed || 0), tournamentswon: String(acc.tournamentsWon || 0),
     };
     for (const fn of profileExtras) fn(acc, out);
     return out;
