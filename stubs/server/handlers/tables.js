@@ -12,15 +12,15 @@ module.exports = (ctx) => {
     };
   }
 
-  function refuse(socket, message) { ctx.reply(socket, 'gotPlay', { gameID: '', message }); }
+  const refuse = (message) => ({ gameID: '', message });
 
-  ctx.on('get_play', (socket, usr, q) => {
-    const acc = ctx.accountOf(usr);
-    if (!acc) return refuse(socket, 'Please log in first.');
+  /** The gotPlay response for this player and request (&gameId=, or &type=&budget=&players=&speed=). */
+  ctx.play = (acc, q) => {
+    if (!acc) return refuse('Please log in first.');
     let t;
     if (q.gameId) {
       t = state.tables[q.gameId];
-      if (!t) return refuse(socket, 'That table is closed.');
+      if (!t) return refuse('That table is closed.');
     } else {
       const type = q.type === 't' ? 't' : 's';
       const players = Number(q.players) || 5, speed = Number(q.speed) || 25;
@@ -33,8 +33,10 @@ module.exports = (ctx) => {
           speed, sb: Math.round(low / 20), bb: Math.round(low / 10), tablelow: low, tablelimit: type === 't' ? low : low * 10 });
       }
     }
-    if (seated(t) >= t.maxPlayers) return refuse(socket, 'The table ' + t.name + ' is full.');
-    if (acc.bank < t.tablelow) return refuse(socket, 'You need ' + t.tablelow + ' chips to play at ' + t.name + '; you have ' + acc.bank + '.');
-    ctx.reply(socket, 'gotPlay', gotPlay(t, acc));
-  });
+    if (seated(t) >= t.maxPlayers) return refuse('The table ' + t.name + ' is full.');
+    if (acc.bank < t.tablelow) return refuse('You need ' + t.tablelow + ' chips to play at ' + t.name + '; you have ' + acc.bank + '.');
+    return gotPlay(t, acc);
+  };
+
+  ctx.on('get_play', (socket, usr, q) => ctx.reply(socket, 'gotPlay', ctx.play(ctx.accountOf(usr), q)));
 };
