@@ -60,7 +60,8 @@ namespace SocketIO
         {
             if (!handlers.TryGetValue(ev, out var list)) handlers[ev] = list = new List<Action<SocketIOEvent>>();
             list.Add(callback);
-            // A scene that comes after the connection opened (Welcome again) gets "open" as its own socket would give it.
+            // A scene that comes after the connection opened (Welcome again) gets "open" as its own
+            // socket would give it.
             if (ev == "open" && sid != null && client.Connected) Engine.Post(() => Engine.Guard(() => callback(new SocketIOEvent("open"))));
         }
 
