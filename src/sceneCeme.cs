@@ -11,8 +11,8 @@ using UnityEngine;
 public class sceneCeme : MonoBehaviour
 {
   public bool useSockets = true;
-  private NGUITools csNGUITools;
-  private NGUIMath csNGUIMath;
+  private object csNGUITools;
+  private object csNGUIMath;
   private EasyTTSUtil csEasyTTSUtil;
   public Poker poker;
   public SocketIOComponent socket;

@@ -10,7 +10,7 @@ using UnityScript.Lang;
 public class sceneHilo : MonoBehaviour
 {
 	[NonSerialized]
-	private NGUITools csNGUITools;
+	private object csNGUITools;
 
 	public SocketIOComponent socket;
 

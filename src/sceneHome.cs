@@ -8,7 +8,7 @@ using UnityScript.Lang;
 public class sceneHome : MonoBehaviour {
 
 
-    NGUITools csNGUITools;
+    object csNGUITools;
     public SocketIOComponent socket;
 
     public JSONObject usr;

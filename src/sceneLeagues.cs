@@ -8,7 +8,7 @@ using System.Collections;
 [System.Serializable]
 public class sceneLeagues : MonoBehaviour 
 {
-	private NGUITools csNGUITools;
+	private object csNGUITools;
 	
 	public Poker poker;
 	public GameObject uiTable;

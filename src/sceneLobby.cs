@@ -12,7 +12,7 @@ using SocketIO;
 [Serializable]
 public class sceneLobby : MonoBehaviour
 {
-	private NGUITools csNGUITools;
+	private object csNGUITools;
 	public Poker poker;
 	public GameObject uiTnmRow;
 

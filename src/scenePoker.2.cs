@@ -231,45 +231,6 @@ using SocketIO;
         yield return StartCoroutine(poker.api("chat.php?txt="));
     }
 
-    public IEnumerator Start() {
-        GameController np = (GameController)FindObjectOfType(typeof(GameController));
-        if ( np == null ) {
-          useSockets = false;
-        } else {
-          useSockets = true;
-          socket = np.GetComponent<SocketIOComponent>();
-          socket.On("open", TestOpen);
-          socket.On("updatePoker", gotPoker);
-          socket.On("updateChat", gotChat);
-          socket.On("updateRank", gotRank);
-          socket.On("joinGame", gotJoinGame);
-          socket.On("get_sync", gotSync);
-          socket.On("playerMove", gotPlayerMove);
-          socket.On("get_heartbeat", gotHeartbeat);
-          socket.On("error", TestError);
-          socket.On("close", TestClose);
-        }
-
-        usr = new JSONObject(JSONObject.Type.OBJECT);
-        usr.AddField("msg", "hello");
-
-        if ( useSockets ) {
-          socket.Connect();
-
-          // The fixed 5 s wait gives the connection time to open before the first sync and chat
-          // requests are sent.
-          yield return new WaitForSeconds(5);
-
-          socket.Emit("get_sync",usr);
-          socket.Emit("textChat",usr);
-        } else {
-    	  // Without a GameController there is no socket, so the table is synced and polled once
-    	  // over HTTP after 2 s.
-    	  yield return new WaitForSeconds(2);
-          yield return StartCoroutine(syncServer());
-   		  yield return StartCoroutine(pollServer());
-		}
-    }
     public void Update() {
      	checkLatency();
     }

@@ -5,7 +5,7 @@ using LitJson;
 
 public partial class scenePoker : MonoBehaviour
 {
-	public override void pollServerResponse(object response) {
+	public virtual void pollServerResponse(object response) {
 		JsonData r = null;
 		
 		Debug.Log(response);

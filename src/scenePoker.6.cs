@@ -157,50 +157,50 @@ public partial class scenePoker : MonoBehaviour
 			TweenScale.Begin(GameObject.Find("pnlTable"),0,new Vector3(0.8f,0.8f,0.8f));
 		}
 		
-		UIEventListener.Get (GameObject.Find("btnCancel")).onClick = btnCancelBack;
-		UIEventListener.Get (GameObject.Find("btnCancelBack")).onClick = btnCancelBack;
-		UIEventListener.Get (GameObject.Find("btnBack")).onClick = btnBack;
-		UIEventListener.Get (GameObject.Find("btnBackNow")).onClick = btnBackNow;
-		UIEventListener.Get (GameObject.Find("btnStandUp")).onClick = btnStandUp;
-		UIEventListener.Get (GameObject.Find("btnJump")).onClick = btnJump;
+		UIEventListener.Get (GameObject.Find("btnCancel")).onClick = go => btnCancelBack();
+		UIEventListener.Get (GameObject.Find("btnCancelBack")).onClick = go => btnCancelBack();
+		UIEventListener.Get (GameObject.Find("btnBack")).onClick = go => btnBack();
+		UIEventListener.Get (GameObject.Find("btnBackNow")).onClick = go => btnBackNow();
+		UIEventListener.Get (GameObject.Find("btnStandUp")).onClick = go => btnStandUp();
+		UIEventListener.Get (GameObject.Find("btnJump")).onClick = go => btnJump();
 		
-		UIEventListener.Get (GameObject.Find("btnAllinFold")).onClick = btnFold;
-		UIEventListener.Get (GameObject.Find("btnCheckFold")).onClick = btnFold;
-		UIEventListener.Get (GameObject.Find("btnCallFold")).onClick = btnFold;
+		UIEventListener.Get (GameObject.Find("btnAllinFold")).onClick = go => btnFold();
+		UIEventListener.Get (GameObject.Find("btnCheckFold")).onClick = go => btnFold();
+		UIEventListener.Get (GameObject.Find("btnCallFold")).onClick = go => btnFold();
 		
-		UIEventListener.Get (GameObject.Find("btnCheck")).onClick = btnCheck;
-		UIEventListener.Get (GameObject.Find("btnCallCheck")).onClick = btnCheck;
+		UIEventListener.Get (GameObject.Find("btnCheck")).onClick = go => btnCheck();
+		UIEventListener.Get (GameObject.Find("btnCallCheck")).onClick = go => btnCheck();
 		
-		UIEventListener.Get (GameObject.Find("btnAllin")).onClick = btnAllin;
-		UIEventListener.Get (GameObject.Find("btnCallAllin")).onClick = btnAllin;
-		UIEventListener.Get (GameObject.Find("btnBet")).onClick = btnBet;
-		UIEventListener.Get (GameObject.Find("btnCheckAllin")).onClick = btnAllin;
+		UIEventListener.Get (GameObject.Find("btnAllin")).onClick = go => btnAllin();
+		UIEventListener.Get (GameObject.Find("btnCallAllin")).onClick = go => btnAllin();
+		UIEventListener.Get (GameObject.Find("btnBet")).onClick = go => btnBet();
+		UIEventListener.Get (GameObject.Find("btnCheckAllin")).onClick = go => btnAllin();
 		
-		UIEventListener.Get (GameObject.Find("btnCall")).onClick = btnCall;
-		UIEventListener.Get (GameObject.Find("btnRaise")).onClick = btnRaise;
+		UIEventListener.Get (GameObject.Find("btnCall")).onClick = go => btnCall();
+		UIEventListener.Get (GameObject.Find("btnRaise")).onClick = go => btnRaise();
 		
-		UIEventListener.Get (GameObject.Find("btnBetCancel")).onClick = btnBetCancel;
-		UIEventListener.Get (GameObject.Find("btnBetConfirm")).onClick = btnBetConfirm;
+		UIEventListener.Get (GameObject.Find("btnBetCancel")).onClick = go => btnBetCancel();
+		UIEventListener.Get (GameObject.Find("btnBetConfirm")).onClick = go => btnBetConfirm();
 
 		// Seat buttons must be named btnSit0 to btnSit8. The seat loop below and
 		// AnimateGiftProcess look them up by these same names.
-		UIEventListener.Get (GameObject.Find("btnSit0")).onClick = btnSit0;
-		UIEventListener.Get (GameObject.Find("btnSit1")).onClick = btnSit1;
-		UIEventListener.Get (GameObject.Find("btnSit2")).onClick = btnSit2;
-		UIEventListener.Get (GameObject.Find("btnSit3")).onClick = btnSit3;
-		UIEventListener.Get (GameObject.Find("btnSit4")).onClick = btnSit4;
-		UIEventListener.Get (GameObject.Find("btnSit5")).onClick = btnSit5;
-		UIEventListener.Get (GameObject.Find("btnSit6")).onClick = btnSit6;
-		UIEventListener.Get (GameObject.Find("btnSit7")).onClick = btnSit7;
-		UIEventListener.Get (GameObject.Find("btnSit8")).onClick = btnSit8;
+		UIEventListener.Get (GameObject.Find("btnSit0")).onClick = go => btnSit0();
+		UIEventListener.Get (GameObject.Find("btnSit1")).onClick = go => btnSit1();
+		UIEventListener.Get (GameObject.Find("btnSit2")).onClick = go => btnSit2();
+		UIEventListener.Get (GameObject.Find("btnSit3")).onClick = go => btnSit3();
+		UIEventListener.Get (GameObject.Find("btnSit4")).onClick = go => btnSit4();
+		UIEventListener.Get (GameObject.Find("btnSit5")).onClick = go => btnSit5();
+		UIEventListener.Get (GameObject.Find("btnSit6")).onClick = go => btnSit6();
+		UIEventListener.Get (GameObject.Find("btnSit7")).onClick = go => btnSit7();
+		UIEventListener.Get (GameObject.Find("btnSit8")).onClick = go => btnSit8();
 		
-		UIEventListener.Get (GameObject.Find("btnLevelUp")).onClick = btnLevelUp;
+		UIEventListener.Get (GameObject.Find("btnLevelUp")).onClick = go => btnLevelUp();
 		
 		EventDelegate.Add((GameObject.Find("chkVibrate").GetComponent(typeof(UIToggle)) as UIToggle).onChange, setVibrate);
 		EventDelegate.Add((GameObject.Find("sldBetAmount").GetComponent(typeof(UISlider)) as UISlider).onChange, setBetAmount);
 		
-		UIEventListener.Get (GameObject.Find("btnCloseChat")).onClick = btnCloseChat;
-		UIEventListener.Get (GameObject.Find("btnChat")).onClick = btnChat;
+		UIEventListener.Get (GameObject.Find("btnCloseChat")).onClick = go => btnCloseChat();
+		UIEventListener.Get (GameObject.Find("btnChat")).onClick = go => btnChat();
 		UIEventListener.Get (GameObject.Find("btnText (0)")).onClick = btnChatText;
 		UIEventListener.Get (GameObject.Find("btnText (1)")).onClick = btnChatText;
 		UIEventListener.Get (GameObject.Find("btnText (2)")).onClick = btnChatText;
@@ -227,7 +227,7 @@ public partial class scenePoker : MonoBehaviour
 		UIEventListener.Get (GameObject.Find("btnText (22)")).onClick = btnChatText;
 
 		UIEventListener.Get (GameObject.Find("pnlControls/pnlWaiting/btnAutoFold")).onClick = btnWaitFold;
-		UIEventListener.Get (GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold")).onClick = btnWaitCheckFold;
+		UIEventListener.Get (GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold")).onClick = go => btnWaitCheckFold();
 		UIEventListener.Get (GameObject.Find("pnlControls/pnlWaiting/btnAutoCall")).onClick = btnWaitCall;
 		UIEventListener.Get (GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny")).onClick = btnWaitCallAny;
 		

@@ -60,7 +60,7 @@ public partial class scenePoker : MonoBehaviour {
 	public int points ;
 	public bool levelUp ;
 	public string betAction = "" ;
-	public object winners ;
+	public UnityScript.Lang.Array winners ;
 	public int winnerCount ;
 	public object winCards ;
 	public UnityScript.Lang.Array winPots = new UnityScript.Lang.Array() ;
@@ -152,9 +152,9 @@ public partial class scenePoker : MonoBehaviour {
 		vMSG = GameObject.Find("viewMSG");
 		vGift = GameObject.Find("viewGift");
 
-		UIEventListener.Get(GameObject.Find("btnCloseBuyChips")).onClick = btnCloseBuyChips ;
-		UIEventListener.Get(GameObject.Find("viewMSG/btnCloseMSG")).onClick = btnCloseMSG ;
-		UIEventListener.Get(GameObject.Find("viewMSG/btnMSGOK")).onClick = btnCloseMSG ;
+		UIEventListener.Get(GameObject.Find("btnCloseBuyChips")).onClick = go => btnCloseBuyChips();
+		UIEventListener.Get(GameObject.Find("viewMSG/btnCloseMSG")).onClick = go => btnCloseMSG();
+		UIEventListener.Get(GameObject.Find("viewMSG/btnMSGOK")).onClick = go => btnCloseMSG();
 		// Dialogs are moved off screen at once (duration 0) and deactivated, so later tweens can
 		// slide them in from a known position.
 		TweenPosition.Begin ( GameObject.Find("viewBuyChips"), 0, new Vector3(446, -517, 0)) ;
@@ -166,30 +166,30 @@ public partial class scenePoker : MonoBehaviour {
 		EventDelegate.Add( (GameObject.Find ("sldBuyInAmount").GetComponent("UISlider") as UISlider).onChange, setBuyInAmount ) ;
 		
 		// Setup listeners for vBuyIn
-		UIEventListener.Get(GameObject.Find("viewBuyIn/btnCloseBuyIn")).onClick = btnCloseBuyIn ;
-		UIEventListener.Get(GameObject.Find("viewBuyIn/btnBuyInCancel")).onClick = btnCloseBuyIn ;
-		UIEventListener.Get(GameObject.Find("viewBuyIn/btnBuyInOK")).onClick = btnBuyInOK ;
+		UIEventListener.Get(GameObject.Find("viewBuyIn/btnCloseBuyIn")).onClick = go => btnCloseBuyIn();
+		UIEventListener.Get(GameObject.Find("viewBuyIn/btnBuyInCancel")).onClick = go => btnCloseBuyIn();
+		UIEventListener.Get(GameObject.Find("viewBuyIn/btnBuyInOK")).onClick = go => btnBuyInOK();
 		// Setup listeners for vAddon
-		UIEventListener.Get(GameObject.Find("pnlAddon/btnCloseAddon")).onClick = btnAddonClose ;
-		UIEventListener.Get(GameObject.Find("pnlAddon/btnConfirmAddon")).onClick = btnAddonConfirm ;
+		UIEventListener.Get(GameObject.Find("pnlAddon/btnCloseAddon")).onClick = go => btnAddonClose();
+		UIEventListener.Get(GameObject.Find("pnlAddon/btnConfirmAddon")).onClick = go => btnAddonConfirm();
 		// Setup listeners for vGift
-		UIEventListener.Get(GameObject.Find("viewGift/btnCloseGift")).onClick = btnGiftViewClose ;
-		UIEventListener.Get(GameObject.Find("viewGift/btnConfirmGift")).onClick = btnGiftViewConfirm ;
+		UIEventListener.Get(GameObject.Find("viewGift/btnCloseGift")).onClick = go => btnGiftViewClose();
+		UIEventListener.Get(GameObject.Find("viewGift/btnConfirmGift")).onClick = go => btnGiftViewConfirm();
 		// Setup listeners for vResult
-		UIEventListener.Get(GameObject.Find("pnlGameResult/btnConfirm")).onClick = btnResultConfirm ;
+		UIEventListener.Get(GameObject.Find("pnlGameResult/btnConfirm")).onClick = go => btnResultConfirm();
 
 		// Setup DealerTxtPanel
-		UIEventListener.Get(GameObject.Find("lblStatus")).onClick = btnDealerTxt;
-		UIEventListener.Get(GameObject.Find("wdgTxtLogs/pnltxtLogs/txtLogBG")).onClick = btnDealerTxtReturn;
-		UIEventListener.Get(GameObject.Find("wdgTxtLogs/pnltxtLogs/txtConfirm")).onClick = btnSendChatTxt;
+		UIEventListener.Get(GameObject.Find("lblStatus")).onClick = go => btnDealerTxt();
+		UIEventListener.Get(GameObject.Find("wdgTxtLogs/pnltxtLogs/txtLogBG")).onClick = go => btnDealerTxtReturn();
+		UIEventListener.Get(GameObject.Find("wdgTxtLogs/pnltxtLogs/txtConfirm")).onClick = go => btnSendChatTxt();
 
-		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/giftBG")).onClick = btnGiftPanelReturn;
-		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnDrinks")).onClick = btnGiftDrinks;
-		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnFoods")).onClick = btnGiftFoods;
-		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnEmojis")).onClick = btnGiftEmojis;
+		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/giftBG")).onClick = go => btnGiftPanelReturn();
+		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnDrinks")).onClick = go => btnGiftDrinks();
+		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnFoods")).onClick = go => btnGiftFoods();
+		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnEmojis")).onClick = go => btnGiftEmojis();
 
 		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnGiftBuy")).onClick = btnGiftPurchase;
-		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnGiftConfirm")).onClick = btnGiftConfirm;
+		UIEventListener.Get(GameObject.Find("wdgGift/pnlGift/btnGiftConfirm")).onClick = go => btnGiftViewConfirm();
 
 		// Hide all windows outside of the screen
 		TweenPosition.Begin ( vBuyIn, 0, new Vector3(446, -517, 0)) ;
@@ -421,9 +421,9 @@ public partial class scenePoker : MonoBehaviour {
 			playerPanel[i].transform.Find("btnGift").GetComponent<UISprite>().alpha = 0 ;
 
 			// Setup onClick event handlers for player panel
-			UIEventListener.Get (GameObject.Find(playerPanel[i].name + "/btnProfile")).onClick = btnProfile ;
+			UIEventListener.Get (GameObject.Find(playerPanel[i].name + "/btnProfile")).onClick = go => btnProfile();
 			Debug.Log("******************** btnProfile ******************** playerPanel" + playerPanel[i] + "btnProfile onClick = btnProfile()") ;
-			UIEventListener.Get (GameObject.Find(playerPanel[i].name + "/btnGift")).onClick = btnGiftPanel ;
+			UIEventListener.Get (GameObject.Find(playerPanel[i].name + "/btnGift")).onClick = go => btnGiftPanel();
 			UIEventListener.Get (GameObject.Find(playerPanel[i].name + "/btnMute")).onClick = btnMutePlayer;
 
 			// Reset the actions tween
@@ -453,14 +453,14 @@ public partial class scenePoker : MonoBehaviour {
 
 		// Hide the Sitout button
 		GameObject.Find("GameManager/table_poker_panels/pnlTable/btnSitout").GetComponent<UISprite>().alpha = 0 ;
-		UIEventListener.Get(GameObject.Find("GameManager/table_poker_panels/pnlTable/btnSitout")).onClick = btnPlayerSitout ;
+		UIEventListener.Get(GameObject.Find("GameManager/table_poker_panels/pnlTable/btnSitout")).onClick = go => btnPlayerSitout();
 
 		// Hide Microphone icon
 		GameObject.Find("GameManager/table_poker_panels/pnlTable/microphone").GetComponent<UISprite>().alpha = 0 ;
 		
 		// Hide the Addon button
 		GameObject.Find("GameManager/table_poker_panels/pnlTable/btnAddon").GetComponent<UISprite>().alpha = 0 ;
-		UIEventListener.Get(GameObject.Find("GameManager/table_poker_panels/pnlTable/btnAddon")).onClick = btnAddon ;
+		UIEventListener.Get(GameObject.Find("GameManager/table_poker_panels/pnlTable/btnAddon")).onClick = go => btnAddon();
 	}
 
 

@@ -12,7 +12,7 @@ public class sceneSeason : MonoBehaviour {
 
 	public JSONObject usr;
 	public SocketIOComponent socket;
-	public NGUITools csNGUITools;
+	public object csNGUITools;
 
 	public GameObject returnBtn;
 	public GameObject leagueRuleBtn;

@@ -12,7 +12,7 @@ public class seasonMatch : MonoBehaviour
 {
     public JSONObject usr;
     public SocketIOComponent socket;
-    public NGUITools csNGUITools;
+    public object csNGUITools;
     public GameObject closeBtn;
     public float timer;
     public int counter;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
 using Boo.Lang;
@@ -16,7 +15,7 @@ public class voiceQueue : MonoBehaviour
 
 	public voiceQueue() => rh = new Queue<queueItem>();
 
-	public void Start() => aud = ((AudioSource))(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(AudioSource)));
+	public void Start() => aud = (AudioSource)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(AudioSource)));
 
 	public void addVoices(object name, object time, object pos)
 	{

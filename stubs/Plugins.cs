@@ -5,7 +5,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-public static class EasyTTSUtil
+public class EasyTTSUtil
 {
     public static void Initialize(string language = "", string country = "") => Console.WriteLine("[speech] voice " + language);
     public static void SpeechAdd(string text) => Console.WriteLine("[speech] say " + text);
