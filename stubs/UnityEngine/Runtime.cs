@@ -54,7 +54,13 @@ namespace UnityEngine
 
         static void Set(string key, string type, string value)
         {
-            lock (File) { Prefs[key] = new[] { type, value }; System.IO.File.WriteAllText(File, JsonSerializer.Serialize(prefs)); }
+            lock (File)
+            {
+                // Written aside, then moved in, so a process killed mid-write leaves the last whole file.
+                Prefs[key] = new[] { type, value };
+                System.IO.File.WriteAllText(File + ".tmp", JsonSerializer.Serialize(prefs));
+                System.IO.File.Move(File + ".tmp", File, true);
+            }
         }
 
         static string Get(string key, string type) => Prefs.TryGetValue(key, out var v) && v[0] == type ? v[1] : null;
