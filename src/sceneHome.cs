@@ -583,6 +583,7 @@ public class sceneHome : MonoBehaviour {
         }
         else
             ((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
+        chkCashGameSeats = ((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName == "btn9Players";
 
 
         ((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
@@ -757,7 +758,7 @@ public class sceneHome : MonoBehaviour {
     public virtual void showNotices ()
     {
         
-        if(NoticeItem != null && NoticeItem.length == 0) return;
+        if(NoticeItem == null || NoticeItem.length == 0) return;
         string [] item = NoticeItem[0].ToString().Split(new char[]{"^"[0]});
         GameObject og = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
         og.name = "pnlEvent"+item[0];

@@ -22,6 +22,20 @@ public class sceneMsgBoard : MonoBehaviour
 	public int curMailId;
     public GameObject vMailRead;
 	
+	public virtual void Awake()
+	{
+		// Set in the scene's inspector in Unity; here found by their names under the board.
+		returnBtn = transform.Find("returnBtn").gameObject;
+		btnMail = transform.Find("btnMail").gameObject;
+		btnEvent = transform.Find("btnEvent").gameObject;
+		mailPnl = transform.Find("mailPnl").gameObject;
+		eventPnl = transform.Find("eventPnl").gameObject;
+		mailGrid = transform.Find("mailPnl/mailGrid").gameObject;
+		eventGrid = transform.Find("eventPnl/eventGrid").gameObject;
+		mailRow = (GameObject)Resources.Load("mailRow", typeof(GameObject));
+		eventRow = (GameObject)Resources.Load("eventRow", typeof(GameObject));
+	}
+	
 	public virtual void Start()
 	{	
 		vMailRead = GameObject.Find("vMailRead");
