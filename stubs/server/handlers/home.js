@@ -16,6 +16,7 @@ module.exports = (ctx) => {
   state.dealers = {
     1: { webpage: 'Contact us at help@cardroom.example.', service: 'Terms of Service: play fair, one account a player.', policy: 'Privacy policy: we keep your name, chips and hands.' },
   };
+  ctx.makeTable({ name: 'High Rollers', type: 's', maxPlayers: 9, speed: 15, sb: 2500, bb: 5000, tablelow: 100000, tablelimit: 1000000 });
   state.cashouts = [];
   state.nextMail = 1;
 
@@ -60,10 +61,12 @@ module.exports = (ctx) => {
       .map((n) => ({ noticeId: String(n.noticeId), subject: n.subject })));
   });
 
+  // Each start-up notice once a player.
   ctx.on('get_notification', (socket, usr) => {
     const acc = ctx.accountOf(usr);
-    ctx.reply(socket, 'gotNotification', state.notices.filter((n) => n.startup && acc && n.dealerId === acc.dealerId)
-      .map((n) => ({ id: String(n.noticeId), title: n.subject })));
+    const due = acc ? state.notices.filter((n) => n.startup && n.dealerId === acc.dealerId && !(acc.seenNotices || []).includes(n.noticeId)) : [];
+    if (acc) acc.seenNotices = (acc.seenNotices || []).concat(due.map((n) => n.noticeId));
+    ctx.reply(socket, 'gotNotification', due.map((n) => ({ id: String(n.noticeId), title: n.subject })));
   });
 
   ctx.on('get_loginOut', (socket, usr) => { delete state.owners[usr.uid]; });
