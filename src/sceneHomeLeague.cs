@@ -39,6 +39,7 @@ public class sceneHomeLeague : MonoBehaviour
 		this.tableRows = new GameObject[100];
 		this.poker = new Poker();
 		this.poker.Init();
+		this.uiGrid = GameObject.Find("viewLeagues/uiGrid");
 		this.StartCoroutine(this.getLeagueVenues());
 		this.StartCoroutine(this.poker.GetLang("CANCEL", "btnNotifyBack/StaticText"));
 		// The slider callbacks are wired here in Awake, before Start calls SetBetSettings. That
@@ -101,6 +102,7 @@ public class sceneHomeLeague : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("btnSitNGoSettings")).onClick = new UIEventListener.VoidDelegate(go => this.btnSitNGoLobby());
 		UIEventListener.Get(GameObject.Find("btnSpecial")).onClick = new UIEventListener.VoidDelegate(go => this.btnSpecial());
 		UIEventListener.Get(GameObject.Find("btnProfile")).onClick = new UIEventListener.VoidDelegate(go => this.btnProfile());
+		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = new UIEventListener.VoidDelegate(go => this.btnLogout());
 		// The two panels were set to alpha 0 in Awake. These tweens fade them in one after the
 		// other, with delays of 3 and 3.5 seconds and 0.3 seconds each.
 		TweenAlpha tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlSpecial"), 0.3f, ((float)(1)), ((float)(0)));

@@ -20,6 +20,8 @@ public class sceneLeagues : MonoBehaviour
 	public virtual IEnumerator Start ()
 	{
 		tableRows = new GameObject[100];
+		vBuyChips = GameObject.Find("viewBuyChips");
+		uiTable = GameObject.Find("uiTable");
 		// Lets other scenes know they were reached from Leagues.
 		PlayerPrefs.SetString("lastlevel", "Leagues");
 

@@ -162,7 +162,10 @@ namespace UnityEngine
             return o;
         }
 
-        public static Object Load(string path) => Load(path, typeof(GameObject));
+        // The project's textures that the scripts load without naming a type (sceneHomeLeague).
+        static readonly HashSet<string> textures = new HashSet<string> { "league_flyer", "avatar_mask", "fail_pic" };
+
+        public static Object Load(string path) => Load(path, textures.Contains(path) ? typeof(Texture2D) : typeof(GameObject));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
