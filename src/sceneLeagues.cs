@@ -123,7 +123,7 @@ public class sceneLeagues : MonoBehaviour
 	{
 		Debug.Log("Response: "+response.ToString());
 		
-		if (response != null) {
+		if (response is string) {
 			LitJson.JsonData parseData = LitJson.JsonMapper.ToObject(response.ToString());
 			
 			// A missing field or bad leagueId stops the loop silently, keeping the rows added
@@ -169,7 +169,7 @@ public class sceneLeagues : MonoBehaviour
 	}
 	public virtual void OnRequestLobbyFinished(object response)
 	{
-		if (response != null) {
+		if (response is string) {
 			Debug.Log(response.ToString());
 			LitJson.JsonData parseData = LitJson.JsonMapper.ToObject(response.ToString());
 			

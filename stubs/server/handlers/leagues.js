@@ -13,6 +13,9 @@ module.exports = (ctx) => {
       info: 'For players of level 3 and above.' },
   ];
 
+  // A player whose bank cannot cover the smallest table.
+  ctx.makeAccount({ name: 'dora', password: 'secret4', email: 'dora@mail.example', bank: 400, level: 3 });
+
   const player = (q) => ctx.accountOf({ uid: q.uid });
   const refused = (message) => ({ status: 401, body: message });
   const members = (league) => Object.values(state.accounts).filter((a) => a.leagueId === league.leagueId);
