@@ -117,7 +117,7 @@ public class sceneLeagues : MonoBehaviour
 	
 	/// <summary>
 	/// Whatever is parsed, isReady ends true, the table is repositioned and the wait notice is
-	/// hidden. A null response throws on the Debug.Log above before reaching the null check.
+	/// hidden. A null response throws on the Debug.Log above before reaching the string check.
 	/// </summary>
 	public virtual void OnRequestFinished(object response)
 	{
