@@ -20,6 +20,8 @@ public class sceneLeagues : MonoBehaviour
 	public virtual IEnumerator Start ()
 	{
 		tableRows = new GameObject[100];
+		vBuyChips = GameObject.Find("viewBuyChips");
+		uiTable = GameObject.Find("uiTable");
 		// Lets other scenes know they were reached from Leagues.
 		PlayerPrefs.SetString("lastlevel", "Leagues");
 
@@ -115,13 +117,13 @@ public class sceneLeagues : MonoBehaviour
 	
 	/// <summary>
 	/// Whatever is parsed, isReady ends true, the table is repositioned and the wait notice is
-	/// hidden. A null response throws on the Debug.Log above before reaching the null check.
+	/// hidden. A null response throws on the Debug.Log above before reaching the string check.
 	/// </summary>
 	public virtual void OnRequestFinished(object response)
 	{
 		Debug.Log("Response: "+response.ToString());
 		
-		if (response != null) {
+		if (response is string) {
 			LitJson.JsonData parseData = LitJson.JsonMapper.ToObject(response.ToString());
 			
 			// A missing field or bad leagueId stops the loop silently, keeping the rows added
@@ -167,7 +169,7 @@ public class sceneLeagues : MonoBehaviour
 	}
 	public virtual void OnRequestLobbyFinished(object response)
 	{
-		if (response != null) {
+		if (response is string) {
 			Debug.Log(response.ToString());
 			LitJson.JsonData parseData = LitJson.JsonMapper.ToObject(response.ToString());
 			
