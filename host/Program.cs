@@ -71,7 +71,6 @@ static class Program
             if (c is UIInput input) shown += " value=\"" + input.value + "\"";
             if (c is UISprite sprite) shown += " sprite=\"" + sprite.spriteName + "\"";
             if (c is UIProgressBar bar) shown += " value=" + bar.value;
-            if (c is UITexture texture) shown += " texture=" + (texture.mainTexture == null ? "none" : "\"" + texture.mainTexture.name + "\" " + texture.mainTexture.width + "x" + texture.mainTexture.height);
             if (c is UIToggle toggle) shown += " value=" + toggle.value;
             if (c is UIPopupList popup) shown += " value=\"" + popup.value + "\"";
             if (c is UIButton button) shown += " enabled=" + button.isEnabled;
