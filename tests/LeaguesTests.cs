@@ -63,7 +63,7 @@ public class LeaguesTests
         Assert.Contains("every hand won", host.Show("viewLeague/lblInfo"));
         Assert.Contains("text=\"500 chips to join\"", host.Show("viewLeague/lblFee"));
         host.Send("wait 0.5");
-        Assert.Contains("\" 1x1", host.Show("viewLeague/Panel/imgLeague"));
+        Assert.Contains("texture=1x1", host.Show("viewLeague/Panel/imgLeague"));
         Assert.Contains("active=False", host.Show("viewLeague/btnLeave"));
         host.Send("click viewLeague/btnJoin");
         host.Expect(Venues);
