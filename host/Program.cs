@@ -74,6 +74,7 @@ static class Program
             if (c is UIToggle toggle) shown += " value=" + toggle.value;
             if (c is UIPopupList popup) shown += " value=\"" + popup.value + "\"";
             if (c is UIButton button) shown += " enabled=" + button.isEnabled;
+            if (c is UITexture texture) shown += " texture=" + (texture.mainTexture ? texture.mainTexture.width + "x" + texture.mainTexture.height : "none");
             if (c is UIRect rect) shown += " alpha=" + rect.alpha;
         }
         Console.WriteLine("[show] " + name + ":" + shown + " active=" + go.activeInHierarchy);

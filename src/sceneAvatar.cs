@@ -108,7 +108,7 @@ public class sceneAvatar : MonoBehaviour
 
 	public virtual void  btnAvatar0()
 	{
-		btnAvatar("0");
+		btnAvatar("avatar0.jpg");
 	}
 
 	public virtual void btnAvatar1()

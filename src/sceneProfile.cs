@@ -35,6 +35,8 @@ public class sceneProfile : MonoBehaviour
 			((UIButton) ((UIButton) GameObject.Find("btnLogout").GetComponent(typeof(UIButton)))).isEnabled = false;
 		}
 		
+		// The scene shows the slider's value in its Percent label, which setCashOutAmount reads.
+		EventDelegate.Add(((UISlider) GameObject.Find("pnlCashOut/cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(((UILabel) GameObject.Find("pnlCashOut/cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).SetCurrentProgress));
 		EventDelegate.Add(((UIProgressBar) (UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashOutAmount));
 		socket = (SocketIOComponent) ((SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent"));
 		socket.On("open", this.TestOpen);
@@ -254,6 +256,7 @@ public class sceneProfile : MonoBehaviour
 				((UILabel) ((UILabel) GameObject.Find("lblLevel").GetComponent(typeof(UILabel)))).text = profile["response"]["playerLevel"].ToString();
 				((UIProgressBar) ((UISlider) GameObject.Find("prgLevel").GetComponent(typeof(UISlider)))).value = poker.strToFloat(profile["response"]["playerLevelPrg"].ToString());
 				PlayerPrefs.SetString("playerAvatar", profile["response"]["playerAvatar"].ToString());
+				StartCoroutine(loadAvatar(profile["response"]["playerAvatar"].ToString()));
 				StartCoroutine(poker.ApplyLang());
 				Debug.Log(RuntimeServices.op_Addition("profile2 ", PlayerPrefs.GetString("playerName")));
 			}

@@ -52,6 +52,8 @@ public class UIWidget : UIRect
 public class UILabel : UIWidget
 {
     public string text = "";
+    /// <summary>Shows the value of the slider now changing (UIProgressBar.current), as "0.20".</summary>
+    public void SetCurrentProgress() { if (UIProgressBar.current != null) text = UIProgressBar.current.value.ToString("F2", System.Globalization.CultureInfo.InvariantCulture); }
 }
 
 public class UIBasicSprite : UIWidget

@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Routine> routines = new List<Routine>();
         static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly ConcurrentQueue<System.Action> posted = new ConcurrentQueue<System.Action>();
+        static readonly List<System.Action> endOfFrame = new List<System.Action>();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         internal static float Now => (float)clock.Elapsed.TotalSeconds;
         internal static float DeltaTime = 1f / 30f;
@@ -39,6 +40,8 @@ namespace UnityEngine
         }
 
         public static void LoadLevel(string scene) => pendingScene = scene;
+
+        internal static void AtEndOfFrame(System.Action action) => endOfFrame.Add(action);
 
         /// <summary>The object at this path if it exists, without making it (for the host).</summary>
         public static GameObject Lookup(string path)
@@ -89,6 +92,8 @@ namespace UnityEngine
                 if (i.repeat > 0) i.at = Now + i.repeat; else invokes.Remove(i);
                 Guard(() => i.owner.CallMessage(i.method));
             }
+            foreach (var action in endOfFrame.ToList()) Guard(action);
+            endOfFrame.Clear();
         }
 
         static void SwitchScene()

@@ -1,4 +1,4 @@
-// Login, account creation, auto-login, forgot password and translation.
+// Login and logout, account creation, auto-login, forgot password and translation.
 module.exports = (ctx) => {
   const { state } = ctx;
 
@@ -8,6 +8,7 @@ module.exports = (ctx) => {
   });
 
   ctx.on('get_login', (socket, usr, q) => {
+    if (q.action === 'logout') { delete state.owners[usr.uid]; return; }
     if (q.action !== 'login') return;
     const acc = ctx.findAccount(q.user);
     if (!acc || acc.password !== q.password) {
