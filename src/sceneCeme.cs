@@ -224,9 +224,9 @@ public class sceneCeme : MonoBehaviour
     for (int index2 = 1; index2 <= 8; ++index2)
     {
       Debug.Log((object) ("Player " + (object) index2 + " => " + data["p" + (object) index2 + "name"].str));
-      // The seat whose number equals "dealer" is drawn on panel 1; every other seat uses its own
-      // panel. Example: with dealer "3", seat 3 writes to panel 1.
-      index1 = !(data["dealer"].str == index2.ToString()) ? index2 : 1;
+      // The seat whose number equals "dealer" is drawn on panel 1 and seat 1 on the dealer's panel;
+      // every other seat uses its own panel. Example: with dealer "3", seat 3 writes to panel 1.
+      index1 = !(data["dealer"].str == index2.ToString()) ? (index2 == 1 && data["dealer"].str != string.Empty ? int.Parse(data["dealer"].str) : index2) : 1;
       if (!(data["p" + (object) index2 + "name"].str == string.Empty))
       {
         // Panels are rewritten only when the name changes, so a new pot for the same player does
@@ -241,7 +241,10 @@ public class sceneCeme : MonoBehaviour
         }
       }
       else if (this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text != string.Empty)
+      {
         this.playerPanel[index1].GetComponent<UIPanel>().alpha = 0.0f;
+        this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = string.Empty;
+      }
     }
   }
 

@@ -71,8 +71,9 @@ const ctx = {
   findAccount,
   makeAccount,
   makeTable,
-  /** Registers the handler of a socket event: fn(socket, usr, q), q being usr.data parsed. */
-  on(name, fn) { events[name] = fn; },
+  /** Registers the handler of a socket event: fn(socket, usr, q), q being usr.data parsed. Two parts
+   * may share one event: its handlers run in the order registered until one returns true. */
+  on(name, fn) { (events[name] = events[name] || []).push(fn); },
   /** Registers an HTTP path (a RegExp on the path): fn(q, req, body) gives the reply. */
   http(pattern, fn) { routes.push([pattern, fn]); },
   /** Adds fields to every profile: fn(acc, out). */
@@ -127,10 +128,10 @@ const io = new Server(server);
 ctx.io = io;
 io.on('connection', (socket) => {
   socket.onAny((name, usr) => {
-    const fn = events[name];
+    const fns = events[name];
     console.log('event', name, usr && usr.data);
-    if (!fn) return;
-    try { fn(socket, usr || {}, query(usr && usr.data)); }
+    if (!fns) return;
+    try { fns.some((fn) => fn(socket, usr || {}, query(usr && usr.data)) === true); }
     catch (err) { console.log('error in', name, err); }
   });
   socket.on('disconnect', () => { for (const fn of disconnects) fn(socket); });
