@@ -102,7 +102,15 @@ namespace UnityEngine
             Type script = FindType("scene" + scene);
             var root = new GameObject("UI Root");
             if (script == null) Console.WriteLine("[scene] no script scene" + scene + " in this build");
-            else root.AddComponent(script);
+            else Wire(root.AddComponent(script));
+        }
+
+        /// <summary>Stands in for the scene file's references: each GameObject field of the scene's
+        /// script left empty gets the object named as the field.</summary>
+        static void Wire(Component script)
+        {
+            foreach (var f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.FieldType == typeof(GameObject) && f.GetValue(script) == null) f.SetValue(script, GameObject.Find(f.Name));
         }
 
         internal static Type FindType(string name)
