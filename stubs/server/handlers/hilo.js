@@ -1,9 +1,10 @@
 // Hi-Lo: get_hilo answered by gotHilo. draw deals card a from a shuffled deck; hi or lo with &a=
-// (the shown card) and &ba= (the stake) draws card b from that deck: a win doubles the stake in ba
-// and keeps it as the player's won stake, a loss takes the stake from the bank, and a bank short
-// of the stake answers w "n". cashout puts the won stake into the bank. Cards are sprite names
-// "RANK-SUIT" ("10-H", "A-S"); a tie loses. With HILO_SEED set, each player's shuffles follow
-// that seed, so a player's games can be replayed.
+// (the shown card) and &ba= (the stake) draws card b from that deck: a win raises the stake in ba
+// by the odds against the guess (cards left / winning cards left) and keeps it as the player's
+// won stake, a loss takes the stake from the bank, and a bank short of the stake answers w "n".
+// cashout puts the won stake into the bank. Cards are sprite names "RANK-SUIT" ("10-H", "A-S");
+// a tie loses. With HILO_SEED set, each player's shuffles follow that seed, so a player's games
+// can be replayed.
 module.exports = (ctx) => {
   const ranks = ['2', '3', '4', '5', '6', '7', '8', '9', '10', 'J', 'Q', 'K', 'A'];
   const players = {};   // by account name (or uid): { random, deck, won }
@@ -46,11 +47,12 @@ module.exports = (ctx) => {
       if (!acc || acc.bank < stake) { answer({ w: 'n', b: '', ba: String(stake) }); return; }
       if (!p.deck.length) shuffle(p);
       p.deck = p.deck.filter((card) => card !== q.a);
+      const wins = (card) => (q.action === 'hi' ? rank(card) > rank(q.a) : rank(card) < rank(q.a));
+      const odds = p.deck.length / p.deck.filter(wins).length;
       const b = p.deck.pop();
-      const win = q.action === 'hi' ? rank(b) > rank(q.a) : rank(b) < rank(q.a);
-      if (win) p.won = stake * 2;
+      if (wins(b)) p.won = Math.floor(stake * odds);
       else { acc.bank -= stake; p.won = 0; }
-      answer({ w: win ? 'd' : 'a', b, ba: String(p.won) });
+      answer({ w: wins(b) ? 'd' : 'a', b, ba: String(p.won) });
     } else if (q.action === 'cashout') {
       if (!acc) { answer({ w: 'n' }); return; }
       acc.bank += p.won;
