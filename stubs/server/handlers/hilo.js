@@ -44,7 +44,7 @@ module.exports = (ctx) => {
       answer({ a: p.deck.pop() });
     } else if (q.action === 'hi' || q.action === 'lo') {
       const stake = Number(q.ba) || 0;
-      if (!acc || acc.bank < stake) { answer({ w: 'n', b: '', ba: String(stake) }); return; }
+      if (!acc || acc.bank < stake) { answer({ w: 'n' }); return; }
       if (!p.deck.length) shuffle(p);
       p.deck = p.deck.filter((card) => card !== q.a);
       const wins = (card) => (q.action === 'hi' ? rank(card) > rank(q.a) : rank(card) < rank(q.a));
