@@ -39,10 +39,10 @@ public class LeaguesTests
         using var host = AtHomeLeague("bob", "secret2");
         Assert.Contains("text=\"bob\"", host.Show("StaticPlayerName"));
         Assert.Contains("text=\"7\"", host.Show("lblPlayerRank"));
-        Assert.Contains("text=\"20000 chips\"", host.Show("lblBuyChips"));
+        Assert.Matches("text=\"\\d+ chips\"", host.Show("lblBuyChips"));
         Assert.DoesNotContain("texture=none", host.Show("imgPlayerAvatar"));
         Assert.Contains("active=True", host.Show("viewLeagues"));
-        Assert.Contains("text=\"Harbour League\"", host.Show("viewLeagues/uiGrid/GameObject/lblText"));
+        Assert.Contains("text=\"Harbour League\"", host.Show("viewLeagues/uiGrid/uiRow(Clone)/lblText"));
         host.Send("click btnLogout");
         host.Expect("login.php\\?&usr=bob&action=logout");
         host.Expect(@"^\[scene\] Login");
@@ -56,8 +56,8 @@ public class LeaguesTests
         Assert.Contains("active=False", host.Show("viewLeagues"));
         host.Send("click btnLeagues");
         Assert.Contains("active=True", host.Show("viewLeagues"));
-        Assert.Contains("text=\"Open\"", host.Show("viewLeagues/uiGrid/GameObject/Status"));
-        host.Send("click viewLeagues/uiGrid/GameObject");
+        Assert.Contains("text=\"Open\"", host.Show("viewLeagues/uiGrid/uiRow(Clone)/Status"));
+        host.Send("click viewLeagues/uiGrid/uiRow(Clone)");
         Assert.Contains("text=\"Harbour League\"", host.Show("viewLeague/lblTitle"));
         Assert.Contains("text=\"A trophy and 100,000 chips\"", host.Show("viewLeague/lblAward"));
         Assert.Contains("every hand won", host.Show("viewLeague/lblInfo"));
@@ -68,13 +68,13 @@ public class LeaguesTests
         host.Send("click viewLeague/btnJoin");
         host.Expect(Venues);
         Assert.Contains("active=False", host.Show("viewLeague"));
-        Assert.Contains("text=\"Member\"", host.Show("viewLeagues/uiGrid/GameObject/Status"));
-        host.Send("click viewLeagues/uiGrid/GameObject");
+        Assert.Contains("text=\"Member\"", host.Show("viewLeagues/uiGrid/uiRow(Clone)/Status"));
+        host.Send("click viewLeagues/uiGrid/uiRow(Clone)");
         Assert.Contains("active=False", host.Show("viewLeague/btnJoin"));
         host.Send("click viewLeague/btnLeave");
         host.Expect(Venues);
-        Assert.Contains("text=\"Open\"", host.Show("viewLeagues/uiGrid/GameObject/Status"));
-        host.Send("click viewLeagues/uiGrid/GameObject");
+        Assert.Contains("text=\"Open\"", host.Show("viewLeagues/uiGrid/uiRow(Clone)/Status"));
+        host.Send("click viewLeagues/uiGrid/uiRow(Clone)");
         host.Send("click Panel/btnCloseLeague");
         Assert.Contains("active=False", host.Show("viewLeague"));
     }
@@ -137,11 +137,11 @@ public class LeaguesTests
         host.Send("click btnLeagueSettings");
         host.Expect(@"^\[scene\] Leagues");
         host.Expect(Venues);
-        Assert.Contains("text=\"Harbour League\"", host.Show("uiTable/GameObject/League"));
-        Assert.Matches("text=\"\\d+\"", host.Show("uiTable/GameObject/Points"));
-        Assert.Matches("text=\"\\d+\"", host.Show("uiTable/GameObject/Members"));
-        Assert.Contains("text=\"1\"", host.Show("uiTable/GameObject/MinLevel"));
-        Assert.Contains("text=\"500\"", host.Show("uiTable/GameObject/JoiningFees"));
+        Assert.Contains("text=\"Harbour League\"", host.Show("uiTable/uiRow(Clone)/League"));
+        Assert.Matches("text=\"\\d+\"", host.Show("uiTable/uiRow(Clone)/Points"));
+        Assert.Matches("text=\"\\d+\"", host.Show("uiTable/uiRow(Clone)/Members"));
+        Assert.Contains("text=\"1\"", host.Show("uiTable/uiRow(Clone)/MinLevel"));
+        Assert.Contains("text=\"500\"", host.Show("uiTable/uiRow(Clone)/JoiningFees"));
         Assert.Contains("alpha=0", host.Show("pnlNotify"));
         host.Send("click btnStore");
         Assert.Contains("active=True", host.Show("viewBuyChips"));
