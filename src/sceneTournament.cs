@@ -152,8 +152,8 @@ public class sceneTournament : MonoBehaviour
         Debug.Log("SHOW UP TOURNAMENT");
         usr = ((sceneLobby)GameObject.Find("UI Root").GetComponent(typeof(sceneLobby))).usr;
         socket = ((sceneLobby)GameObject.Find("UI Root").GetComponent(typeof(sceneLobby))).socket;
-        // Handlers are added on each showUp, and only the "Play" path removes them, so opening the
-        // screen again can bind the same handlers twice.
+        // Handlers are added on each showUp, so those of an earlier opening are taken off first.
+        unbindSocket();
         socket.On("gotTnmEntries", gotTnmEntries);
         socket.On("gotTnmBlinds", gotTnmBlinds);
         socket.On("gotTnmRegister", gotTnmRegister);

@@ -40,14 +40,14 @@ namespace UnityEngine
 
         public static void LoadLevel(string scene) => pendingScene = scene;
 
-        /// <summary>The object at this path if it exists, without making it (for the host).</summary>
+        /// <summary>The object at this path if it exists, without making it (for the host); a part #N is the Nth active child, from 0.</summary>
         public static GameObject Lookup(string path)
         {
             string[] parts = path.Split('/');
             foreach (var go in GameObject.All().Where(g => g.name == parts[0]).ToList())
             {
                 var t = go.transform;
-                foreach (var p in parts.Skip(1)) t = t?.Child(p);
+                foreach (var p in parts.Skip(1)) t = p.StartsWith("#") && t != null ? t.children.Where(c => c.gameObject.activeSelf).ElementAtOrDefault(int.Parse(p.Substring(1))) : t?.Child(p);
                 if (t != null) return t.gameObject;
             }
             return null;

@@ -116,6 +116,10 @@ namespace UnityEngine
             components.Add(c);
             if (c is MonoBehaviour b)
             {
+                // Public GameObject fields stand for the links the scene's inspector sets: each one
+                // still null gets the object of that name under this object (made when missing).
+                foreach (var f in b.GetType().GetFields().Where(f => f.FieldType == typeof(GameObject) && f.GetValue(b) == null))
+                    f.SetValue(b, transform.Find(f.Name).gameObject);
                 Engine.Behaviours.Add(b);
                 Engine.Guard(() => b.CallMessage("Awake"));
             }
