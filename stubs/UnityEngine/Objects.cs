@@ -23,11 +23,12 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().Name + ")";
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        public static void Destroy(Object obj)
+        /// <summary>As in Unity, the object goes once the work of this frame is done, not at once.</summary>
+        public static void Destroy(Object obj) => Engine.Post(() =>
         {
             if (obj is GameObject go) go.DestroyNow();
             else if (obj is Component c && c.gameObject) c.gameObject.RemoveComponent(c);
-        }
+        });
 
         public static void DontDestroyOnLoad(Object obj)
         {
