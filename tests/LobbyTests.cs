@@ -117,15 +117,27 @@ public class LobbyTests
     }
 
     [Fact]
-    public void PlayARunningTournamentAndRebuyWhenOut()
+    public void PlayARunningTournamentRebuyWhenOutAndFinishedResults()
     {
         using (var bob = Lobby("bob", "secret2"))
         {
             OpenTournament(bob, 1);
             Assert.Contains("text=\"Rebuy\"", bob.Show("btnActions/Label"));
+            bob.Send("click btnEntries");
+            bob.Expect("gotTnmEntries received");
+            Assert.Contains("text=\"Out\"", bob.Show("entriesGrid/#1/playerStatus"));
+            bob.Send("click btnDetail");
             bob.Send("click btnActions");
             bob.Expect("gotTnmRebuy received.*Rebuy Successful");
             Assert.Contains("text=\"Waiting\"", bob.Show("btnActions/Label"));
+            // A finished tournament lists results: the prize and the place.
+            bob.Send("click btnReturn");
+            bob.Send("click tnmGrid/#2");
+            Assert.Contains("text=\"Results\"", bob.Show("btnEntries/Label"));
+            bob.Send("click btnEntries");
+            bob.Expect("gotTnmEntries received");
+            Assert.Contains("text=\"$3,000\"", bob.Show("entriesGrid/#1/playerStatus"));
+            Assert.Contains("text=\"2nd\"", bob.Show("entriesGrid/#1/playerPosition"));
         }
         using var alice = Lobby("alice", "secret1");
         OpenTournament(alice, 1);
