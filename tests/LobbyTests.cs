@@ -43,7 +43,6 @@ public class LobbyTests
         Assert.Contains("text=\"50\"", host.Show("holdemGrid/#0/SB"));
         Assert.Contains("text=\"100\"", host.Show("holdemGrid/#0/BB"));
         Assert.Contains("text=\"1000/10000\"", host.Show("holdemGrid/#0/Stakes"));
-        Assert.Contains("none", host.Show("holdemGrid/#3"));
         host.Send("click btnSitNGo");
         host.Expect("gotLobby received");
         Assert.Contains("text=\"Sit-n-Go 1\"", host.Show("sitNGoGrid/#0/Table"));

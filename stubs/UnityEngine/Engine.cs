@@ -17,6 +17,7 @@ namespace UnityEngine
         static readonly List<Routine> routines = new List<Routine>();
         static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly ConcurrentQueue<System.Action> posted = new ConcurrentQueue<System.Action>();
+        internal static readonly Queue<System.Action> EndOfFrame = new Queue<System.Action>();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         internal static float Now => (float)clock.Elapsed.TotalSeconds;
         internal static float DeltaTime = 1f / 30f;
@@ -75,7 +76,8 @@ namespace UnityEngine
 
         static void Frame()
         {
-            while (posted.TryDequeue(out var action)) Guard(action);
+            // What came before this frame runs in it; what comes while it runs waits for the next.
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--) Guard(action);
             if (pendingScene != null) SwitchScene();
             foreach (var b in Behaviours.ToList())
                 if (!b.started && b.Live) { b.started = true; Guard(() => b.RunStart()); }
@@ -89,6 +91,7 @@ namespace UnityEngine
                 if (i.repeat > 0) i.at = Now + i.repeat; else invokes.Remove(i);
                 Guard(() => i.owner.CallMessage(i.method));
             }
+            while (EndOfFrame.Count > 0) Guard(EndOfFrame.Dequeue());
         }
 
         static void SwitchScene()

@@ -23,8 +23,8 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().Name + ")";
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
-        /// <summary>As in Unity, the object goes once the work of this frame is done, not at once.</summary>
-        public static void Destroy(Object obj) => Engine.Post(() =>
+        /// <summary>As in Unity, the object goes at the end of this frame, not at once.</summary>
+        public static void Destroy(Object obj) => Engine.EndOfFrame.Enqueue(() =>
         {
             if (obj is GameObject go) go.DestroyNow();
             else if (obj is Component c && c.gameObject) c.gameObject.RemoveComponent(c);
@@ -119,7 +119,7 @@ namespace UnityEngine
             {
                 // Public GameObject fields stand for the links the scene's inspector sets: each one
                 // still null gets the object of that name under this object (made when missing).
-                foreach (var f in b.GetType().GetFields().Where(f => f.FieldType == typeof(GameObject) && f.GetValue(b) == null))
+                foreach (var f in b.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => f.FieldType == typeof(GameObject) && f.GetValue(b) == null))
                     f.SetValue(b, transform.Find(f.Name).gameObject);
                 Engine.Behaviours.Add(b);
                 Engine.Guard(() => b.CallMessage("Awake"));

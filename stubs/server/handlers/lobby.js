@@ -101,7 +101,8 @@ module.exports = (ctx) => {
     return { title: 'Rebuy Successful', msg: 'You bought ' + t.rebuyChips + ' chips for ' + t.rebuyPrice + '; wait for a seat.' };
   }
 
-  const actions = {
+  // By the data's action; another part may add its own (the table's add-on).
+  const actions = ctx.tournamentActions = {
     Info: (socket, acc) => ctx.reply(socket, 'gotAllTnmInfo', state.tournaments.map((t) => info(t, acc))),
     entries: (socket, acc, t) => ctx.reply(socket, 'gotTnmEntries', (t ? t.entries : []).map((e) => ({
       tnmPlayerName: e.name, tnmplayerAvatar: e.avatar, tnmStatus: e.status, tnmPosition: String(e.position), tnmWinPot: String(e.winPot),
