@@ -43,14 +43,14 @@ namespace UnityEngine
 
         internal static void AtEndOfFrame(System.Action action) => endOfFrame.Add(action);
 
-        /// <summary>The object at this path if it exists, without making it (for the host).</summary>
+        /// <summary>The object at this path if it exists, without making it (for the host); a part #N is the Nth active child, from 0.</summary>
         public static GameObject Lookup(string path)
         {
             string[] parts = path.Split('/');
             foreach (var go in GameObject.All().Where(g => g.name == parts[0]).ToList())
             {
                 var t = go.transform;
-                foreach (var p in parts.Skip(1)) t = t?.Child(p);
+                foreach (var p in parts.Skip(1)) t = p.StartsWith("#") && t != null ? t.children.Where(c => c.gameObject.activeSelf).ElementAtOrDefault(int.Parse(p.Substring(1))) : t?.Child(p);
                 if (t != null) return t.gameObject;
             }
             return null;
@@ -78,7 +78,8 @@ namespace UnityEngine
 
         static void Frame()
         {
-            while (posted.TryDequeue(out var action)) Guard(action);
+            // What came before this frame runs in it; what comes while it runs waits for the next.
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--) Guard(action);
             if (pendingScene != null) SwitchScene();
             foreach (var b in Behaviours.ToList())
                 if (!b.started && b.Live) { b.started = true; Guard(() => b.RunStart()); }
@@ -107,15 +108,7 @@ namespace UnityEngine
             Type script = FindType("scene" + scene);
             var root = new GameObject("UI Root");
             if (script == null) Console.WriteLine("[scene] no script scene" + scene + " in this build");
-            else Wire(root.AddComponent(script));
-        }
-
-        /// <summary>Stands in for the scene file's references: each GameObject field of the scene's
-        /// script left empty gets the object named as the field.</summary>
-        static void Wire(Component script)
-        {
-            foreach (var f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (f.FieldType == typeof(GameObject) && f.GetValue(script) == null) f.SetValue(script, GameObject.Find(f.Name));
+            else root.AddComponent(script);
         }
 
         internal static Type FindType(string name)
