@@ -60,7 +60,7 @@ public class LobbyTests
         host.Send("click holdemGrid/#2");
         host.Expect("gotPlay received");
         host.Send("wait 0.3");
-        Assert.Contains("You need 100000 chips to play at High Stakes", host.Show("pnlNotify/StaticText"));
+        Assert.Contains("You need 100000 chips to play at High Rollers", host.Show("pnlNotify/StaticText"));
         host.Send("click holdemGrid/#1");
         host.Expect(@"^\[scene\] Poker");
         Assert.Equal("102", Pref(host, "gameID"));

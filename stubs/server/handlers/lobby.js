@@ -18,7 +18,6 @@ module.exports = (ctx) => {
   }, fields);
   const entry = (name, status, fields) => Object.assign({ name, status, gameId: status === 'R' ? '-1' : '', avatar: 'avatar1.jpg', rebuys: 0, position: 0, winPot: 0 }, fields);
 
-  ctx.makeTable({ name: 'High Stakes', type: 's', maxPlayers: 6, sb: 5000, bb: 10000, tablelow: 100000, tablelimit: 1000000 });
   const turboTable = ctx.makeTable({ name: 'Turbo Knockout 1', type: 'm', tournament: 2, sb: 100, bb: 200, tablelow: 0, tablelimit: 0 });
   state.tournaments = [
     tournament({ id: 1, name: 'Evening Deepstack', status: 'R', maxPlayers: 50, buyIn: 1000, entryFee: 100,
