@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 [Collection("server")]
@@ -27,8 +28,14 @@ public class SeasonTests
         return host;
     }
 
-    static string Pref(Host host, string key) =>
-        Regex.Match(File.ReadAllText(Path.Combine(host.Data, "playerprefs.json")), "\"" + key + "\":\\[\"\\w\",\"([^\"]*)\"").Groups[1].Value;
+    /// <summary>A pref as the host last wrote it (read again while the host is rewriting the file).</summary>
+    static string Pref(Host host, string key)
+    {
+        string text = "";
+        for (int i = 0; i < 20 && !text.Contains("\"" + key + "\""); i++, Thread.Sleep(50))
+            text = File.ReadAllText(Path.Combine(host.Data, "playerprefs.json"));
+        return Regex.Match(text, "\"" + key + "\":\\[\"\\w\",\"([^\"]*)\"").Groups[1].Value;
+    }
 
     [Fact]
     public void SeasonPageShowsThePlayerRankingRewardsAndTexts()
