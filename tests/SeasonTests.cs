@@ -45,9 +45,6 @@ public class SeasonTests
         Assert.Contains("text=\"maya\"", host.Show("pnlSeasonLobby/selfProfile/playerProfile/lblName"));
         Assert.Contains("text=\"Season Lvl. 5\"", host.Show("pnlSeasonLobby/selfProfile/lblLevel"));
         Assert.Contains("value=0.8", host.Show("pnlSeasonLobby/selfProfile/prgBar"));
-        Assert.Contains("sprite=\"league_gold\"", host.Show("topTable/seasonRow(Clone)"));
-        Assert.Contains("sprite=\"rank1\" alpha=1", host.Show("topTable/seasonRow(Clone)/imgRank"));
-        Assert.Contains("text=\"maya\"", host.Show("topTable/seasonRow(Clone)/playerProfile/lblName"));
 
         host.Send("click rewardBtn");
         host.Expect("gotSeasonInfo received");
@@ -56,6 +53,13 @@ public class SeasonTests
         Assert.Contains("Entry Fee: 5000 chips", host.Show("pnlSeasonLobby/rewardsInfo/Label"));
         host.Expect(@"^Rank 4-10 Rewards: 20000 chips \+ 0 gold\.");
         Assert.Contains("active=False", host.Show("rankPnl"));
+        host.Send("click rankBtn");
+        host.Expect("gotSeasonList received");
+        host.Send("wait 0.3");
+        Assert.Contains("active=True", host.Show("rankPnl"));
+        Assert.Contains("sprite=\"league_gold\"", host.Show("topTable/seasonRow(Clone)"));
+        Assert.Contains("sprite=\"rank1\" alpha=1", host.Show("topTable/seasonRow(Clone)/imgRank"));
+        Assert.Contains("text=\"maya\"", host.Show("topTable/seasonRow(Clone)/playerProfile/lblName"));
 
         host.Send("click leagueRuleBtn");
         host.Send("wait 0.5");
