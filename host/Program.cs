@@ -70,6 +70,7 @@ static class Program
             if (c is UILabel label) shown += " text=\"" + label.text + "\"";
             if (c is UIInput input) shown += " value=\"" + input.value + "\"";
             if (c is UISprite sprite) shown += " sprite=\"" + sprite.spriteName + "\"";
+            if (c is UISprite filled && filled.fillAmount != 1) shown += " fill=" + filled.fillAmount.ToString("0.00");
             if (c is UIProgressBar bar) shown += " value=" + bar.value;
             if (c is UIToggle toggle) shown += " value=" + toggle.value;
             if (c is UIPopupList popup) shown += " value=\"" + popup.value + "\"";

@@ -243,9 +243,9 @@ using SocketIO;
     	// Tablet tables have a fixed buy-in, so the slider value is ignored and the maximum is
     	// used.
     	if (tableType=="tablet") buyInAmount = maxBuyIn;
-    	// The seat is requested only when a seat was clicked and its name label is empty;
-    	// otherwise the server is asked to join without a seat.
-    	if (clickPos>-1 && GameObject.Find(playerPanel[clickPos].name+"/pnlFrame/lblName").GetComponent<UILabel>().text=="")
+    	// The seat is requested only when a seat was clicked and its name label reads "Loading"
+    	// (an empty seat); otherwise the server is asked to join without a seat.
+    	if (clickPos>-1 && GameObject.Find(playerPanel[clickPos].name+"/pnlFrame/lblName").GetComponent<UILabel>().text=="Loading")
     	{
 			usr.SetField("joinGame", "&buyin=" + buyInAmount + "&seat=" + (clickPos+1));
 			Debug.Log("************************ joinGame width seat ********************");

@@ -232,7 +232,7 @@ public partial class scenePoker : MonoBehaviour
 						if ((GameObject.Find("pnlInfo/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text != r["level"].ToString() && (GameObject.Find("pnlInfo/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text != "")
 						levelUp = true; else levelUp = false;
 						
-						StartCoroutine(AnimatePoints());
+						StartCoroutine(new PointsRoutine(this).GetEnumerator());
 					}
 					
 					usr.SetField("level", points.ToString());
@@ -642,7 +642,7 @@ public partial class scenePoker : MonoBehaviour
 						}
 						
 						foreach (string splitVal in winners)
-							StartCoroutine(markWinner(splitVal, r));
+							StartCoroutine(new WinnersRoutine(splitVal, this).GetEnumerator());
 						
 						displayedWinners = true;
 					}

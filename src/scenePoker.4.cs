@@ -22,6 +22,8 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 		socket.Off("closeTable", closeTable);
 		socket.Off("tableNotice", tableNotice);
 		socket.Off("gotTnmAddon", gotTnmAddon);
+		socket.Off("gotTableGifts", gotTableGifts);
+		socket.Off("gotGiftPurchase", gotGiftPurchase);
 	}
 
 	/// <summary>

@@ -286,6 +286,9 @@ public partial class scenePoker : MonoBehaviour
 		socket.On("sitoutRsp", sitoutRsp);
 		socket.On("tableNotice", tableNotice);
 		socket.On("gotTnmAddon", gotTnmAddon);
+		socket.On("gotTableGifts", gotTableGifts);
+		socket.On("gotGiftPurchase", gotGiftPurchase);
+		socket.On("gotNewGameID", gotNewGameID);
 		
         // The server gets the current socket id with the sync request.
         usr.SetField("socketId", socket.sid);

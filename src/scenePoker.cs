@@ -60,7 +60,7 @@ public partial class scenePoker : MonoBehaviour {
 	public int points ;
 	public bool levelUp ;
 	public string betAction = "" ;
-	public UnityScript.Lang.Array winners ;
+	public UnityScript.Lang.Array winners = new UnityScript.Lang.Array() ;
 	public int winnerCount ;
 	public object winCards ;
 	public UnityScript.Lang.Array winPots = new UnityScript.Lang.Array() ;

@@ -223,8 +223,17 @@ namespace UnityEngine
         {
             var t = this;
             foreach (var p in path.Split('/'))
-                t = t.Child(p) ?? new GameObject(p, t).transform;
+                t = t.Child(p) ?? Loose(p, t) ?? new GameObject(p, t).transform;
             return t;
+        }
+
+        /// <summary>An object made loose by a bare-name Find, asked for now under a parent: it is
+        /// the same object (a scene names it once), so it moves there.</summary>
+        static Transform Loose(string name, Transform under)
+        {
+            var go = Engine.Roots.FirstOrDefault(g => g.name == name && g.name != "UI Root" && g.transform != under.Root);
+            if (go != null) go.transform.parent = under;
+            return go?.transform;
         }
 
         public Transform GetChild(int index) => children[index];
