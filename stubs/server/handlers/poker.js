@@ -105,6 +105,7 @@ module.exports = (ctx) => {
   /** Stage 1: a new hand; 3 and 4: blinds and cards; 5: the first bets. */
   function startHand(t) {
     if (t.hand > 0 && t.hand < 15) return;
+    t.seats.forEach((s, i) => { if (s && s.gone) unseat(t, i); });
     if (!ready(t)) { t.hand = 0; broadcast(t); return; }
     t.gameNo++; t.hand = 1; t.shown = 0; t.winners = []; t.allFold = false; t.tablebet = 0; t.lastRaise = t.bb;
     const deck = [];
@@ -153,6 +154,7 @@ module.exports = (ctx) => {
   /** Gives the turn to seat i, who loses it (check or fold) when the time runs out. */
   function turn(t, i) {
     t.tomove = i; t.turnStart = Date.now();
+    if (t.seats[i].gone) return move(t, i, { action: 'fold' });
     broadcast(t);
     later(t, (t.speed + 2) * 1000, () => move(t, i, { action: t.seats[i] && t.seats[i].bet === t.tablebet ? 'check' : 'fold' }));
   }
@@ -312,10 +314,36 @@ module.exports = (ctx) => {
 
   ctx.on('get_heartbeat', (socket) => socket.emit('gotHeartbeat', {}));
 
+  /** Seat i's player stands up: the stack (and, in a hand that ends unplayed, the bets) back to the bank. */
+  function unseat(t, i, refund) {
+    const s = t.seats[i], acc = ctx.findAccount(s.name);
+    if (acc) acc.bank += s.stack + (refund ? s.total : 0);
+    t.seats[i] = null;
+  }
+
+  /** A player whose last socket at the table has gone: out of the hand, and off the seat when it ends. */
+  function gone(t, name) {
+    const i = seatOf(t, name);
+    if (i < 0 || [...t.watchers.values()].some((w) => w.name === name)) return;
+    if (!t.watchers.size) {
+      clearTimeout(t.timer);
+      t.seats.forEach((s, k) => { if (s) unseat(t, k, t.hand > 0 && t.hand < 14); });
+      t.hand = 0; t.tomove = -1; t.shown = 0; t.winners = [];
+      return;
+    }
+    t.seats[i].gone = true;
+    if (!inHand(t.seats[i]) && (t.hand === 0 || t.hand === 15)) unseat(t, i);
+    else if (t.hand >= 5 && t.hand <= 12) return move(t, i, { action: 'fold' });
+    broadcast(t);
+  }
+
   // For the table's other handlers: the table of a request, its state for a player, sending it, a move.
-  ctx.poker = { table, view, broadcast, move, startHand, seatOf };
+  ctx.poker = { table, view, broadcast, move, startHand, seatOf, unseat, gone };
 
   ctx.onDisconnect((socket) => {
-    for (const t of Object.values(state.tables)) if (t.watchers) t.watchers.delete(socket.id);
+    for (const t of Object.values(state.tables)) {
+      const w = t.watchers && t.watchers.get(socket.id);
+      if (w) { t.watchers.delete(socket.id); gone(t, w.name); }
+    }
   });
 };
