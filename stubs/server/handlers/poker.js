@@ -204,6 +204,8 @@ module.exports = (ctx) => {
     t.allFold = left.length === 1;
     if (!t.allFold) t.shown = 5;
     const hands = new Map(left.map((s) => [s, best(s.cards.concat(t.board))]));
+    const bets = t.seats.filter(Boolean).sort((a, b) => b.total - a.total), over = bets[0].total - (bets[1] ? bets[1].total : 0);
+    if (over > 0) { bets[0].total -= over; bets[0].stack += over; }  // what no one called goes back
     const levels = [...new Set(t.seats.filter((s) => s && s.total).map((s) => s.total))].sort((a, b) => a - b);
     let below = 0;
     for (const level of levels) {
@@ -328,7 +330,7 @@ module.exports = (ctx) => {
     if (!t.watchers.size) {
       clearTimeout(t.timer);
       t.seats.forEach((s, k) => { if (s) unseat(t, k, t.hand > 0 && t.hand < 14); });
-      t.hand = 0; t.tomove = -1; t.shown = 0; t.winners = [];
+      t.hand = 0; t.tomove = -1; t.dealer = -1; t.shown = 0; t.winners = [];
       return;
     }
     t.seats[i].gone = true;

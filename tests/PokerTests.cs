@@ -1,0 +1,197 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+[Collection("server")]
+public class PokerTests
+{
+    readonly StandInServer server;
+    public PokerTests(StandInServer server) { this.server = server; }
+
+    /// <summary>A device logged in as name (a new account first when email is given), at Home.</summary>
+    Host Player(string name, string password, string email = null)
+    {
+        var host = new Host(server);
+        host.Expect(@"^\[scene\] Login");
+        host.Send(email == null ? "click btnLoginA" : "click btnRegister");
+        host.Send("type " + (email == null ? "txtLoginUsername " : "txtCreateUsername ") + name);
+        host.Send("type " + (email == null ? "txtLoginPassword " : "txtCreatePassword ") + password);
+        if (email != null) host.Send("type txtCreateEmail " + email);
+        host.Send(email == null ? "click btnLogin" : "click btnCreateAccount");
+        host.Expect(@"^\[scene\] Home");
+        return host;
+    }
+
+    /// <summary>Home's play: the table opens and shows its first state.</summary>
+    static void Open(Host host)
+    {
+        host.Send("wait 1");
+        host.Send("click btnCashGamePlay");
+        host.Expect(@"^\[scene\] Poker");
+        host.Expect(@"^\{""gameID"":""\d+""");
+    }
+
+    /// <summary>btnSitN, the slider, btnBuyInOK; gives the gotJoinGame line.</summary>
+    static string Sit(Host host, int seat, string slider)
+    {
+        host.Send("click btnSit" + seat);
+        host.Send("set sldBuyInAmount " + slider);
+        host.Send("click viewBuyIn/btnBuyInOK");
+        return host.Expect("gotJoinGame received");
+    }
+
+    /// <summary>Waits for the state in which name is to act at this stage (after the dealer's text).</summary>
+    static string Turn(Host host, string name, int hand, string after = "")
+        => host.Expect(@"""shifttomove"":""" + name + @""",""dealer"":-?\d+,""hand"":" + hand + @",.*""dealertxt"":""" + after);
+
+    /// <summary>alice at seat 2 and bob at seat 4 of one table: the first hand starts with alice (dealer, small blind) to act.</summary>
+    (Host, Host) Table()
+    {
+        Host alice = Player("alice", "secret1"), bob = Player("bob", "secret2");
+        Open(alice);
+        Assert.Contains("\"error\":\"\"", Sit(alice, 2, "0.5"));
+        Open(bob);
+        Assert.Contains("\"error\":\"\"", Sit(bob, 4, "0.3"));
+        Turn(alice, "alice", 5);
+        Turn(bob, "alice", 5);
+        return (alice, bob);
+    }
+
+    [Fact]
+    public void OpenATableAndSitDown()
+    {
+        using var alice = Player("alice", "secret1");
+        using var bob = Player("bob", "secret2");
+        Open(alice);
+        Assert.Contains("active=True", alice.Show("viewBuyIn"));
+        Assert.Contains("enabled=False", alice.Show("btnSit1"));
+        alice.Send("click btnSit2");
+        Assert.Contains("BUY IN", alice.Show("viewBuyIn/lblTitle"));
+        alice.Send("set sldBuyInAmount 0.5");
+        Assert.Contains("text=\"5,000\"", alice.Show("viewBuyIn/sldBuyInAmount/Static"));
+        alice.Send("click viewBuyIn/btnBuyInOK");
+        alice.Expect("gotJoinGame received.*\"error\":\"\"");
+        alice.Expect(@"""names2"":""alice""");
+        Assert.Contains("text=\"5000\"", alice.Show("pnlPlayer2/lblBank"));
+
+        Open(bob);
+        Assert.Contains("text=\"alice\"", bob.Show("pnlPlayer2/pnlFrame/lblName"));
+        Assert.Contains("\"error\":\"\"", Sit(bob, 4, "0.3"));
+        Turn(bob, "alice", 5);
+        Assert.Contains("text=\"2900\"", alice.Show("pnlPlayer4/lblBank"));
+        Assert.Contains("text=\"50\"", bob.Show("pnlAction2/widget/lblAmount"));
+        Assert.Contains("text=\"100\"", bob.Show("pnlAction4/widget/lblAmount"));
+        Assert.Contains("text=\"150\"", bob.Show("pnlWinPot/lblPot"));
+        Assert.Contains("sprite=\"facedown\"", bob.Show("pnlPlayer2/pnlCards/cardA"));
+        Assert.DoesNotContain("facedown", bob.Show("pnlPlayer4/pnlCards/cardA"));
+    }
+
+    [Fact]
+    public void PlayAHandToTheShowdown()
+    {
+        var (alice, bob) = Table();
+        using (alice) using (bob)
+        {
+            alice.Send("wait 1");
+            Assert.Matches("fill=0\\.[0-9]", alice.Show("pnlPlayer2/timer"));
+            Assert.Contains("text=\"50\"", alice.Show("pnlCallAction/btnCall/Label"));
+            alice.Send("click btnCall");
+            Turn(bob, "bob", 5);
+            Assert.Contains("sprite=\"actcall\"", bob.Show("pnlAction2/imgAction"));
+            bob.Send("click btnRaise");
+            Assert.Contains("alpha=1", bob.Show("pnlBetAction"));
+            bob.Send("click btnBetCancel");
+            Assert.Contains("alpha=0", bob.Show("pnlBetAction"));
+            bob.Send("click btnRaise");
+            bob.Send("set sldBetAmount 0.5");
+            Assert.Contains("text=\"800\"", bob.Show("sldBetAmount/Label"));
+            bob.Send("click btnBetConfirm");
+            Turn(alice, "alice", 5, "bob raises to 900");
+            Assert.Contains("text=\"800\"", alice.Show("pnlAction4/widget/lblAmount"));
+            alice.Send("click btnCall");
+
+            Turn(alice, "bob", 6);
+            alice.Send("wait 1");
+            Assert.Contains("alpha=1", alice.Show("pnlTable/imgCard3"));
+            alice.Send("click pnlControls/pnlWaiting/btnAutoCall");
+            Assert.Contains("sprite=\"btnAutoCheck\"", alice.Show("pnlControls/pnlWaiting/btnAutoCall"));
+            bob.Send("click btnCheck");
+            bob.Expect("\"dealertxt\":\"alice checks.\"");
+            Turn(bob, "bob", 8, "Turn: ");
+            Assert.Matches("text=\"[A-Z][a-z]", alice.Show("pnlPlayer2/HandRank/Rank"));
+
+            bob.Send("click btnCheck");
+            Turn(alice, "alice", 8, "bob checks");
+            alice.Send("click btnBet");
+            alice.Send("set sldBetAmount 0");
+            alice.Send("click btnBetConfirm");
+            Turn(bob, "bob", 8, "alice bets 100.");
+            bob.Send("click btnCall");
+            Turn(bob, "bob", 10, "River: ");
+            bob.Send("wait 1");
+            Assert.Contains("alpha=1", bob.Show("pnlTable/imgCard5"));
+            bob.Send("click btnCheck");
+            Turn(alice, "alice", 10, "bob checks");
+            alice.Send("click btnCheck");
+
+            string end = bob.Expect(@"""hand"":14,");
+            bob.Send("wait 1");
+            string winner = Regex.Match(end, @"""winner1"":""(\w+)").Groups[1].Value, stack = Regex.Match(end, @"""pots2"":""(\d+)").Groups[1].Value;
+            Assert.Contains("sprite=\"winner-", bob.Show(winner == "alice" ? "pnlPlayer2/imgWinner" : "pnlPlayer4/imgWinner"));
+            Assert.DoesNotContain("facedown", bob.Show("pnlPlayer2/pnlCards/cardA"));
+            Assert.Contains("text=\"" + stack + "\"", bob.Show("pnlPlayer2/lblBank"));
+        }
+    }
+
+    [Fact]
+    public void FoldPreselectedFoldAndAllIn()
+    {
+        var (alice, bob) = Table();
+        using (alice) using (bob)
+        {
+            alice.Send("click btnCallFold");
+            bob.Expect("\"languageKey\":\"GAME_MSG_ALLFOLD\"");
+            Assert.Contains("text=\"3050\"", bob.Show("pnlPlayer4/lblBank"));
+            Assert.Contains("alpha=1", bob.Show("pnlPlayer2/pnlFrame/imgFold"));
+
+            Turn(alice, "bob", 5, "Blinds");
+            alice.Send("click pnlControls/pnlWaiting/btnAutoFold");
+            bob.Send("click btnRaise");
+            bob.Send("set sldBetAmount 1");
+            bob.Send("click btnBetConfirm");
+            bob.Expect("bob is all-in with 3050");
+            bob.Expect("bob wins 200.");
+
+            Turn(alice, "alice", 5, "Blinds");
+            alice.Send("wait 1");
+            Assert.Contains("alpha=1", alice.Show("pnlCallAction"));
+            alice.Send("click btnRaise");
+            alice.Send("set sldBetAmount 1");
+            alice.Send("click btnBetConfirm");
+            Turn(bob, "bob", 5, "alice is all-in");
+            bob.Send("wait 1");
+            Assert.Contains("alpha=1", bob.Show("pnlAllinAction"));
+            bob.Send("click btnAllin");
+            string end = alice.Expect(@"""hand"":14,");
+            Assert.Contains("\"tablecards4\":\"", end);
+            Assert.DoesNotContain("\"tablecards4\":\"facedown\"", end);
+            Assert.Matches(@"""winner1"":""(alice|bob)""", end);
+        }
+    }
+
+    [Fact]
+    public void ABuyInTheBankNoLongerHoldsShowsTheServersMessage()
+    {
+        string name = "dan" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        using var tablet = Player(name, "pw", name + "@mail.example");
+        using var phone = Player(name, "pw");
+        phone.Send("click btnCashGameSpeed");
+        Open(phone);
+        Open(tablet);
+        Assert.Contains("\"error\":\"\"", Sit(tablet, 0, "0.5"));
+        Assert.Contains("You need 8000 chips in the bank; you have 5000.", Sit(phone, 2, "0.8"));
+        phone.Send("wait 1");
+        Assert.Contains("You need 8000 chips", phone.Show("viewMSG/lblInfo"));
+        Assert.Contains("text=\"Loading\"", phone.Show("pnlPlayer2/pnlFrame/lblName"));
+    }
+}
