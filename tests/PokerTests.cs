@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -45,9 +46,10 @@ public class PokerTests
         => host.Expect(@"""shifttomove"":""" + name + @""",""dealer"":-?\d+,""hand"":" + hand + @",.*""dealertxt"":""" + after);
 
     /// <summary>alice at seat 2 and bob at seat 4 of one table: the first hand starts with alice (dealer, small blind) to act.</summary>
-    (Host, Host) Table()
+    (Host, Host) Table(Host alice = null)
     {
-        Host alice = Player("alice", "secret1"), bob = Player("bob", "secret2");
+        alice = alice ?? Player("alice", "secret1");
+        var bob = Player("bob", "secret2");
         Open(alice);
         Assert.Contains("\"error\":\"\"", Sit(alice, 2, "0.5"));
         Open(bob);
@@ -193,5 +195,26 @@ public class PokerTests
         phone.Send("wait 1");
         Assert.Contains("You need 8000 chips", phone.Show("viewMSG/lblInfo"));
         Assert.Contains("text=\"Loading\"", phone.Show("pnlPlayer2/pnlFrame/lblName"));
+    }
+
+    [Fact]
+    public void PointsShowAfterAHandOnlyWhereLevelsAreEnabled()
+    {
+        string data;
+        using (var first = Player("alice", "secret1")) data = first.Data;
+        string prefs = Path.Combine(data, "playerprefs.json");
+        File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"playerLevelEnabled\":[\"s\",\"false\"]", "\"playerLevelEnabled\":[\"s\",\"true\"]"));
+        var restarted = new Host(server, "Home", data);
+        restarted.Expect("^Home End");
+        var (alice, bob) = Table(restarted);
+        using (alice) using (bob)
+        {
+            alice.Send("click btnCallFold");
+            alice.Expect(@"""hand"":14,");
+            bob.Expect(@"""hand"":14,");
+            alice.Send("wait 0.5");
+            Assert.Contains("text=\"+10 points\"", alice.Show("pnlPoints/lblPoints"));
+            Assert.DoesNotContain("text=\"+", bob.Show("pnlPoints/lblPoints"));
+        }
     }
 }
