@@ -45,6 +45,14 @@ public class PokerTests
     static string Turn(Host host, string name, int hand, string after = "")
         => host.Expect(@"""shifttomove"":""" + name + @""",""dealer"":-?\d+,""hand"":" + hand + @",.*""dealertxt"":""" + after);
 
+    /// <summary>Shows name until it shows text (tweens take some frames); gives the last line.</summary>
+    static string Until(Host host, string name, string text)
+    {
+        string line = host.Show(name);
+        for (int i = 0; i < 20 && !line.Contains(text); i++) { host.Send("wait 0.25"); line = host.Show(name); }
+        return line;
+    }
+
     /// <summary>alice at seat 2 and bob at seat 4 of one table: the first hand starts with alice (dealer, small blind) to act.</summary>
     (Host, Host) Table(Host alice = null)
     {
@@ -94,8 +102,7 @@ public class PokerTests
         var (alice, bob) = Table();
         using (alice) using (bob)
         {
-            alice.Send("wait 1");
-            Assert.Matches("fill=0\\.[0-9]", alice.Show("pnlPlayer2/timer"));
+            Assert.Matches("fill=0\\.[0-9]", Until(alice, "pnlPlayer2/timer", "fill=0.9"));
             Assert.Contains("text=\"50\"", alice.Show("pnlCallAction/btnCall/Label"));
             alice.Send("click btnCall");
             Turn(bob, "bob", 5);
@@ -113,8 +120,7 @@ public class PokerTests
             alice.Send("click btnCall");
 
             Turn(alice, "bob", 6);
-            alice.Send("wait 1");
-            Assert.Contains("alpha=1", alice.Show("pnlTable/imgCard3"));
+            Assert.Contains("alpha=1", Until(alice, "pnlTable/imgCard3", "alpha=1"));
             alice.Send("click pnlControls/pnlWaiting/btnAutoCall");
             Assert.Contains("sprite=\"btnAutoCheck\"", alice.Show("pnlControls/pnlWaiting/btnAutoCall"));
             bob.Send("click btnCheck");
@@ -130,16 +136,14 @@ public class PokerTests
             Turn(bob, "bob", 8, "alice bets 100.");
             bob.Send("click btnCall");
             Turn(bob, "bob", 10, "River: ");
-            bob.Send("wait 1");
-            Assert.Contains("alpha=1", bob.Show("pnlTable/imgCard5"));
+            Assert.Contains("alpha=1", Until(bob, "pnlTable/imgCard5", "alpha=1"));
             bob.Send("click btnCheck");
             Turn(alice, "alice", 10, "bob checks");
             alice.Send("click btnCheck");
 
             string end = bob.Expect(@"""hand"":14,");
-            bob.Send("wait 1");
             string winner = Regex.Match(end, @"""winner1"":""(\w+)").Groups[1].Value, stack = Regex.Match(end, @"""pots2"":""(\d+)").Groups[1].Value;
-            Assert.Contains("sprite=\"winner-", bob.Show(winner == "alice" ? "pnlPlayer2/imgWinner" : "pnlPlayer4/imgWinner"));
+            Assert.Contains("sprite=\"winner-", Until(bob, winner == "alice" ? "pnlPlayer2/imgWinner" : "pnlPlayer4/imgWinner", "winner-"));
             Assert.DoesNotContain("facedown", bob.Show("pnlPlayer2/pnlCards/cardA"));
             Assert.Contains("text=\"" + stack + "\"", bob.Show("pnlPlayer2/lblBank"));
         }
@@ -165,14 +169,12 @@ public class PokerTests
             bob.Expect("bob wins 200.");
 
             Turn(alice, "alice", 5, "Blinds");
-            alice.Send("wait 1");
-            Assert.Contains("alpha=1", alice.Show("pnlCallAction"));
+            Assert.Contains("alpha=1", Until(alice, "pnlCallAction", "alpha=1"));
             alice.Send("click btnRaise");
             alice.Send("set sldBetAmount 1");
             alice.Send("click btnBetConfirm");
             Turn(bob, "bob", 5, "alice is all-in");
-            bob.Send("wait 1");
-            Assert.Contains("alpha=1", bob.Show("pnlAllinAction"));
+            Assert.Contains("alpha=1", Until(bob, "pnlAllinAction", "alpha=1"));
             bob.Send("click btnAllin");
             string end = alice.Expect(@"""hand"":14,");
             Assert.Contains("\"tablecards4\":\"", end);
@@ -201,7 +203,13 @@ public class PokerTests
     public void PointsShowAfterAHandOnlyWhereLevelsAreEnabled()
     {
         string data;
-        using (var first = Player("alice", "secret1")) data = first.Data;
+        using (var first = Player("alice", "secret1"))
+        {
+            first.Expect("gotProfile received");
+            first.Send("wait 1");
+            first.Show("btnCashGamePlay");
+            data = first.Data;
+        }
         string prefs = Path.Combine(data, "playerprefs.json");
         File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"playerLevelEnabled\":[\"s\",\"false\"]", "\"playerLevelEnabled\":[\"s\",\"true\"]"));
         var restarted = new Host(server, "Home", data);
@@ -212,8 +220,7 @@ public class PokerTests
             alice.Send("click btnCallFold");
             alice.Expect(@"""hand"":14,");
             bob.Expect(@"""hand"":14,");
-            alice.Send("wait 0.5");
-            Assert.Contains("text=\"+10 points\"", alice.Show("pnlPoints/lblPoints"));
+            Assert.Contains("text=\"+10 points\"", Until(alice, "pnlPoints/lblPoints", "points"));
             Assert.DoesNotContain("text=\"+", bob.Show("pnlPoints/lblPoints"));
         }
     }
