@@ -54,7 +54,8 @@ namespace UnityEngine
 
         static void Set(string key, string type, string value)
         {
-            lock (File) { Prefs[key] = new[] { type, value }; System.IO.File.WriteAllText(File, JsonSerializer.Serialize(prefs)); }
+            // Written aside and moved in place, so a process ended mid-write keeps the last whole file.
+            lock (File) { Prefs[key] = new[] { type, value }; System.IO.File.WriteAllText(File + ".new", JsonSerializer.Serialize(prefs)); System.IO.File.Move(File + ".new", File, true); }
         }
 
         static string Get(string key, string type) => Prefs.TryGetValue(key, out var v) && v[0] == type ? v[1] : null;

@@ -274,6 +274,9 @@ module.exports = (ctx) => {
     socket.emit('gotPoker', view(t, acc ? acc.name : ''));
   }
 
+  // The state again every 10 s to whoever watches, as the client counts 40 s without one as a lost line.
+  setInterval(() => { for (const t of Object.values(state.tables)) if (t.watchers && t.watchers.size) broadcast(t); }, 10000).unref();
+
   ctx.on('get_sync', sync);
   ctx.on('get_poker', (socket, usr) => { const t = table(usr), acc = ctx.accountOf(usr); if (t) socket.emit('gotPoker', view(t, acc ? acc.name : '')); });
 
