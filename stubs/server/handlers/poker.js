@@ -90,7 +90,7 @@ module.exports = (ctx) => {
 
   /** Sends the new state to every socket at the table. */
   function broadcast(t) {
-    clock++;
+    clock++; t.sentAt = Date.now();
     for (const [id, w] of t.watchers) {
       if (w.socket.disconnected) t.watchers.delete(id); else w.socket.emit('gotPoker', view(t, w.name));
     }
@@ -255,7 +255,7 @@ module.exports = (ctx) => {
     const t = tableOf(usr);
     if (t && !t.watchers) {
       Object.assign(t, { watchers: new Map(), hand: 0, gameNo: 0, dealer: -1, tomove: -1, tablebet: 0, lastRaise: t.bb,
-        shown: 0, board: [], winners: [], text: '', sfx: '' });
+        shown: 0, board: [], winners: [], text: '', sfx: '', sentAt: Date.now() });
     }
     return t;
   }
@@ -274,8 +274,10 @@ module.exports = (ctx) => {
     socket.emit('gotPoker', view(t, acc ? acc.name : ''));
   }
 
-  // The state again every 10 s to whoever watches, as the client counts 40 s without one as a lost line.
-  setInterval(() => { for (const t of Object.values(state.tables)) if (t.watchers && t.watchers.size) broadcast(t); }, 10000).unref();
+  // The state again after 20 s without one, as the client counts 40 s without one as a lost line.
+  setInterval(() => {
+    for (const t of Object.values(state.tables)) if (t.watchers && t.watchers.size && Date.now() - t.sentAt > 20000) broadcast(t);
+  }, 5000).unref();
 
   ctx.on('get_sync', sync);
   ctx.on('get_poker', (socket, usr) => { const t = table(usr), acc = ctx.accountOf(usr); if (t) socket.emit('gotPoker', view(t, acc ? acc.name : '')); });
