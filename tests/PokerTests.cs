@@ -127,6 +127,7 @@ public class PokerTests
             bob.Expect("\"dealertxt\":\"alice checks.\"");
             Turn(bob, "bob", 8, "Turn: ");
             Assert.Matches("text=\"[A-Z][a-z]", alice.Show("pnlPlayer2/HandRank/Rank"));
+            Assert.Matches("fill=0\\.[0-9]", alice.Show("pnlPlayer2/HandRank/HandMeter"));
 
             bob.Send("click btnCheck");
             Turn(alice, "alice", 8, "bob checks");

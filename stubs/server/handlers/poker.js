@@ -153,6 +153,7 @@ module.exports = (ctx) => {
 
   /** Gives the turn to seat i, who loses it (check or fold) when the time runs out. */
   function turn(t, i) {
+    if (i < 0) { t.tomove = -1; broadcast(t); return later(t, 800, () => street(t)); }  // all are all-in
     t.tomove = i; t.turnStart = Date.now();
     if (t.seats[i].gone) return move(t, i, { action: 'fold' });
     broadcast(t);
