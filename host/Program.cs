@@ -32,10 +32,10 @@ static class Program
                 case "quit": Environment.Exit(0); break;
                 case "wait": Thread.Sleep((int)(double.Parse(arg, CultureInfo.InvariantCulture) * 1000)); break;
                 case "load": Engine.Call(() => Application.LoadLevel(arg)); break;
-                case "click": Engine.Call(() => Click(arg)); break;
+                case "click": Engine.Call(() => Click(rest == "" ? arg : arg + " " + rest)); break; // a name may hold spaces: "btnText (3)"
                 case "type": Engine.Call(() => GameObject.Find(arg).GetComponent<UIInput>().value = rest); break;
                 case "set": Engine.Call(() => Set(arg, rest)); break;
-                case "show": Engine.Call(() => Show(arg)); break;
+                case "show": Engine.Call(() => Show(rest == "" ? arg : arg + " " + rest)); break;
                 default: Console.WriteLine("[host] unknown command " + words[0]); break;
             }
         }
@@ -77,6 +77,7 @@ static class Program
             if (c is UIButton button) shown += " enabled=" + button.isEnabled;
             if (c is UITexture texture) shown += " texture=" + (texture.mainTexture == null ? "none" : texture.mainTexture.width + "x" + texture.mainTexture.height);
             if (c is UIRect rect) shown += " alpha=" + rect.alpha;
+            if (c is UITextList list && list.lines.Count > 0) shown += " last=\"" + list.lines[list.lines.Count - 1] + "\"";
         }
         Console.WriteLine("[show] " + name + ":" + shown + " active=" + go.activeInHierarchy);
     }

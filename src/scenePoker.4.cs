@@ -17,6 +17,7 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 		socket.Off("gotJoinGame", gotJoinGame);
 		socket.Off("error", TestError);
 		socket.Off("close", TestClose);
+		socket.Off("gotHeartbeat", gotHeartbeat);
 		socket.Off("sitoutRsp", sitoutRsp);
 		socket.Off("gotNewGameID", gotNewGameID);
 		socket.Off("closeTable", closeTable);

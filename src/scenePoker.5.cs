@@ -378,6 +378,7 @@ public partial class scenePoker : MonoBehaviour
 			Debug.Log((object)("downLoadGiftImages invalid gift id: " + imageId));
 			yield break;
 		}
+		Directory.CreateDirectory(giftsFolder);
 		string url = PlayerPrefs.GetString("server") + "gift_download.php?id=" + imageId + "&key=" + PlayerPrefs.GetString("key");
 		WWW www = new WWW(url);
 		yield return (object)www;

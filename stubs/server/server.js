@@ -73,6 +73,8 @@ const ctx = {
   makeTable,
   /** Registers the handler of a socket event: fn(socket, usr, q), q being usr.data parsed. */
   on(name, fn) { events[name] = fn; },
+  /** The handler registered for a socket event so far (to hand on to from a new one). */
+  handler(name) { return events[name]; },
   /** Registers an HTTP path (a RegExp on the path): fn(q, req, body) gives the reply. */
   http(pattern, fn) { routes.push([pattern, fn]); },
   /** Adds fields to every profile: fn(acc, out). */

@@ -87,6 +87,8 @@ module.exports = (ctx) => {
       chunk('IDAT', zlib.deflateSync(Buffer.concat(new Array(h).fill(row)))), chunk('IEND', Buffer.alloc(0))]);
   }
 
+  ctx.png = png;
+
   const page = (title, text) => '<html><head><title>' + title + '</title></head><body><h1>' + title + '</h1><p>' + text + '</p></body></html>';
   const notFound = (text) => ({ status: 404, body: text });
 
