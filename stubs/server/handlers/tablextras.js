@@ -23,6 +23,7 @@ module.exports = (ctx) => {
     return { t, acc, i: t && acc ? P().seatOf(t, acc.name) : -1 };
   }
 
+  ctx.handEnds = ctx.handEnds || [];
   const live = (t) => t.hand > 0 && t.hand < 15;
   const socketsOf = (t, name) => [...(t.watchers || new Map()).values()].filter((w) => w.name === name).map((w) => w.socket);
 
@@ -126,24 +127,24 @@ module.exports = (ctx) => {
     const { t, acc, i } = seated(usr), answer = (msg) => socket.emit('gotTnmAddon', { msg });
     if (i < 0) return answer('Take a seat first.');
     if (!t.tournament) return answer('This table is not in a tournament.');
-    t.addOns = t.addOns || [];
-    if (t.addOns.includes(acc.name)) return answer('You have had your add-on in this tournament.');
+    const used = (state.addOns = state.addOns || {})[t.tournament] = state.addOns[t.tournament] || [];
+    if (used.includes(acc.name)) return answer('You have had your add-on in this tournament.');
     if (acc.bank < t.addOnPrice) return answer('The add-on costs ' + t.addOnPrice + ' chips; you have ' + acc.bank + '.');
-    acc.bank -= t.addOnPrice; t.seats[i].stack += t.addOnChips; t.addOns.push(acc.name);
+    acc.bank -= t.addOnPrice; t.seats[i].stack += t.addOnChips; used.push(acc.name);
     answer('Add-on done: ' + t.addOnChips + ' chips for ' + t.addOnPrice + '.');
     P().broadcast(t);
   });
 
-  /** A tournament table left with one player moves that player to another table of the tournament with room. */
+  /** A tournament table left with one player moves that player to another table of the tournament with players and room. */
   function balance(t) {
-    const left = t.seats.filter((s) => s && !s.gone);
+    const left = t.seats.filter((s) => s && !s.gone), free = (o) => o.seats.findIndex((s, k) => !s && (o.maxPlayers !== 5 || k % 2 === 0));
     if (!t.tournament || left.length !== 1 || (t.hand > 0 && t.hand < 14)) return;
-    const to = Object.values(state.tables).find((o) => o !== t && o.tournament === t.tournament && o.seats.some((s, k) => !s && (o.maxPlayers !== 5 || k % 2 === 0)));
+    const to = Object.values(state.tables).find((o) => o !== t && o.tournament === t.tournament && o.seats.some(Boolean) && free(o) >= 0);
     if (!to) return;
-    const s = left[0], from = t.seats.indexOf(s), seat = to.seats.findIndex((o, k) => !o && (to.maxPlayers !== 5 || k % 2 === 0));
+    const s = left[0];
     P().table({ gameID: to.id });
-    t.seats[from] = null;
-    to.seats[seat] = Object.assign(s, { cards: [], bet: 0, total: 0, folded: false, allin: false, action: '', lbet: '', chat: '' });
+    t.seats[t.seats.indexOf(s)] = null;
+    to.seats[free(to)] = Object.assign(s, { cards: [], bet: 0, total: 0, folded: false, allin: false, joined: live(to), action: '', lbet: '', chat: '' });
     for (const socket of socketsOf(t, s.name)) {
       const out = P().view(t, s.name);
       out.languageKey = 'GAME_TOURNAMENT_MOVINGPLAYERS'; out.linkedId = t.tournament;
@@ -151,7 +152,17 @@ module.exports = (ctx) => {
       t.watchers.delete(socket.id);
     }
     P().broadcast(to);
+    if (!to.hand) setTimeout(() => P().startHand(to), 1000);
   }
+
+  // A tournament table is balanced after a player sits down there, and after each hand.
+  const joinGame = ctx.handler('get_joingame');
+  ctx.on('get_joingame', (socket, usr, q) => {
+    joinGame(socket, usr, q);
+    const t = P().table(usr);
+    if (t) balance(t);
+  });
+  ctx.handEnds.push((t) => { if (t.tournament) setTimeout(() => balance(t), 0); });
 
   // The table of the tournament (linkedId) where this player now sits.
   ctx.on('get_newgameid', (socket, usr) => {
@@ -161,7 +172,6 @@ module.exports = (ctx) => {
   });
 
   // A season table ends after its hands (or when one player has all the chips): each player hears the result.
-  ctx.handEnds = ctx.handEnds || [];
   ctx.handEnds.push((t) => {
     if (!t.season) return;
     t.seasonPlayed = (t.seasonPlayed || 0) + 1;
