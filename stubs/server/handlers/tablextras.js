@@ -190,11 +190,11 @@ module.exports = (ctx) => {
   });
 
   // A voice message of a player at the table: the stand-in records none, so it makes a tone of
-  // that player's own pitch, as long as the name is in tenths of a second.
+  // that player's own pitch, half a second a letter of the name.
   ctx.http(/voices_download\.php$/, (q, req, body) => {
     const t = state.tables[body.gameID], acc = ctx.findAccount(state.owners[body.uid]);
     if (!acc || !t || !t.seats || P().seatOf(t, body.player) < 0) return '';
-    const rate = 8000, samples = Math.round(rate * body.player.length / 10), pitch = 200 + 20 * body.player.length;
+    const rate = 8000, samples = Math.round(rate * body.player.length / 2), pitch = 200 + 20 * body.player.length;
     const wav = Buffer.alloc(44 + samples);
     wav.write('RIFF', 0); wav.writeUInt32LE(36 + samples, 4); wav.write('WAVEfmt ', 8); wav.writeUInt32LE(16, 16);
     wav.writeUInt16LE(1, 20); wav.writeUInt16LE(1, 22); wav.writeUInt32LE(rate, 24); wav.writeUInt32LE(rate, 28);
