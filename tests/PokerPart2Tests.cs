@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -16,10 +15,10 @@ public class PokerPart2Tests
     public PokerPart2Tests(StandInServer server) { this.server = server; }
 
     /// <summary>A newly registered player (10000 chips) at Home.</summary>
-    Host NewPlayer(out string name, string data = null)
+    Host NewPlayer(out string name)
     {
         name = "p" + Guid.NewGuid().ToString("N").Substring(0, 4);
-        var host = new Host(server, data: data);
+        var host = new Host(server);
         host.Expect(@"^\[scene\] Login");
         host.Send("click btnRegister");
         host.Send("type txtCreateUsername " + name);
@@ -60,12 +59,13 @@ public class PokerPart2Tests
         return int.Parse(Regex.Match(host.Expect(@"""iam"":[1-9],"), @"""iam"":(\d)").Groups[1].Value) - 1;
     }
 
-    /// <summary>Two new players at one cash table, in the first betting round: gives who is to act.</summary>
-    (Player, Player, string) Table()
+    /// <summary>Two new players at one cash table, in the first betting round.</summary>
+    (Player, Player) Table()
     {
         Player a = Sit(2), b = Sit(4);
         b.Expect(@"""hand"":5,");
-        return (a, b, Regex.Match(a.Expect(@"""hand"":5,"), @"""shifttomove"":""(\w*)""").Groups[1].Value);
+        a.Expect(@"""hand"":5,");
+        return (a, b);
     }
 
     /// <summary>A new player's device opened on table gameID, as the Season and Lobby scenes store it.</summary>
@@ -88,7 +88,7 @@ public class PokerPart2Tests
     [Fact]
     public void ChatTypedAndPhrasesShowOnTheSendersSeatAtBothTables()
     {
-        var (a, b, _) = Table();
+        var (a, b) = Table();
         using (a) using (b)
         {
             a.Send("type wdgTxtLogs/pnltxtLogs/txtInput Hi & bye");
@@ -116,7 +116,7 @@ public class PokerPart2Tests
     [Fact]
     public void AGiftFromTheBankFliesToTheSeatAtBothTablesAndATooDearOneSaysWhy()
     {
-        var (a, b, _) = Table();
+        var (a, b) = Table();
         using (a) using (b)
         {
             string grid = "wdgGift/pnlGift/{0}List/{0}Grid/giftImage(Clone)";
@@ -161,7 +161,7 @@ public class PokerPart2Tests
     [Fact]
     public void StandUpKeepsWatchingAndLeavingPutsTheStackInTheBankAndOpensLobby()
     {
-        var (a, b, _) = Table();
+        var (a, b) = Table();
         using (a) using (b)
         {
             b.Send("click btnBackNow");
@@ -185,7 +185,7 @@ public class PokerPart2Tests
     [Fact]
     public void SitOutMarksTheSeatAtBothTablesUntilImBack()
     {
-        var (a, b, _) = Table();
+        var (a, b) = Table();
         using (a) using (b)
         {
             string status = a.Panel + "/pnlFrame/imgFold/Status";
@@ -205,7 +205,7 @@ public class PokerPart2Tests
     [Fact]
     public void CashAddOnOutOfTheHandFromTheBankWithinTheLimit()
     {
-        var (a, b, _) = Table();
+        var (a, b) = Table();
         using (a) using (b)
         {
             a.Send("click pnlTable/btnAddon");
@@ -310,6 +310,7 @@ public class PokerPart2Tests
         string wav = Path.Combine(data, "play0.wav");
         Until(() => File.Exists(wav) && talking() == 1);
         Until(() => !File.Exists(wav) && talking() == 0 && !queue.processFlag);
+        Assert.Equal(bn.Length / 2f, queue.aud.clip.length);  // the WAV's own length
 
         // Skipped at once, with no request: a muted player's message, and your own.
         string sprite = "";
@@ -329,6 +330,8 @@ public class PokerPart2Tests
         Assert.False(mutedWaits);
         Assert.False(ownWaits);
         Assert.Equal(1, queue.curNo);
+        Engine.Call(() => poker.btnBack());  // off the table, so that it no longer watches it
+        Until(() => Engine.CurrentScene == "Lobby");
     }
 
     static void Until(Func<bool> test, int seconds = 15)
