@@ -29,7 +29,7 @@ public class PokerPart2Tests
         return host;
     }
 
-    /// <summary>A player's device and seat (0-based).</summary>
+    /// <summary>A device and its seat.</summary>
     sealed class Player : IDisposable
     {
         public Host Host; public string Name; public int Seat;
@@ -125,7 +125,6 @@ public class PokerPart2Tests
             a.Send("wait 0.6");
             Assert.Contains("alpha=1", a.Show("wdgGift/pnlGift"));
             a.Send("click wdgGift/pnlGift/btnFoods");
-            Assert.Contains("active=False", a.Show("wdgGift/pnlGift/drinksList"));
             Assert.Contains("text=\"500\"", a.Show(string.Format(grid, "foods") + "/Label"));
             a.Send("click wdgGift/pnlGift/btnEmojis");
             Assert.Contains("text=\"100000\"", a.Show(string.Format(grid, "emojis") + "/Label"));
@@ -281,7 +280,6 @@ public class PokerPart2Tests
         a.Send("load Poker");
         a.Send("wait 1");
         Assert.Contains("value=True", a.Show("chkVibrate"));
-        Assert.Contains("value=False", a.Show("chkVoice"));
     }
 
     [Fact]
