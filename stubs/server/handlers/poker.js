@@ -90,7 +90,7 @@ module.exports = (ctx) => {
 
   /** Sends the new state to every socket at the table. */
   function broadcast(t) {
-    clock++;
+    clock++; t.sentAt = Date.now();
     for (const [id, w] of t.watchers) {
       if (w.socket.disconnected) t.watchers.delete(id); else w.socket.emit('gotPoker', view(t, w.name));
     }
@@ -153,6 +153,7 @@ module.exports = (ctx) => {
 
   /** Gives the turn to seat i, who loses it (check or fold) when the time runs out. */
   function turn(t, i) {
+    if (i < 0) { t.tomove = -1; broadcast(t); return later(t, 800, () => street(t)); }  // all are all-in
     t.tomove = i; t.turnStart = Date.now();
     if (t.seats[i].gone) return move(t, i, { action: 'fold' });
     broadcast(t);
@@ -255,7 +256,7 @@ module.exports = (ctx) => {
     const t = tableOf(usr);
     if (t && !t.watchers) {
       Object.assign(t, { watchers: new Map(), hand: 0, gameNo: 0, dealer: -1, tomove: -1, tablebet: 0, lastRaise: t.bb,
-        shown: 0, board: [], winners: [], text: '', sfx: '' });
+        shown: 0, board: [], winners: [], text: '', sfx: '', sentAt: Date.now() });
     }
     return t;
   }
@@ -273,6 +274,11 @@ module.exports = (ctx) => {
       xttime: s ? String(Math.max(0, Math.round(t.speed - (Date.now() - t.turnStart) / 1000))) : '0' });
     socket.emit('gotPoker', view(t, acc ? acc.name : ''));
   }
+
+  // The state again after 20 s without one, as the client counts 40 s without one as a lost line.
+  setInterval(() => {
+    for (const t of Object.values(state.tables)) if (t.watchers && t.watchers.size && Date.now() - t.sentAt > 20000) broadcast(t);
+  }, 5000).unref();
 
   ctx.on('get_sync', sync);
   ctx.on('get_poker', (socket, usr) => { const t = table(usr), acc = ctx.accountOf(usr); if (t) socket.emit('gotPoker', view(t, acc ? acc.name : '')); });
