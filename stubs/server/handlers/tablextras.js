@@ -127,6 +127,7 @@ module.exports = (ctx) => {
     const { t, acc, i } = seated(usr), answer = (msg) => socket.emit('gotTnmAddon', { msg });
     if (i < 0) return answer('Take a seat first.');
     if (!t.tournament) return answer('This table is not in a tournament.');
+    if (!t.addOnChips) return answer('This tournament has no add-on.');
     const used = (state.addOns = state.addOns || {})[t.tournament] = state.addOns[t.tournament] || [];
     if (used.includes(acc.name)) return answer('You have had your add-on in this tournament.');
     if (acc.bank < t.addOnPrice) return answer('The add-on costs ' + t.addOnPrice + ' chips; you have ' + acc.bank + '.');
@@ -147,7 +148,7 @@ module.exports = (ctx) => {
     to.seats[free(to)] = Object.assign(s, { cards: [], bet: 0, total: 0, folded: false, allin: false, joined: live(to), action: '', lbet: '', chat: '' });
     for (const socket of socketsOf(t, s.name)) {
       const out = P().view(t, s.name);
-      out.languageKey = 'GAME_TOURNAMENT_MOVINGPLAYERS'; out.linkedId = t.tournament;
+      out.languageKey = 'GAME_TOURNAMENT_MOVINGPLAYERS'; out.linkedId = String(t.tournament);
       socket.emit('gotPoker', out);
       t.watchers.delete(socket.id);
     }
@@ -167,7 +168,7 @@ module.exports = (ctx) => {
   // The table of the tournament (linkedId) where this player now sits.
   ctx.on('get_newgameid', (socket, usr) => {
     const acc = ctx.accountOf(usr);
-    const t = acc && Object.values(state.tables).find((o) => o.tournament && o.tournament === String(usr.data) && P().seatOf(o, acc.name) >= 0);
+    const t = acc && Object.values(state.tables).find((o) => o.tournament && String(o.tournament) === String(usr.data) && P().seatOf(o, acc.name) >= 0);
     ctx.reply(socket, 'gotNewGameID', { gameID: t ? String(t.id) : '' });
   });
 
