@@ -74,6 +74,8 @@ const ctx = {
   /** Registers the handler of a socket event: fn(socket, usr, q), q being usr.data parsed. Two parts
    * may share one event: its handlers run in the order registered until one returns true. */
   on(name, fn) { (events[name] = events[name] || []).push(fn); },
+  /** Takes the handlers of a socket event registered so far, as one function, for a new one to hand on to. */
+  handler(name) { const fns = events[name] || []; delete events[name]; return (...a) => fns.some((fn) => fn(...a) === true); },
   /** Registers an HTTP path (a RegExp on the path): fn(q, req, body) gives the reply. */
   http(pattern, fn) { routes.push([pattern, fn]); },
   /** Adds fields to every profile: fn(acc, out). */
