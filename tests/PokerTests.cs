@@ -23,10 +23,11 @@ public class PokerTests
         return host;
     }
 
-    /// <summary>Home's play: the table opens and shows its first state.</summary>
+    /// <summary>Home's play at five seats: the table opens and shows its first state.</summary>
     static void Open(Host host)
     {
         host.Send("wait 1");
+        host.Send("click btnCashGamePlayers");
         host.Send("click btnCashGamePlay");
         host.Expect(@"^\[scene\] Poker");
         host.Expect(@"^\{""gameID"":""\d+""");
