@@ -145,7 +145,13 @@ namespace UnityEngine
         {
             bool more = false;
             Guard(() => more = r.e.MoveNext());
-            if (!more) { r.Finish(); return; }
+            if (!more)
+            {
+                // As in Unity, a routine that waits on this one goes on at once, in the same frame.
+                r.Finish();
+                foreach (var parent in routines.Where(p => p.wait == r.handle).ToList()) Step(parent);
+                return;
+            }
             object w = r.e.Current;
             r.wait = w;
             if (w is WaitForSeconds s) r.until = Now + s.seconds;
