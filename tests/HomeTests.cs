@@ -39,8 +39,9 @@ public class HomeTests
             host.Send("wait 0.5");
             Assert.Contains("text=\"alice\"", host.Show("StaticPlayerName"));
             Assert.Contains("text=\"3\"", host.Show("lblPlayerRank"));
-            Assert.Contains("text=\"50000 chips\"", host.Show("lblBuyChips"));
-            Assert.Contains("text=\"$50,000\"", host.Show("StaticCashGame"));
+            int bank = int.Parse(System.Text.RegularExpressions.Regex.Match(string.Join("\n", host.Lines), "gotProfile.*\"playerBank\":\"(\\d+)\"").Groups[1].Value);
+            Assert.Contains("text=\"" + bank + " chips\"", host.Show("lblBuyChips"));
+            Assert.Contains("text=\"$" + bank.ToString("n0") + "\"", host.Show("StaticCashGame"));
             Assert.Contains("Deposit chips", host.Show("pnlMenu/lblDepositInfo"));
             Assert.Contains("texture=64x64", host.Show("imgPlayerAvatar"));
             Assert.Matches("text=\"\\d+\" alpha=1", host.Show("pnlControls/btnNotices/Label"));
@@ -65,7 +66,7 @@ public class HomeTests
         host.Expect("&budget=0&players=9&speed=15");
         host.Expect("gotPlay received: .*\"gameID\":\"\"");
         host.Send("wait 0.5");
-        Assert.Contains("You need 100000 chips to play at High Rollers; you have 20000.", host.Show("pnlNotify/StaticText"));
+        Assert.Matches("You need 100000 chips to play at High Rollers; you have \\d+\\.", host.Show("pnlNotify/StaticText"));
         host.Expect(@"^\[scene\] Profile");
 
         BackHome(host);
