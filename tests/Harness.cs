@@ -104,6 +104,17 @@ public sealed class Host : IDisposable
         try { Expect(pattern, seconds); return true; } catch (Xunit.Sdk.XunitException) { return false; }
     }
 
+    /// <summary>A fresh device logged in at Home: as the named player, or as a guest when no name is given.</summary>
+    public static Host AtHome(StandInServer server, string name = null, string password = null)
+    {
+        var host = new Host(server);
+        host.Expect(@"^\[scene\] Login");
+        if (name == null) host.Send("click btnPlayAsGuest");
+        else foreach (var command in new[] { "click btnLoginA", "type txtLoginUsername " + name, "type txtLoginPassword " + password, "click btnLogin" }) host.Send(command);
+        host.Expect(@"^\[scene\] Home");
+        return host;
+    }
+
     public void Dispose()
     {
         try { process.Kill(true); } catch (Exception) { }

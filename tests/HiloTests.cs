@@ -19,10 +19,7 @@ public class HiloTests
     /// <summary>A new guest (bank 10000) opens Hi-Lo from Home and gets the first card.</summary>
     Host OpenAsGuest()
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        host.Send("click btnPlayAsGuest");
-        host.Expect(@"^\[scene\] Home");
+        var host = Host.AtHome(server);
         host.Send("click btnHilo");
         host.Expect("gotHilo received: .*\"draw\"");
         return host;

@@ -11,13 +11,7 @@ public class HomeTests
     /// <summary>A fresh device logged in as a seeded player, at Home.</summary>
     Host LoggedIn(string name, string password)
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        host.Send("click btnLoginA");
-        host.Send("type txtLoginUsername " + name);
-        host.Send("type txtLoginPassword " + password);
-        host.Send("click btnLogin");
-        host.Expect(@"^\[scene\] Home");
+        var host = Host.AtHome(server, name, password);
         host.Expect("^Home End");
         host.Expect("gotMailNum received");
         return host;

@@ -13,17 +13,7 @@ public class LeaguesTests
     /// <summary>A fresh device logged in (as guest without a name), at HomeLeague once the leagues and the profile came.</summary>
     Host AtHomeLeague(string name = null, string password = null)
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        if (name == null) host.Send("click btnPlayAsGuest");
-        else
-        {
-            host.Send("click btnLoginA");
-            host.Send("type txtLoginUsername " + name);
-            host.Send("type txtLoginPassword " + password);
-            host.Send("click btnLogin");
-        }
-        host.Expect(@"^\[scene\] Home");
+        var host = Host.AtHome(server, name, password);
         host.Send("load HomeLeague");
         host.Expect(@"^\[scene\] HomeLeague");
         host.Expect(Venues + "|^Applying Language");

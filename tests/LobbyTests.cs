@@ -12,10 +12,7 @@ public class LobbyTests
     /// <summary>Logs a device in (a guest when no name is given) and opens the Lobby from Home.</summary>
     Host Lobby(string name = null, string password = null)
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        if (name == null) host.Send("click btnPlayAsGuest");
-        else foreach (var command in new[] { "click btnLoginA", "type txtLoginUsername " + name, "type txtLoginPassword " + password, "click btnLogin" }) host.Send(command);
+        var host = Host.AtHome(server, name, password);
         host.Expect("gotProfile received");
         host.Send("click btnCashGameSettings");
         host.Expect("gotLobby received");

@@ -14,18 +14,7 @@ public class ProfileTests
     /// <summary>A fresh device at Home: as a guest, or logged in as alice.</summary>
     Host AtHome(bool alice = false)
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        if (alice)
-        {
-            host.Send("click btnLoginA");
-            host.Send("type txtLoginUsername alice");
-            host.Send("type txtLoginPassword secret1");
-            host.Send("click btnLogin");
-        }
-        else host.Send("click btnPlayAsGuest");
-        host.Expect(@"^\[scene\] Home");
-        return host;
+        return alice ? Host.AtHome(server, "alice", "secret1") : Host.AtHome(server);
     }
 
     /// <summary>Opens Profile from Home's btnProfile; gives the gotProfile line.</summary>

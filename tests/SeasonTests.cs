@@ -12,17 +12,7 @@ public class SeasonTests
     /// <summary>A fresh device that logs in (as a guest when no name is given) and opens Season from Home.</summary>
     Host InSeason(string name = null, string password = null)
     {
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        if (name == null) host.Send("click btnPlayAsGuest");
-        else
-        {
-            host.Send("click btnLoginA");
-            host.Send("type txtLoginUsername " + name);
-            host.Send("type txtLoginPassword " + password);
-            host.Send("click btnLogin");
-        }
-        host.Expect(@"^\[scene\] Home");
+        var host = Host.AtHome(server, name, password);
         host.Send("load Season");
         host.Expect("gotSeasonList received");
         return host;
