@@ -21,7 +21,6 @@ public class sceneLeagues : MonoBehaviour
 	{
 		tableRows = new GameObject[100];
 		vBuyChips = GameObject.Find("viewBuyChips");
-		uiTable = GameObject.Find("uiTable");
 		// Lets other scenes know they were reached from Leagues.
 		PlayerPrefs.SetString("lastlevel", "Leagues");
 

@@ -32,18 +32,8 @@ public class sceneSeason : MonoBehaviour {
 
 	public void Awake () {
 
-		returnBtn=GameObject.Find("returnBtn");
-		leagueRuleBtn=GameObject.Find("leagueRuleBtn");
-		playBtn=GameObject.Find("playBtn");
-		rankBtn=GameObject.Find("rankBtn");
-		rewardBtn=GameObject.Find("rewardBtn");
-		rankPnl=GameObject.Find("rankPnl");
-		rewardPnl=GameObject.Find("rewardPnl");
-		topTable=GameObject.Find("topTable");
 		vMSG=GameObject.Find("viewMSG");
-		vMatch=GameObject.Find("vMatch");
 		vBuyChips=GameObject.Find("viewBuyChips");
-
 		UIEventListener.Get(returnBtn).onClick=go=>returnBtnClick();
 		UIEventListener.Get(leagueRuleBtn).onClick=go=>seasonRuleBtnClick();
 		UIEventListener.Get(playBtn).onClick=go=>playBtnClick();

@@ -26,7 +26,6 @@ public class seasonMatch : MonoBehaviour
         socket = GameObject.Find("UI Root").GetComponent<sceneSeason>().socket;
         usr = GameObject.Find("UI Root").GetComponent<sceneSeason>().usr;
 
-        closeBtn = gameObject.transform.Find("closeBtn").gameObject;
         UIEventListener.Get(closeBtn).onClick = go => closeBtnClick();
         socket.On("gotSeasonMatch", gotSeasonMatch);
         socket.On("gotSeasonMatchCancel", gotSeasonMatchCancel);
