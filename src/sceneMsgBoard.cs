@@ -24,16 +24,9 @@ public class sceneMsgBoard : MonoBehaviour
 	
 	public virtual void Awake()
 	{
-		// Set in the scene's inspector in Unity; here found by their names under the board.
-		returnBtn = transform.Find("returnBtn").gameObject;
-		btnMail = transform.Find("btnMail").gameObject;
-		btnEvent = transform.Find("btnEvent").gameObject;
-		mailPnl = transform.Find("mailPnl").gameObject;
-		eventPnl = transform.Find("eventPnl").gameObject;
+		// Set in the scene's inspector in Unity: each grid sits in its panel.
 		mailGrid = transform.Find("mailPnl/mailGrid").gameObject;
 		eventGrid = transform.Find("eventPnl/eventGrid").gameObject;
-		mailRow = (GameObject)Resources.Load("mailRow", typeof(GameObject));
-		eventRow = (GameObject)Resources.Load("eventRow", typeof(GameObject));
 	}
 	
 	public virtual void Start()
