@@ -17,7 +17,7 @@ module.exports = (ctx) => {
     1: { webpage: 'Contact us at help@cardroom.example.', service: 'Terms of Service: play fair, one account a player.', policy: 'Privacy policy: we keep your name, chips and hands.' },
   };
   ctx.makeTable({ name: 'High Rollers', type: 's', maxPlayers: 9, speed: 15, sb: 2500, bb: 5000, tablelow: 100000, tablelimit: 1000000 });
-  state.cashouts = [];
+  state.cashOuts = state.cashOuts || [];
   state.nextMail = 1;
 
   /** Puts a mail into a player's box. */
@@ -119,7 +119,7 @@ module.exports = (ctx) => {
     if (sum + num !== q.k) return { status: 403, body: 'Bad key.' };
     const acc = ctx.findAccount(q.username);
     if (!acc || !(Number(q.amount) > 0) || Number(q.amount) > acc.bank) return 'Refused: not enough chips.';
-    state.cashouts.push({ username: acc.name, amount: Number(q.amount), bank: q.bank, account: q.bc, date: new Date() });
-    return 'Cash-out request ' + state.cashouts.length + ': ' + q.amount + ' chips of ' + acc.name + ' to account ' + q.bc + '.';
+    state.cashOuts.push({ username: acc.name, amount: Number(q.amount), bank: q.bank, account: q.bc, date: new Date() });
+    return 'Cash-out request ' + state.cashOuts.length + ': ' + q.amount + ' chips of ' + acc.name + ' to account ' + q.bc + '.';
   });
 };

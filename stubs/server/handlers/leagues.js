@@ -78,7 +78,6 @@ module.exports = (ctx) => {
 
   ctx.http(/lobby\.php$/, (q) => ({ response: ctx.lobbyTables(q.table) }));
 
-  // A blank 1x1 PNG for each league's image.
-  const blank = Buffer.from('iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==', 'base64');
-  ctx.http(/\/leagues\/league\d+\.png$/, () => blank);
+  // A 1x1 PNG for each league's image.
+  ctx.http(/\/leagues\/league\d+\.png$/, (q, req, body, path) => ctx.png(path, 1, 1));
 };

@@ -1,34 +1,6 @@
 // Profiles: get_profile, for the player or for another (&username=), storing &avatar= and
 // &language= when sent; the hand history (get_history) from the hands in state.hands; sending
-// chips to another player (playerTransferChips); cash-out requests; the avatar pictures.
-const zlib = require('zlib');
-
-/** A blank grey PNG of this size (the avatars' placeholder picture). */
-function blankPng(size) {
-  const crcTable = [...Array(256)].map((_, n) => {
-    let c = n;
-    for (let k = 0; k < 8; k++) c = c & 1 ? 0xedb88320 ^ (c >>> 1) : c >>> 1;
-    return c >>> 0;
-  });
-  const crc = (buf) => { let c = ~0; for (const b of buf) c = crcTable[(c ^ b) & 255] ^ (c >>> 8); return ~c >>> 0; };
-  const chunk = (type, data) => {
-    const body = Buffer.concat([Buffer.from(type), data]);
-    const out = Buffer.alloc(body.length + 8);
-    out.writeUInt32BE(data.length, 0);
-    body.copy(out, 4);
-    out.writeUInt32BE(crc(body), body.length + 4);
-    return out;
-  };
-  const header = Buffer.alloc(13);
-  header.writeUInt32BE(size, 0);
-  header.writeUInt32BE(size, 4);
-  header[8] = 8; // 8 bits a sample, grey (colour type 0)
-  const rows = Buffer.alloc((size + 1) * size, 0xc0);
-  for (let y = 0; y < size; y++) rows[y * (size + 1)] = 0; // no filter
-  return Buffer.concat([Buffer.from([0x89, 0x50, 0x4e, 0x47, 0x0d, 0x0a, 0x1a, 0x0a]), chunk('IHDR', header),
-    chunk('IDAT', zlib.deflateSync(rows)), chunk('IEND', Buffer.alloc(0))]);
-}
-
+// chips to another player (playerTransferChips); cash-out requests.
 module.exports = (ctx) => {
   const { state } = ctx;
   state.hands = state.hands || [];
@@ -110,7 +82,4 @@ module.exports = (ctx) => {
     state.cashOuts.push({ bank: q.bank, account: q.bank_account, bankName: q.bank_name, name: q.name, amount: Number(q.amount) });
     return 'Cash-out request ' + state.cashOuts.length + ' recorded: ' + q.amount + ' to account ' + q.bank_account + ' of ' + q.name + '.';
   });
-
-  const avatar = blankPng(64);
-  ctx.http(/\/avatars\/avatar\d\.jpg$/, () => ({ status: 200, type: 'image/png', body: avatar }));
 };
