@@ -284,7 +284,7 @@ public class Poker : MonoBehaviour
     {
         Texture2D tex = default(Texture2D);
 
-        ((UITexture) GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+        ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
 
         string url = String.Empty;
 
@@ -333,10 +333,10 @@ public class Poker : MonoBehaviour
             if (tex != null)
                 material.mainTexture = tex;
             else
-                ((UITexture) GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
 
             if (avatar == string.Empty)
-                ((UITexture) GameObject.Find("imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
             
             // The shader must define a "_Mask" texture property for the mask to apply.
             material.SetTexture("_Mask", mask);

@@ -311,7 +311,7 @@ public partial class scenePoker : MonoBehaviour
 				((UILabel)vResult.transform.Find("lblLevel").GetComponent(typeof(UILabel))).text = "Season lvl. " + (1 + UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) / 100).ToString();
 				// The bar shows progress within the current hundred. For example, 250 gives 50 /
 				// 100 = 0.5.
-				float data = (float)points % 100;
+				float data = (float)UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) % 100;
 				data /= 100f;
 				((UIProgressBar)((UISlider)vResult.transform.Find("prgBar").GetComponent(typeof(UISlider)))).value = data;
 			}

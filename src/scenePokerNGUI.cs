@@ -487,7 +487,7 @@ public partial class scenePoker : MonoBehaviour {
 			max = strToFloat(PlayerPrefs.GetString("playerBankAmount"));
 		}
 		
-		buyInAmount = Mathf.Round(UIProgressBar.current.value * max);
+		buyInAmount = Mathf.Round(vBuyIn.transform.Find("sldBuyInAmount").GetComponent<UISlider>().value * max);
 		if (tableType == "tables" && vBuyIn.transform.Find(  "lblTitle").GetComponent<UILabel>().text == "ADD ON") {
 			// An add-on must be at least 1. A normal buy-in is raised to minBuyIn even if that is
 			// more than the bank balance allows.

@@ -48,6 +48,8 @@ public class CemeTests
             second.Send("load Ceme");
             seat = SeatOf(host, name);
             Assert.Contains("alpha=1", host.Show("pnlPlayer" + Panel(seat)));
+            host.Send("wait 1");
+            Assert.Contains("texture=64x64", host.Show("pnlPlayer1/pnlFrame/imgAvatar"));  // the dealer's picture stays
         }
         host.Expect("^Player " + seat + " => $");
         host.Send("wait 1");

@@ -193,7 +193,12 @@ public class PokerPart2Tests
             Assert.Contains("text=\"I'm Back\"", a.Show("pnlTable/btnSitout/Label"));
             Assert.Contains("text=\"Sit Out\"", a.Show(status));
             Assert.Contains("text=\"Sitting Out\"", b.Show(status));
+            // The hand ends, and no new one deals him in until he is back.
+            b.Send("click btnCheckFold");
+            b.Expect(@"""hand"":0,");
+            Assert.False(b.Host.Saw(@"""hand"":1,"));
             a.Send("click pnlTable/btnSitout");
+            Assert.Contains("\"cards" + a.Seat + "a\":\"facedown\"", b.Expect(@"""hand"":1,"));
             a.Send("wait 1");
             Assert.Contains("text=\"Sit Out\"", a.Show("pnlTable/btnSitout/Label"));
             Assert.Contains("text=\"\"", a.Show(status));
@@ -209,6 +214,8 @@ public class PokerPart2Tests
         {
             a.Send("click pnlTable/btnAddon");
             Assert.Contains("text=\"ADD ON\"", a.Show("viewBuyIn/lblTitle"));
+            Assert.Contains("text=\"1\"", a.Show("viewBuyIn/sldBuyInAmount/Static"));
+            Assert.DoesNotContain(a.Host.Lines, l => l.StartsWith("[exception]"));
             a.Send("set sldBuyInAmount 0.2");
             a.Send("click viewBuyIn/btnBuyInOK");
             a.Expect("gotTnmAddon received.*Add chips once you are out of the hand.");
@@ -259,6 +266,7 @@ public class PokerPart2Tests
         Assert.Contains("sprite=\"word_failed\"", a.Show("pnlGameResult/title"));
         Assert.Matches("text=\"-[24]0\"", a.Show("pnlGameResult/Label"));
         Assert.Contains("sprite=\"word_win\"", b.Show("pnlGameResult/title"));
+        Assert.Contains("value=0.1", b.Show("pnlGameResult/prgBar"));  // 10 season points, as the level line reads
         a.Send("click pnlGameResult/btnConfirm");
         a.Expect(@"^\[scene\] Season");
         b.Send("click btnBackNow");

@@ -98,6 +98,26 @@ public class PokerTests
     }
 
     [Fact]
+    public void BackFromAProfileTheTableGoesOnUpdating()
+    {
+        using var alice = Player("alice", "secret1");
+        Open(alice);
+        Assert.Contains("\"error\":\"\"", Sit(alice, 2, "0.5"));
+        alice.Send("click btnSit2");
+        alice.Send("click pnlPlayer2/btnProfile");
+        alice.Expect(@"^\[scene\] Profile");
+        alice.Send("click btnBack");
+        alice.Expect(@"^\[scene\] Poker");
+        alice.Expect("gotTableGifts received");
+        using var bob = Player("bob", "secret2");
+        Open(bob);
+        Assert.Contains("\"error\":\"\"", Sit(bob, 4, "0.3"));
+        alice.Expect(@"""names4"":""bob""");
+        alice.Send("wait 0.5");
+        Assert.Contains("text=\"bob\"", alice.Show("pnlPlayer4/pnlFrame/lblName"));
+    }
+
+    [Fact]
     public void PlayAHandToTheShowdown()
     {
         var (alice, bob) = Table();

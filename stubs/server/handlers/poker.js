@@ -100,7 +100,8 @@ module.exports = (ctx) => {
 
   function later(t, ms, fn) { clearTimeout(t.timer); t.timer = setTimeout(fn, ms); }
 
-  function ready(t) { return t.seats.filter((s) => s && s.stack > 0).length >= 2; }
+  const dealt = (s) => s && s.stack > 0 && !(s.status > 0);  // a player sitting out is left out of new hands
+  function ready(t) { return t.seats.filter(dealt).length >= 2; }
 
   /** Stage 1: a new hand; 3 and 4: blinds and cards; 5: the first bets. */
   function startHand(t) {
@@ -115,7 +116,7 @@ module.exports = (ctx) => {
     t.seats.forEach((s, i) => {
       if (!s) return;
       Object.assign(s, { cards: [], bet: 0, total: 0, won: 0, folded: false, allin: false, acted: false, joined: false, action: '', lbet: '' });
-      if (s.stack > 0) players.push(i);
+      if (dealt(s)) players.push(i);
     });
     t.dealer = players.find((i) => i > t.dealer) ?? players[0];
     for (const i of players) t.seats[i].cards = [deck.pop(), deck.pop()];
@@ -264,10 +265,9 @@ module.exports = (ctx) => {
   function sync(socket, usr) {
     const t = table(usr), acc = ctx.accountOf(usr);
     if (!t) return;
-    if (!t.watchers.has(socket.id)) {
-      socket.emit('gotTableGifts', { giftList: state.gifts || [], tableGifts: t.tableGifts || [] });
-      socket.emit('gotHeartbeat', {});
-    }
+    // The gifts go to every sync, as the socket outlives a Poker scene and the next one needs them too.
+    socket.emit('gotTableGifts', { giftList: state.gifts || [], tableGifts: t.tableGifts || [] });
+    if (!t.watchers.has(socket.id)) socket.emit('gotHeartbeat', {});
     t.watchers.set(socket.id, { socket, name: acc ? acc.name : '' });
     const s = t.seats[t.tomove];
     socket.emit('gotSync', { sitout: '', message: '', xtplayer: s ? s.name : '',

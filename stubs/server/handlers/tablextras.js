@@ -98,6 +98,7 @@ module.exports = (ctx) => {
     const { t, i } = seated(usr);
     if (i < 0) return;
     t.seats[i].status = value;
+    if (!t.hand) return P().startHand(t);  // back: a waiting table deals again
     P().broadcast(t);
   };
   ctx.on('iSitout', status(1));
