@@ -43,8 +43,7 @@ public class sceneForgot : MonoBehaviour
 	{
 		string email = (GameObject.Find("txtCreateEmail").GetComponent(typeof(UIInput))as UIInput).value;
 		Debug.Log(email);
-		// The email is sent as a query-style fragment inside the data field, without encoding.
-		usr.SetField("data","&email="+email);
+		usr.SetField("data","&email="+WWW.EscapeURL(email));
 		socket.Emit("forgot",usr);
 	}
 	public void btnCancel()

@@ -397,6 +397,7 @@ public class sceneHome : MonoBehaviour {
     public virtual void btnSeason ()
     {
         PlayerPrefs.SetInt("seasonPlay", 1);
+        unbindSocket();
         Application.LoadLevel("Season");
     }
 
@@ -494,6 +495,7 @@ public class sceneHome : MonoBehaviour {
 
     public virtual void btnCashGameLobby ()
     {
+        unbindSocket();
         Application.LoadLevel("Lobby");
     }
 

@@ -600,8 +600,7 @@ public class sceneHomeLeague : MonoBehaviour
 		}
 		((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn5Players";
 		// For the seat keys, a stored 0 means nine players and 1 means five, as written by the
-		// setSeats toggles. Only a stored 0 sets the flag. With no key, only the sprite shows nine
-		// players and the flag stays false.
+		// setSeats toggles. With no key, nine players are shown and the flag is set to match.
 		if (PlayerPrefs.HasKey("CashGameSeats")){
 			if (PlayerPrefs.GetInt("CashGameSeats") == 0){
 				((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
@@ -610,6 +609,7 @@ public class sceneHomeLeague : MonoBehaviour
 		}
 		else{
 			((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			this.chkCashGameSeats = true;
 		}
 		((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
 		// For the speed keys, a stored 1 means fast and 0 means slow, which is the reverse of the
@@ -633,6 +633,7 @@ public class sceneHomeLeague : MonoBehaviour
 		}
 		else{
 			((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			this.chkSitNGoSeats = true;
 		}
 		((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
 		if (PlayerPrefs.HasKey("SitNGoSpeed")){

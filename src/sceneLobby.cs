@@ -554,6 +554,9 @@ public class sceneLobby : MonoBehaviour
 		socket.Off("error", TestError);
 		socket.Off("close", TestClose);
 		socket.Off("gotAllTnmInfo", gotAllTnmInfo);
+		// The tournament view binds its own handlers in showUp; they go too, once it has been opened.
+		sceneTournament tournament = (sceneTournament)vTournament.GetComponent(typeof(sceneTournament));
+		if (tournament.socket != null) tournament.unbindSocket();
 	}
 
 	/// <summary>

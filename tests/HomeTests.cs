@@ -86,6 +86,10 @@ public class HomeTests
         Assert.Contains("alpha=1 active=True", host.Show("viewSeason"));
         host.Send("click btnSeasonPlay");
         host.Expect(@"^\[scene\] Season");
+        // Home's handlers went with it: back at Home, each reply is handled once.
+        BackHome(host);
+        host.Expect("gotProfile received");
+        Assert.False(host.Saw("gotProfile received"));
         foreach (var (button, scene) in new[] { ("btnProfile", "Profile"), ("btnHelp", "Help"), ("btnHilo", "Hilo") })
         {
             BackHome(host);

@@ -78,13 +78,15 @@ public class LeaguesTests
         host.Send("set sldSitNGoAmount 0.1");
         Assert.Contains("text=\"$100\"", host.Show("StaticSitNGo"));
         host.Send("click btnCashGameSpeed");
+        // A new device shows nine seats, and the first tap goes to five.
+        Assert.Contains("sprite=\"btn9Players\"", host.Show("btnCashGamePlayers"));
         host.Send("click btnSitNGoPlayers");
         Assert.Contains("sprite=\"speedFast\"", host.Show("btnCashGameSpeed"));
         string prefs = Prefs(host);
         Assert.Contains("\"CashGameSpeed\":[\"i\",\"1\"]", prefs);
-        Assert.Contains("\"SitNGoSeats\":[\"i\",\"0\"]", prefs);
+        Assert.Contains("\"SitNGoSeats\":[\"i\",\"1\"]", prefs);
         host.Send("click btnCashGamePlay");
-        host.Expect("play.php\\?action=process&type=s&budget=2500&players=5&speed=5&");
+        host.Expect("play.php\\?action=process&type=s&budget=2500&players=9&speed=5&");
         host.Expect(@"^\[scene\] Poker");
     }
 

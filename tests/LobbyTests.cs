@@ -148,12 +148,20 @@ public class LobbyTests
     [Fact]
     public void BackGoesHomeAndProfileToProfile()
     {
-        using var host = Lobby("bob", "secret2");
+        using var host = Lobby();
+        OpenTournament(host, 3);
         host.Send("click btnProfile");
         host.Expect(@"^\[scene\] Profile");
-        host.Send("load Lobby");
+        host.Send("click btnBack");
         host.Expect("gotLobby received");
+        // The tournament view's handlers and Home's went with their scenes: each reply is handled once.
+        OpenTournament(host, 3);
+        host.Send("click btnActions");
+        host.Expect("gotTnmRegister received");
+        Assert.False(host.Saw("gotTnmRegister received"));
         host.Send("click btnBack");
         host.Expect(@"^\[scene\] Home");
+        host.Expect("gotProfile received");
+        Assert.False(host.Saw("gotProfile received"));
     }
 }

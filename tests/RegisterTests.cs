@@ -122,11 +122,11 @@ public class RegisterTests
     {
         using var host = NewDevice();
         Load(host, "Forgot");
-        host.Send("type txtCreateEmail nobody3@mail.example");
+        host.Send("type txtCreateEmail nobody+3@mail.example");
         host.Send("click btnRecover");
         host.Expect("forgoten received");
         host.Send("wait 0.3");
-        Assert.Contains("No account uses the email nobody3@mail.example.", host.Show("lblForgot"));
+        Assert.Contains("No account uses the email nobody+3@mail.example.", host.Show("lblForgot"));
         host.Send("click btnCancel");
         host.Expect(@"^\[scene\] Login");
     }
