@@ -35,52 +35,59 @@ public class voiceQueue : MonoBehaviour
 	public IEnumerator playVoice()
 	{
 		processFlag = true;
-		while (rh.Count > 0)
+		try
 		{
-			queueItem voice = rh.Dequeue();
-			if (voice.username == PlayerPrefs.GetString("playerName") || PlayerPrefs.GetInt("PlayerVoice") == 1 || ((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("btnMute").GetComponent(typeof(UISprite))).spriteName == "notice_off")
+			while (rh.Count > 0)
 			{
-				if (rh.Count == 0)
-					processFlag = false;
-			}
-			else
-			{
-				WWWForm form = new WWWForm();
-				form.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-				form.AddField("key", PlayerPrefs.GetString("key").ToString());
-				form.AddField("username", PlayerPrefs.GetString("playerName"));
-				form.AddField("gameID", PlayerPrefs.GetString("gameID").ToString());
-				form.AddField("gameNo", PlayerPrefs.GetString("gameNo").ToString());
-				form.AddField("player", voice.username);
-				form.AddField("timeTag", voice.timeTag.ToString());
-				form.AddField("pos", voice.pos.ToString());
-				WWW www = new WWW(Boo.Lang.Runtime.RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "voices_download.php"), form);
-				yield return www;
-				if (string.IsNullOrEmpty(www.error) && www.text != string.Empty)
+				queueItem voice = rh.Dequeue();
+				if (voice.username == PlayerPrefs.GetString("playerName") || PlayerPrefs.GetInt("PlayerVoice") == 1 || ((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("btnMute").GetComponent(typeof(UISprite))).spriteName == "notice_off")
 				{
-					Debug.Log((object)"request completed");
-					byte[] data = Convert.FromBase64String(www.text);
-					string filename = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("play", (object)curNo), ".wav");
-					curNo++;
-					string filepath = System.IO.Path.Combine(Application.persistentDataPath, filename);
-					System.IO.File.WriteAllBytes(filepath, data);
-					((UIWidget)((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("talking").GetComponent(typeof(UISprite)))).alpha = 1;
-					aud.clip = WavUtility.ToAudioClip(filepath);
-					aud.Play();
-					yield return new WaitForSeconds(aud.clip.length);
-					((UIWidget)((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("talking").GetComponent(typeof(UISprite)))).alpha = 0;
-					aud.Stop();
-					System.IO.File.Delete(filepath);
 					if (rh.Count == 0)
 						processFlag = false;
 				}
 				else
 				{
-					Debug.Log((object)Boo.Lang.Runtime.RuntimeServices.op_Addition("WWW Error: ", www.error));
-					if (rh.Count == 0)
-						processFlag = false;
+					WWWForm form = new WWWForm();
+					form.AddField("uid", PlayerPrefs.GetString("uid").ToString());
+					form.AddField("key", PlayerPrefs.GetString("key").ToString());
+					form.AddField("username", PlayerPrefs.GetString("playerName"));
+					form.AddField("gameID", PlayerPrefs.GetString("gameID").ToString());
+					form.AddField("gameNo", PlayerPrefs.GetString("gameNo").ToString());
+					form.AddField("player", voice.username);
+					form.AddField("timeTag", voice.timeTag.ToString());
+					form.AddField("pos", voice.pos.ToString());
+					WWW www = new WWW(Boo.Lang.Runtime.RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "voices_download.php"), form);
+					yield return www;
+					if (string.IsNullOrEmpty(www.error) && www.text != string.Empty)
+					{
+						Debug.Log((object)"request completed");
+						byte[] data = Convert.FromBase64String(www.text);
+						string filename = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("play", (object)curNo), ".wav");
+						curNo++;
+						string filepath = System.IO.Path.Combine(Application.persistentDataPath, filename);
+						System.IO.File.WriteAllBytes(filepath, data);
+						((UIWidget)((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("talking").GetComponent(typeof(UISprite)))).alpha = 1;
+						aud.clip = WavUtility.ToAudioClip(filepath);
+						aud.Play();
+						yield return new WaitForSeconds(aud.clip.length);
+						((UIWidget)((UISprite)((scenePoker)(((GameObject)(GameObject.Find("UI Root"))).GetComponent(typeof(scenePoker)))).playerPanel[voice.pos - 1].transform.Find("talking").GetComponent(typeof(UISprite)))).alpha = 0;
+						aud.Stop();
+						System.IO.File.Delete(filepath);
+						if (rh.Count == 0)
+							processFlag = false;
+					}
+					else
+					{
+						Debug.Log((object)Boo.Lang.Runtime.RuntimeServices.op_Addition("WWW Error: ", www.error));
+						if (rh.Count == 0)
+							processFlag = false;
+					}
 				}
 			}
+		}
+		finally
+		{
+			processFlag = false;
 		}
 	}
 }
