@@ -56,7 +56,7 @@ public class voiceQueue : MonoBehaviour
 					form.AddField("player", voice.username);
 					form.AddField("timeTag", voice.timeTag.ToString());
 					form.AddField("pos", voice.pos.ToString());
-					WWW www = new WWW(Boo.Lang.Runtime.RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "voices_download.php"), form);
+					using WWW www = new WWW(Boo.Lang.Runtime.RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "voices_download.php"), form);
 					yield return www;
 					if (string.IsNullOrEmpty(www.error) && www.text != string.Empty)
 					{
