@@ -148,7 +148,7 @@ public class sceneHilo : MonoBehaviour
 	public virtual void btnCashout()
 	{
 		Debug.Log("Cashout");
-		if (isLoading)
+		if (isLoading || ((UISprite)GameObject.Find("btnCashout").GetComponent(typeof(UISprite))).alpha == 0)
 		{
 			return;
 		}
