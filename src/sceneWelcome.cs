@@ -47,7 +47,8 @@ public class sceneWelcome : MonoBehaviour
         PlayerPrefs.SetString("facebookEnabled", "false");
         PlayerPrefs.SetString("tableLevelLockEnabled", "false");
         PlayerPrefs.SetString("playerLevelEnabled", "false");
-        PlayerPrefs.SetString("playerLanguage", "en");
+        if (!PlayerPrefs.HasKey("playerLanguage"))
+            PlayerPrefs.SetString("playerLanguage", "en");
         PlayerPrefs.SetString("lastlevel", "Lobby");
         PlayerPrefs.SetString("playerVoiceFeature", "On");
         PlayerPrefs.SetString("JumpTableFeature", "Off");
@@ -149,8 +150,8 @@ public class sceneWelcome : MonoBehaviour
                 {
                     PlayerPrefs.SetString("playerName", string.Empty);
 
-                    // Start always stores "playerLanguage", so in this flow this branch always
-                    // goes to Login.
+                    // Start stores "playerLanguage" when none is stored, so in this flow this
+                    // branch always goes to Login.
                     if (PlayerPrefs.HasKey("playerLanguage"))
                     {
                         unbindSocket();

@@ -117,6 +117,35 @@ public class LoginTests
     }
 
     [Fact]
+    public void TheChosenLanguageLastsOverARestart()
+    {
+        string data, name = "frida" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        using (var host = NewDevice())
+        {
+            data = host.Data;
+            host.Send("click btnRegister");
+            host.Send("type txtCreateUsername " + name);
+            host.Send("type txtCreatePassword pw");
+            host.Send("type txtCreateEmail " + name + "@mail.example");
+            host.Send("click btnCreateAccount");
+            host.Expect(@"^\[scene\] Home");
+            host.Send("click btnProfile");
+            host.Expect(@"^\[scene\] Profile");
+            host.Send("click btnLanguage");
+            host.Expect(@"^\[scene\] Language");
+            host.Expect("^Applying Language");
+            host.Send("click btnFR");
+            host.Expect(@"^\[scene\] Profile");
+            host.Send("click btnLogout");
+            host.Expect(@"^\[scene\] Login");
+        }
+        using var again = new Host(server, data: data);
+        again.Expect("autologinRsp received: .*NOUSER");
+        again.Expect(@"^\[scene\] Login");
+        Assert.Contains("\"playerLanguage\":[\"s\",\"fr\"]", File.ReadAllText(Path.Combine(data, "playerprefs.json")));
+    }
+
+    [Fact]
     public void CancelGoesToWelcome()
     {
         using var host = NewDevice();
