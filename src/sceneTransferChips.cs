@@ -18,8 +18,8 @@ public class sceneTransferChips : MonoBehaviour
 
     public virtual IEnumerator Start()
     {
-        // The socket lives on a shared "SocketIO" object, so the handler bound here stays bound
-        // after this scene loads another level.
+        // The socket lives on a shared "SocketIO" object, so the handler bound here is taken off
+        // before this scene loads another level.
         socket = GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
         socket.On("transferChipsRsp", transferChipsRsp);
         UIEventListener.Get(GameObject.Find("btnSend")).onClick = go => btnSend();
@@ -74,6 +74,7 @@ public class sceneTransferChips : MonoBehaviour
 
     public virtual void btnCancel()
     {
+        socket.Off("transferChipsRsp", transferChipsRsp);
         Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
     }
 
@@ -91,6 +92,7 @@ public class sceneTransferChips : MonoBehaviour
     public virtual IEnumerator loadlastLevel()
     {
         yield return new WaitForSeconds(1.5f);
+        socket.Off("transferChipsRsp", transferChipsRsp);
         Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
     }
 

@@ -113,6 +113,8 @@ public class ProfileTests
             host.Expect("gotProfile received");
             Assert.Contains("$10,000", host.Show("StaticCashGame"));
         }
+        // Each visit's handler went with its scene: each reply was handled once.
+        Assert.Equal(2, host.Lines.FindAll(l => l.Contains("transferChipsRsp received")).Count);
         OpenProfile(host);
         host.Send("click btnSend");
         host.Expect(@"^\[scene\] TransferChips");
