@@ -212,6 +212,9 @@ public class sceneMsgBoard : MonoBehaviour
 		
 		foreach (Transform go in ((UIGrid)eventGrid.GetComponent(typeof(UIGrid))).GetChildList())
 		{
+			// The row's image and material were made for it by loadNoticeImg, and go with it.
+			Destroy(((UITexture)go.Find("imgEvent").GetComponent(typeof(UITexture))).mainTexture);
+			Destroy(((UITexture)go.Find("imgEvent").GetComponent(typeof(UITexture))).material);
 			NGUITools.Destroy(go.gameObject);
 		}
 		
@@ -257,6 +260,9 @@ public class sceneMsgBoard : MonoBehaviour
 		// A failed request or non-base64 body makes FromBase64String throw, ending the coroutine
 		// before the texture is set.
 		byte[] data = Convert.FromBase64String (www.text);
+		www.Dispose();
+		// A row cleared while its image loaded gets none.
+		if (!frame) yield break;
         // The 1x1 size is a placeholder; LoadImage resizes the texture to the decoded image.
         Texture2D tex = new Texture2D(1,1);
 		ImageConversion.LoadImage(tex, data);

@@ -15,7 +15,7 @@ namespace UnityEngine
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool done;
@@ -64,5 +64,8 @@ namespace UnityEngine
         }
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+
+        /// <summary>Unity frees the request's native memory here; this one holds only managed bytes.</summary>
+        public void Dispose() { }
     }
 }
