@@ -168,7 +168,7 @@ public class sceneAvatar : MonoBehaviour
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), (float)0.3, (float)1, (float)0);
 		// The choice travels as a query-style string in the "data" field, for example
 		// "&username=Ann&avatar=avatar3.jpg".
-		usr.SetField("data",(("&username=" + PlayerPrefs.GetString("playerName")) + "&avatar=") + avatar);
+		usr.SetField("data",(("&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName"))) + "&avatar=") + avatar);
 		// The choice is emitted before the scene change, because loading "Profile" next tears down
 		// this screen.
 		socket.Emit("get_profile",usr);

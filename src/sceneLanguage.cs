@@ -180,9 +180,7 @@ public class sceneLanguage : MonoBehaviour
 			StartCoroutine(poker.GetLang(findRandomLanguage[Random.Range(0,findRandomLanguage.Length)], "pnlNotify/StaticText"));
 
 			TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1, 0);
-			// Query-string style payload; the name and language are not escaped, so a name
-			// containing '&' or '=' changes the pairs the server receives.
-			usr.SetField("data", "&username="+PlayerPrefs.GetString("playerName")+"&language="+lang);
+			usr.SetField("data", "&username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName"))+"&language="+lang);
 			socket.Emit("get_profile",usr);
 			// Loads Profile straight after the emit, so the fade-in and any socket reply handled
 			// on this object may never finish here.

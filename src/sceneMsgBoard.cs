@@ -254,7 +254,7 @@ public class sceneMsgBoard : MonoBehaviour
 	public virtual IEnumerator loadNoticeImg( int noticeId , GameObject frame )
     {
 		// The server is expected to answer with the image as base64 text, not raw bytes.
-		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid").ToString() + "&key=" + PlayerPrefs.GetString("key").ToString() + "&username=" + PlayerPrefs.GetString("playerName") + "&type=imageUrl";
+		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid").ToString() + "&key=" + PlayerPrefs.GetString("key").ToString() + "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&type=imageUrl";
         WWW www = new WWW(url);
         yield return www;
 		// A failed request or non-base64 body makes FromBase64String throw, ending the coroutine

@@ -216,11 +216,11 @@ public class sceneProfile : MonoBehaviour
 	{
 		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
 		{
-			usr.SetField("data", RuntimeServices.op_Addition("&username=", PlayerPrefs.GetString("playerProfile")));
+			usr.SetField("data", RuntimeServices.op_Addition("&username=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerProfile"))));
 		}
 		else
 		{
-			usr.SetField("data", RuntimeServices.op_Addition("&username=", PlayerPrefs.GetString("playerName")));
+			usr.SetField("data", RuntimeServices.op_Addition("&username=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
 		}
 		
 		socket.Emit("get_profile", usr);
@@ -479,7 +479,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  Logout()
 	{
-		usr.SetField("data", RuntimeServices.op_Addition("&action=logout&usr=", PlayerPrefs.GetString("playerName")));
+		usr.SetField("data", RuntimeServices.op_Addition("&action=logout&usr=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
 		socket.Emit("get_login", usr);
 		unbindSocket();
 		Application.LoadLevel("Login");

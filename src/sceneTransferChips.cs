@@ -66,9 +66,7 @@ public class sceneTransferChips : MonoBehaviour
         // An empty amount is sent as "0" so the server always receives a numeric field.
         if (amount == string.Empty)
             amount = "0";
-        // Username and amount are joined in unescaped, so an '&' or '=' typed into either field
-        // changes the fields the server reads.
-        usr.SetField("data", "&transfer=" + username + "&amount=" + amount);
+        usr.SetField("data", "&transfer=" + WWW.EscapeURL(username) + "&amount=" + WWW.EscapeURL(amount));
         socket.Emit("playerTransferChips", usr);
     }
 
