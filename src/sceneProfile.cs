@@ -260,8 +260,9 @@ public class sceneProfile : MonoBehaviour
 				StartCoroutine(poker.ApplyLang());
 				Debug.Log(RuntimeServices.op_Addition("profile2 ", PlayerPrefs.GetString("playerName")));
 			}
-			catch (Exception )
+			catch (Exception err)
 			{
+				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
 			}
 		}
 		

@@ -110,8 +110,7 @@ public class sceneRegister : MonoBehaviour
 	{
 		Debug.Log("[SocketIO] guest_registered received: " + e.name + " " + e.data);
 		
-		// Exceptions from missing response fields are swallowed, so a malformed reply leaves the
-		// progress notice on screen.
+		// A reply that lacks a response field is logged, and the progress notice fades out.
 		if (!(e == null)) {
 	
 			JsonData obj = LitJson.JsonMapper.ToObject(e.data.ToString());
@@ -130,7 +129,8 @@ public class sceneRegister : MonoBehaviour
 					Application.LoadLevel("Welcome");
 				}
 			} catch (System.Exception ex) {							
-
+				Debug.Log("Err " + ex.Message);
+				StartCoroutine(dismissNotification());
 			}
 		}
 
