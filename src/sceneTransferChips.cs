@@ -18,8 +18,8 @@ public class sceneTransferChips : MonoBehaviour
 
     public virtual IEnumerator Start()
     {
-        // The socket lives on a shared "SocketIO" object, so the handler bound here stays bound
-        // after this scene loads another level.
+        // The socket lives on a shared "SocketIO" object, so the handler bound here is taken off
+        // before this scene loads another level.
         socket = GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
         socket.On("transferChipsRsp", transferChipsRsp);
         UIEventListener.Get(GameObject.Find("btnSend")).onClick = go => btnSend();
@@ -66,14 +66,13 @@ public class sceneTransferChips : MonoBehaviour
         // An empty amount is sent as "0" so the server always receives a numeric field.
         if (amount == string.Empty)
             amount = "0";
-        // Username and amount are joined in unescaped, so an '&' or '=' typed into either field
-        // changes the fields the server reads.
-        usr.SetField("data", "&transfer=" + username + "&amount=" + amount);
+        usr.SetField("data", "&transfer=" + WWW.EscapeURL(username) + "&amount=" + WWW.EscapeURL(amount));
         socket.Emit("playerTransferChips", usr);
     }
 
     public virtual void btnCancel()
     {
+        socket.Off("transferChipsRsp", transferChipsRsp);
         Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
     }
 
@@ -91,6 +90,7 @@ public class sceneTransferChips : MonoBehaviour
     public virtual IEnumerator loadlastLevel()
     {
         yield return new WaitForSeconds(1.5f);
+        socket.Off("transferChipsRsp", transferChipsRsp);
         Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
     }
 
