@@ -344,13 +344,12 @@ public class sceneTournament : MonoBehaviour
     public virtual void btnActionClick()
     {
         // processFlag blocks repeat taps until gotTnmRegister, gotTnmUnRegister or gotTnmRebuy
-        // clears it. "Play" sets it and leaves the scene, and a "Waiting" tap has no reply handler
-        // here, so the flag stays set.
+        // clears it. "Play" sets it and leaves the scene; any other label clears it again at once.
         if (processFlag) return;
         processFlag = true;
         // The button's label text decides the request, so it must match the strings set by
-        // updateInfo and the got* handlers. An empty label, the hidden state, sends the emit below
-        // with whatever "data" usr already holds.
+        // updateInfo and the got* handlers. "Waiting" and an empty label, the hidden state, send
+        // nothing.
         string action = ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text;
 
         if (action == "Register")
@@ -377,12 +376,17 @@ public class sceneTournament : MonoBehaviour
             // events that come in during the change don't reach objects that are being torn down.
             unbindSocket();
             ((sceneLobby)GameObject.Find("UI Root").GetComponent(typeof(sceneLobby))).unbindSocket();
-            // "Play" still falls through to the emit below after the load call. The load is not
-            // immediate, so socket and usr still exist at that point.
+            // "Play" sends no request: usr still holds the data of an earlier one.
             Application.LoadLevel("Poker");
+            return;
         }
         else if (action == "Rebuy")
             usr.SetField("data", "&action=rebuy&tnmId=" + tournamentId + "&playerId=" + PlayerPrefs.GetString("playerId") + "&clubId=0");
+        else
+        {
+            processFlag = false;
+            return;
+        }
 
         // One message name serves every action; the "action" field in data tells them apart.
         // Replies come back through the got* events bound in showUp.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using Xunit;
 
@@ -21,6 +22,14 @@ public class LobbyTests
 
     static string Pref(Host host, string key)
         => JsonDocument.Parse(File.ReadAllText(Path.Combine(host.Data, "playerprefs.json"))).RootElement.GetProperty(key)[1].ToString();
+
+    /// <summary>How many lines of the stand-in server's log (the harness's copy) hold this text.</summary>
+    int ServerLogged(string text)
+    {
+        string log = Path.Combine(Path.GetTempPath(), "stand-in-server-" + new Uri(server.Url).Port + ".log");
+        using var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        return reader.ReadToEnd().Split('\n').Count(line => line.Contains(text));
+    }
 
     /// <summary>Opens the tournament tab and the row at this index.</summary>
     static void OpenTournament(Host host, int row)
@@ -126,6 +135,18 @@ public class LobbyTests
             bob.Send("click btnActions");
             bob.Expect("gotTnmRebuy received.*Rebuy Successful");
             Assert.Contains("text=\"Waiting\"", bob.Show("btnActions/Label"));
+            // A tap on Waiting sends nothing, and the next tournament's button still answers.
+            bob.Send("click btnEntries");
+            bob.Expect("gotTnmEntries received");
+            bob.Send("click btnDetail");
+            bob.Send("click btnActions");
+            Assert.False(bob.Saw("gotTnm"));
+            bob.Send("click btnReturn");
+            bob.Send("click tnmGrid/#0");
+            bob.Send("click btnActions");
+            bob.Expect("gotTnmRegister received.*Registration Successful");
+            bob.Send("click btnActions");
+            bob.Expect("gotTnmUnRegister received.*Unregister Successful");
             // A finished tournament lists results: the prize and the place.
             bob.Send("click btnReturn");
             bob.Send("click tnmGrid/#2");
@@ -136,10 +157,20 @@ public class LobbyTests
             Assert.Contains("text=\"2nd\"", bob.Show("entriesGrid/#1/playerPosition"));
         }
         using var alice = Lobby("alice", "secret1");
-        OpenTournament(alice, 1);
+        OpenTournament(alice, 0);
+        alice.Send("click btnActions");
+        alice.Expect("gotTnmRegister received.*Registration Successful");
+        alice.Send("click btnActions");
+        alice.Expect("gotTnmUnRegister received.*Unregister Successful");
+        alice.Send("click btnReturn");
+        alice.Send("click tnmGrid/#1");
         Assert.Contains("text=\"Play\"", alice.Show("btnActions/Label"));
+        int unregisters = ServerLogged("&action=unregister&tnmId=1&");
         alice.Send("click btnActions");
         alice.Expect(@"^\[scene\] Poker");
+        // Play sent no request: the unregister before it went once.
+        System.Threading.Thread.Sleep(1000);
+        Assert.Equal(unregisters, ServerLogged("&action=unregister&tnmId=1&"));
         Assert.Equal("9", Pref(alice, "seats"));
         Assert.Equal("8000", Pref(alice, "addOnChips"));
         Assert.NotEqual("", Pref(alice, "gameID"));
