@@ -318,7 +318,6 @@ public class sceneLobby : MonoBehaviour
 		} else {
 			groups = false;
 		}
-		groups = false;
 		// tabletype is stored so that btnOpenGroup can repeat the same table code in its follow-up
 		// request.
 		tabletype = ((string)RuntimeServices.Coerce(table, typeof(string)));
@@ -363,8 +362,9 @@ public class sceneLobby : MonoBehaviour
 		GameObject grid = sceneFlag != 0 ? sitNGoGrid : holdemGrid;
 		foreach (Transform go in ((UITable)grid.GetComponent(typeof(UITable))).GetChildList())
 		{
-			// Destroy is deferred to the end of the frame, so the old rows are still present
-			// during this call. Only the new rows are positioned below.
+			// Destroy is deferred to the end of the frame, so the old rows leave the grid first;
+			// Reposition below then sets out only the new rows.
+			go.parent = null;
 			UnityEngine.Object.Destroy(go.gameObject);
 		}
 		// After a group is opened, the header keeps the group's name instead of the tab's default
