@@ -181,12 +181,14 @@ public class sceneHome : MonoBehaviour {
         yield return www;
             try
             {
-                tex = www.texture;
+                if(string.IsNullOrEmpty(www.error))
+                    tex = www.texture;
             }
             catch (System.Exception) 
             { 
                 Debug.Log("Failed to load image");
             }
+            www.Dispose();
         
         ((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 

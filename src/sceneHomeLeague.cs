@@ -168,11 +168,14 @@ public class sceneHomeLeague : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 		try{
-			tex = www.texture;
+			if (string.IsNullOrEmpty(www.error)){
+				tex = www.texture;
+			}
 		}
 		catch (Exception e){
 			Debug.Log("Failed to load image");
 		}
+		www.Dispose();
 		((UITexture)((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = tex;
 		Texture2D mask = (Texture2D)Resources.Load("avatar_mask");
 		Shader shader = Shader.Find("MaskedTexture");

@@ -121,14 +121,15 @@ public class sceneLobby : MonoBehaviour
 		Debug.Log(RuntimeServices.op_Addition("Loading => ", url));
 		WWW www = new  WWW(url);
 		yield return www;
-		// Reading the texture may fail after a bad download. tex then stays null and the fallback
-		// picture is used below.
+		// After a failed download tex stays null, and the fallback picture is used below.
 		try {
+			if (string.IsNullOrEmpty(www.error))
 			tex = www.texture;
 		}
 		catch (Exception) {
 			Debug.Log("Failed to load image");
 		}
+		www.Dispose();
 		((UITexture)GameObject.Find("UI Root/pnlControls/imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 		Debug.Log("Setting Texture");
 		Texture2D mask = Resources.Load<Texture2D>("avatar_mask");

@@ -126,10 +126,12 @@ public class sceneSeason : MonoBehaviour {
       	try{
       		// A failed download leaves tex null, and the mask material then falls back to the
       		// "fail_pic" resource.
-      		tex=www.texture;
+      		if(string.IsNullOrEmpty(www.error))
+      			tex=www.texture;
       	}catch(Exception){
       		Debug.Log("Failed to load image");
       	}
+      	www.Dispose();
 		
 		((UITexture)frame.GetComponent(typeof(UITexture))).mainTexture=tex;
 
@@ -194,6 +196,10 @@ public class sceneSeason : MonoBehaviour {
 		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
 			Transform itemObj = i as Transform;
+			// The avatar's material and downloaded texture go with their row.
+			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
+			Destroy(avatar.material);
+			Destroy(avatar.mainTexture);
 			NGUITools.Destroy(itemObj.gameObject);
 		}
 
@@ -261,6 +267,10 @@ public class sceneSeason : MonoBehaviour {
 		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
 			Transform itemObj = i as Transform;
+			// The avatar's material and downloaded texture go with their row.
+			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
+			Destroy(avatar.material);
+			Destroy(avatar.mainTexture);
 			NGUITools.Destroy(itemObj.gameObject);
 		}
 

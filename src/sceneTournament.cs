@@ -219,6 +219,10 @@ public class sceneTournament : MonoBehaviour
         // Reposition below only sets out the new rows.
         foreach (Transform child in ((UIGrid)entriesGrid.GetComponent(typeof(UIGrid))).GetChildList())
         {
+            // The avatar's material and downloaded texture go with their row.
+            UITexture avatar = (UITexture)child.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
+            Destroy(avatar.material);
+            Destroy(avatar.mainTexture);
             NGUITools.Destroy(child.gameObject);
         }
 
@@ -515,13 +519,15 @@ public class sceneTournament : MonoBehaviour
         // then uses "fail_pic" in its place.
         try
         {
-            tex = www.texture;
+            if (string.IsNullOrEmpty(www.error))
+                tex = www.texture;
             ((UITexture)frame.GetComponent(typeof(UITexture))).mainTexture = tex;
         }
         catch (Exception)
         {
             Debug.Log("Failed to load image");
         }
+        www.Dispose();
 
         Texture2D mask = Resources.Load<Texture2D>("avatar_mask");
         Shader shader = ((UITexture)frame.GetComponent(typeof(UITexture))).shader;

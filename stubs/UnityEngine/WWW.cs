@@ -15,7 +15,7 @@ namespace UnityEngine
         public void AddField(string name, string value) => fields.Add(new KeyValuePair<string, string>(name, value));
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         volatile bool done;
@@ -62,6 +62,9 @@ namespace UnityEngine
                 return tex;
             }
         }
+
+        /// <summary>Lets go of the downloaded bytes.</summary>
+        public void Dispose() => bytes = new byte[0];
 
         public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
     }
