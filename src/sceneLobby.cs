@@ -121,14 +121,15 @@ public class sceneLobby : MonoBehaviour
 		Debug.Log(RuntimeServices.op_Addition("Loading => ", url));
 		WWW www = new  WWW(url);
 		yield return www;
-		// Reading the texture may fail after a bad download. tex then stays null and the fallback
-		// picture is used below.
+		// After a failed download tex stays null, and the fallback picture is used below.
 		try {
+			if (string.IsNullOrEmpty(www.error))
 			tex = www.texture;
 		}
 		catch (Exception) {
 			Debug.Log("Failed to load image");
 		}
+		www.Dispose();
 		((UITexture)GameObject.Find("UI Root/pnlControls/imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 		Debug.Log("Setting Texture");
 		Texture2D mask = Resources.Load<Texture2D>("avatar_mask");
@@ -318,7 +319,6 @@ public class sceneLobby : MonoBehaviour
 		} else {
 			groups = false;
 		}
-		groups = false;
 		// tabletype is stored so that btnOpenGroup can repeat the same table code in its follow-up
 		// request.
 		tabletype = ((string)RuntimeServices.Coerce(table, typeof(string)));
@@ -363,8 +363,9 @@ public class sceneLobby : MonoBehaviour
 		GameObject grid = sceneFlag != 0 ? sitNGoGrid : holdemGrid;
 		foreach (Transform go in ((UITable)grid.GetComponent(typeof(UITable))).GetChildList())
 		{
-			// Destroy is deferred to the end of the frame, so the old rows are still present
-			// during this call. Only the new rows are positioned below.
+			// Destroy is deferred to the end of the frame, so the old rows leave the grid first;
+			// Reposition below then sets out only the new rows.
+			go.parent = null;
 			UnityEngine.Object.Destroy(go.gameObject);
 		}
 		// After a group is opened, the header keeps the group's name instead of the tab's default

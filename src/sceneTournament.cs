@@ -219,6 +219,10 @@ public class sceneTournament : MonoBehaviour
         // Reposition below only sets out the new rows.
         foreach (Transform child in ((UIGrid)entriesGrid.GetComponent(typeof(UIGrid))).GetChildList())
         {
+            // The avatar's material and downloaded texture go with their row.
+            UITexture avatar = (UITexture)child.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
+            Destroy(avatar.material);
+            Destroy(avatar.mainTexture);
             NGUITools.Destroy(child.gameObject);
         }
 
@@ -344,13 +348,12 @@ public class sceneTournament : MonoBehaviour
     public virtual void btnActionClick()
     {
         // processFlag blocks repeat taps until gotTnmRegister, gotTnmUnRegister or gotTnmRebuy
-        // clears it. "Play" sets it and leaves the scene, and a "Waiting" tap has no reply handler
-        // here, so the flag stays set.
+        // clears it. "Play" sets it and leaves the scene; any other label clears it again at once.
         if (processFlag) return;
         processFlag = true;
         // The button's label text decides the request, so it must match the strings set by
-        // updateInfo and the got* handlers. An empty label, the hidden state, sends the emit below
-        // with whatever "data" usr already holds.
+        // updateInfo and the got* handlers. "Waiting" and an empty label, the hidden state, send
+        // nothing.
         string action = ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text;
 
         if (action == "Register")
@@ -377,12 +380,17 @@ public class sceneTournament : MonoBehaviour
             // events that come in during the change don't reach objects that are being torn down.
             unbindSocket();
             ((sceneLobby)GameObject.Find("UI Root").GetComponent(typeof(sceneLobby))).unbindSocket();
-            // "Play" still falls through to the emit below after the load call. The load is not
-            // immediate, so socket and usr still exist at that point.
+            // "Play" sends no request: usr still holds the data of an earlier one.
             Application.LoadLevel("Poker");
+            return;
         }
         else if (action == "Rebuy")
             usr.SetField("data", "&action=rebuy&tnmId=" + tournamentId + "&playerId=" + PlayerPrefs.GetString("playerId") + "&clubId=0");
+        else
+        {
+            processFlag = false;
+            return;
+        }
 
         // One message name serves every action; the "action" field in data tells them apart.
         // Replies come back through the got* events bound in showUp.
@@ -511,13 +519,15 @@ public class sceneTournament : MonoBehaviour
         // then uses "fail_pic" in its place.
         try
         {
-            tex = www.texture;
+            if (string.IsNullOrEmpty(www.error))
+                tex = www.texture;
             ((UITexture)frame.GetComponent(typeof(UITexture))).mainTexture = tex;
         }
         catch (Exception)
         {
             Debug.Log("Failed to load image");
         }
+        www.Dispose();
 
         Texture2D mask = Resources.Load<Texture2D>("avatar_mask");
         Shader shader = ((UITexture)frame.GetComponent(typeof(UITexture))).shader;
