@@ -157,7 +157,7 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 		if(((UIPanel) UnityEngine.GameObject.Find("UI Root/pnlTable/" + card).GetComponent(typeof(UIPanel))).alpha > 0) {
 			TweenPosition.Begin(UnityEngine.GameObject.Find("UI Root/pnlTable/" + card),0.5f, new UnityEngine.Vector3(12,200,0));
 			yield return new UnityEngine.WaitForSeconds(0.5f);
-			TweenAlpha.Begin(UnityEngine.GameObject.Find("UI Root/pnlTable/" + card),0.3f, 1, 0);
+			TweenAlpha.Begin(UnityEngine.GameObject.Find("UI Root/pnlTable/" + card),0.3f, 0, 0);
 		}
 	}
 
@@ -220,7 +220,7 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 	/// Hides the level-up panel and stops the four effects started in FinishPoints.
 	/// </summary>
 	public virtual void btnLevelUp() {
-		TweenAlpha.Begin(UnityEngine.GameObject.Find("pnlLevelUp"), 0.3f, 1, 0);
+		TweenAlpha.Begin(UnityEngine.GameObject.Find("pnlLevelUp"), 0.3f, 0, 0);
 		UnityEngine.GameObject.Find("pnlLevelUp/LevelUpEffect1").GetComponent<UnityEngine.ParticleSystem>().Stop();
 		UnityEngine.GameObject.Find("pnlLevelUp/LevelUpEffect2").GetComponent<UnityEngine.ParticleSystem>().Stop();
 		UnityEngine.GameObject.Find("pnlLevelUp/LevelUpEffect3").GetComponent<UnityEngine.ParticleSystem>().Stop();
@@ -318,11 +318,11 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
     			// pos is compared with myPos - 1 because myPos is one higher than the seat index.
     			if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, myPos - 1)) {
     				((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
-    				((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
+    				((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
 				} else if(myPos > -1) {
 					UnityEngine.Debug.Log("**************** I'm ****************");
 					((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
-    				((UIButton) ((UnityEngine.Component) playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].transform.Find("btnProfile")).GetComponent(typeof(UIButton))).isEnabled = false;
+    				((UIButton) ((UnityEngine.Component) playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].transform.Find("btnProfile")).GetComponent(typeof(UIButton))).isEnabled = true;
     			}
 			} else {
     			UnityEngine.Debug.Log("******************** btnProfile ******************** btnProfile is enabled false and imgAvatar alpha = 1");

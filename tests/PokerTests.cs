@@ -54,8 +54,8 @@ public class PokerTests
         return line;
     }
 
-    /// <summary>alice at seat 2 and bob at seat 4 of one table: the first hand starts with alice (dealer, small blind) to act.</summary>
-    (Host, Host) Table(Host alice = null)
+    /// <summary>alice (or the named player on the device given) at seat 2 and bob at seat 4 of one table: the first hand starts with her (dealer, small blind) to act.</summary>
+    (Host, Host) Table(Host alice = null, string name = "alice")
     {
         alice = alice ?? Player("alice", "secret1");
         var bob = Player("bob", "secret2");
@@ -63,9 +63,27 @@ public class PokerTests
         Assert.Contains("\"error\":\"\"", Sit(alice, 2, "0.5"));
         Open(bob);
         Assert.Contains("\"error\":\"\"", Sit(bob, 4, "0.3"));
-        Turn(alice, "alice", 5);
-        Turn(bob, "alice", 5);
+        Turn(alice, name, 5);
+        Turn(bob, name, 5);
         return (alice, bob);
+    }
+
+    /// <summary>A device logged in as name, restarted at Home with the level display on (Welcome turns it off).</summary>
+    Host WithLevels(string name, string password)
+    {
+        string data;
+        using (var first = Player(name, password))
+        {
+            first.Expect("gotProfile received");
+            first.Send("wait 1");
+            first.Show("btnCashGamePlay");
+            data = first.Data;
+        }
+        string prefs = Path.Combine(data, "playerprefs.json");
+        File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"playerLevelEnabled\":[\"s\",\"false\"]", "\"playerLevelEnabled\":[\"s\",\"true\"]"));
+        var restarted = new Host(server, "Home", data);
+        restarted.Expect("^Home End");
+        return restarted;
     }
 
     [Fact]
@@ -89,6 +107,8 @@ public class PokerTests
         Assert.Contains("text=\"alice\"", bob.Show("pnlPlayer2/pnlFrame/lblName"));
         Assert.Contains("\"error\":\"\"", Sit(bob, 4, "0.3"));
         Turn(bob, "alice", 5);
+        alice.Send("click btnSit4");
+        Assert.Contains("enabled=True", alice.Show("pnlPlayer4/btnProfile"));
         Assert.Contains("text=\"2900\"", alice.Show("pnlPlayer4/lblBank"));
         Assert.Contains("text=\"50\"", bob.Show("pnlAction2/widget/lblAmount"));
         Assert.Contains("text=\"100\"", bob.Show("pnlAction4/widget/lblAmount"));
@@ -104,6 +124,7 @@ public class PokerTests
         Open(alice);
         Assert.Contains("\"error\":\"\"", Sit(alice, 2, "0.5"));
         alice.Send("click btnSit2");
+        Assert.Contains("enabled=True", alice.Show("pnlPlayer2/btnProfile"));
         alice.Send("click pnlPlayer2/btnProfile");
         alice.Expect(@"^\[scene\] Profile");
         alice.Send("click btnBack");
@@ -181,6 +202,8 @@ public class PokerTests
             bob.Expect("\"languageKey\":\"GAME_MSG_ALLFOLD\"");
             Assert.Contains("text=\"3050\"", bob.Show("pnlPlayer4/lblBank"));
             Assert.Contains("alpha=1", bob.Show("pnlPlayer2/pnlFrame/imgFold"));
+            bob.Send("wait 1.2");  // the folded cards slide to the deck and fade out
+            Assert.Contains("alpha=0", bob.Show("playerDealCard12"));
 
             Turn(alice, "bob", 5, "Blinds");
             alice.Send("click pnlControls/pnlWaiting/btnAutoFold");
@@ -224,19 +247,7 @@ public class PokerTests
     [Fact]
     public void PointsShowAfterAHandOnlyWhereLevelsAreEnabled()
     {
-        string data;
-        using (var first = Player("alice", "secret1"))
-        {
-            first.Expect("gotProfile received");
-            first.Send("wait 1");
-            first.Show("btnCashGamePlay");
-            data = first.Data;
-        }
-        string prefs = Path.Combine(data, "playerprefs.json");
-        File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"playerLevelEnabled\":[\"s\",\"false\"]", "\"playerLevelEnabled\":[\"s\",\"true\"]"));
-        var restarted = new Host(server, "Home", data);
-        restarted.Expect("^Home End");
-        var (alice, bob) = Table(restarted);
+        var (alice, bob) = Table(WithLevels("alice", "secret1"));
         using (alice) using (bob)
         {
             alice.Send("click btnCallFold");
@@ -244,6 +255,22 @@ public class PokerTests
             bob.Expect(@"""hand"":14,");
             Assert.Contains("text=\"+10 points\"", Until(alice, "pnlPoints/lblPoints", "points"));
             Assert.DoesNotContain("text=\"+", bob.Show("pnlPoints/lblPoints"));
+        }
+    }
+
+    [Fact]
+    public void ALevelUpShowsItsPanelUntilItIsClosed()
+    {
+        // carol is seeded 10 points short of level 2: the hand that she folds takes her there.
+        var (carol, bob) = Table(WithLevels("carol", "secret3"), "carol");
+        using (carol) using (bob)
+        {
+            carol.Send("click btnCallFold");
+            Assert.Contains("text=\"Level 2\"", Until(carol, "pnlLevelUp/lblDetails", "Level 2"));
+            Assert.Contains("alpha=1", Until(carol, "pnlLevelUp", "alpha=1"));
+            carol.Send("click btnLevelUp");
+            carol.Send("wait 0.5");
+            Assert.Contains("alpha=0", carol.Show("pnlLevelUp"));
         }
     }
 }
