@@ -312,13 +312,12 @@ using SocketIO;
     }
    public void btnBack()
    {
-		Debug.Log("************************************************ Leave clicked : "+Time.deltaTime+" ************************************************");
-   		// deltaTime is the length of the last frame, not a timestamp, so this compares frame
-   		// lengths rather than measuring time between clicks.
-   		if ( Time.deltaTime - mLastClickTime < 0.0001f ) {
+		Debug.Log("************************************************ Leave clicked : "+Time.time+" ************************************************");
+   		// Time.time is the same all through a frame, so a second click in the same frame is dropped.
+   		if ( Time.time - mLastClickTime < 0.0001f ) {
  			return;
 		}
-		mLastClickTime = Time.deltaTime;
+		mLastClickTime = Time.time;
 		Debug.Log("************************************************ Last click time : "+mLastClickTime+" ************************************************");
 
         StartCoroutine(poker.GetLang("Leaving table...","pnlNotify/StaticText"));

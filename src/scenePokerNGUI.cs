@@ -328,7 +328,7 @@ public partial class scenePoker : MonoBehaviour {
 					if (sitoutStatus == false && noWaiting == false){
 						GameObject.Find( "pnlControls/pnlWaiting").GetComponent<UIPanel>().alpha = 1;
 					}
-				}else if (hand <= 5 && hand >= 10){
+				}else if (hand < 5 || hand > 10){
 					GameObject.Find( "pnlControls/pnlWaiting").GetComponent<UIPanel>().alpha = 0;
 				}
 			}
