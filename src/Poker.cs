@@ -93,7 +93,7 @@ public class Poker : MonoBehaviour
     /// "n0" rounds to whole units with group separators from the current culture, e.g. 1234567.6
     /// gives "1,234,568" in an English culture.
     /// </summary>
-    public virtual String CurrencyFormatString(String number) => strToFloat(number).ToString("n0");
+    public virtual String CurrencyFormatString(String number) => ((number == string.Empty || number == null) ? 0 : Double.Parse(number, System.Globalization.CultureInfo.InvariantCulture)).ToString("n0");
 
     public virtual String CurrencyFormat(float number) => number.ToString("n0");
 
@@ -340,6 +340,9 @@ public class Poker : MonoBehaviour
             
             // The shader must define a "_Mask" texture property for the mask to apply.
             material.SetTexture("_Mask", mask);
+
+            // The material that an earlier call made for this picture is freed as this one replaces it.
+            Destroy(((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).material);
 
             ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).material = material;
         }

@@ -385,9 +385,11 @@ public partial class scenePoker : MonoBehaviour
 		// The server's reply body is base64 text, decoded here into the PNG bytes that are written
 		// to disk.
 		byte[] bytes = Convert.FromBase64String(www.text);
-		File.WriteAllBytes(filepath, bytes);
-		// The grid item is built only after the file exists, so setTexture inside loadGiftImages
-		// can read the picture.
+		// A failed download writes no file, so the next start fetches the picture again.
+		if (string.IsNullOrEmpty(www.error))
+			File.WriteAllBytes(filepath, bytes);
+		// The grid item is built only after the file is written, so setTexture inside
+		// loadGiftImages can read the picture (after a failed download it keeps the template's).
 		this.loadGiftImages(imageId, category, name, priceChips, priceDiamonds);
 	}
 

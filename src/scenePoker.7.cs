@@ -737,9 +737,11 @@ public partial class scenePoker : MonoBehaviour
 						// FromBase64String throw, and then nothing is written or loaded.
 						imageBytes = Convert.FromBase64String(request.text);
 						// The gifts folder must already exist, because WriteAllBytes does not
-						// create folders. The same id overwrites the earlier file.
+						// create folders. The same id overwrites the earlier file; a failed download
+						// writes nothing and leaves it as it was.
 						filePath = Path.Combine(RuntimeServices.op_Addition(Application.persistentDataPath, "/gifts"), RuntimeServices.op_Addition(imageId, ".png"));
-						File.WriteAllBytes(filePath, imageBytes);
+						if (string.IsNullOrEmpty(request.error))
+							File.WriteAllBytes(filePath, imageBytes);
 						owner.loadGiftImages(imageId, category, name, priceChips, priceDiamonds);
 						YieldDefault(1);
 						return false;
