@@ -32,7 +32,7 @@ public class tableObjPosController : MonoBehaviour
         {
             if (pos == 1 || pos == 3 || pos == 5 || pos == 7) return;
             // Seat position 4 is the spot for the local player. With myPos 1 and pos 0, tarPos is
-            // 3; with myPos 8 and pos 2, tarPos is -1 and wraps to 8.
+            // 4; with myPos 9 and pos 2, tarPos is -2 and wraps to 8.
             tarPos = 4 - (GameObject.Find("UI Root").GetComponent<scenePoker>().myPos - 1) + pos;
             if (tarPos >= 10) tarPos -= 10;
             if (tarPos < 0) tarPos += 10;
