@@ -527,7 +527,7 @@ public class sceneHome : MonoBehaviour {
     public virtual void getInfo ()
     {
         
-        usr.SetField("data","&username="+PlayerPrefs.GetString("playerName"));
+        usr.SetField("data","&username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
         socket.Emit("get_profile", usr);
         usr.SetField("data","&playerId="+PlayerPrefs.GetString("playerId").ToString());
         socket.Emit("get_notification", usr);
