@@ -115,6 +115,21 @@ public sealed class Host : IDisposable
         return host;
     }
 
+    /// <summary>A fresh device with a newly registered player (10000 chips) at Home.</summary>
+    public static Host NewPlayer(StandInServer server, out string name)
+    {
+        name = "p" + Guid.NewGuid().ToString("N").Substring(0, 4);
+        var host = new Host(server);
+        host.Expect(@"^\[scene\] Login");
+        host.Send("click btnRegister");
+        host.Send("type txtCreateUsername " + name);
+        host.Send("type txtCreatePassword pw");
+        host.Send("type txtCreateEmail " + name + "@mail.example");
+        host.Send("click btnCreateAccount");
+        host.Expect(@"^\[scene\] Home");
+        return host;
+    }
+
     public void Dispose()
     {
         try { process.Kill(true); } catch (Exception) { }

@@ -119,16 +119,10 @@ public class LoginTests
     [Fact]
     public void TheChosenLanguageLastsOverARestart()
     {
-        string data, name = "frida" + Guid.NewGuid().ToString("N").Substring(0, 6);
-        using (var host = NewDevice())
+        string data;
+        using (var host = Host.NewPlayer(server, out _))
         {
             data = host.Data;
-            host.Send("click btnRegister");
-            host.Send("type txtCreateUsername " + name);
-            host.Send("type txtCreatePassword pw");
-            host.Send("type txtCreateEmail " + name + "@mail.example");
-            host.Send("click btnCreateAccount");
-            host.Expect(@"^\[scene\] Home");
             host.Send("click btnProfile");
             host.Expect(@"^\[scene\] Profile");
             host.Send("click btnLanguage");

@@ -14,21 +14,6 @@ public class PokerPart2Tests
     readonly StandInServer server;
     public PokerPart2Tests(StandInServer server) { this.server = server; }
 
-    /// <summary>A newly registered player (10000 chips) at Home.</summary>
-    Host NewPlayer(out string name)
-    {
-        name = "p" + Guid.NewGuid().ToString("N").Substring(0, 4);
-        var host = new Host(server);
-        host.Expect(@"^\[scene\] Login");
-        host.Send("click btnRegister");
-        host.Send("type txtCreateUsername " + name);
-        host.Send("type txtCreatePassword pw");
-        host.Send("type txtCreateEmail " + name + "@mail.example");
-        host.Send("click btnCreateAccount");
-        host.Expect(@"^\[scene\] Home");
-        return host;
-    }
-
     /// <summary>A device and its seat.</summary>
     sealed class Player : IDisposable
     {
@@ -43,7 +28,7 @@ public class PokerPart2Tests
     /// <summary>A new player at Home's play-now table, seated (seat N if free) with half the bank.</summary>
     Player Sit(int seat)
     {
-        var host = NewPlayer(out string name);
+        var host = Host.NewPlayer(server, out string name);
         host.Send("wait 1");
         host.Send("click btnCashGamePlay");
         host.Expect(@"^\{""gameID"":""\d+""");
@@ -72,7 +57,7 @@ public class PokerPart2Tests
     Host AtTable(int gameID, string season, out string name)
     {
         string data;
-        using (var home = NewPlayer(out name)) data = home.Data;
+        using (var home = Host.NewPlayer(server, out name)) data = home.Data;
         string file = Path.Combine(data, "playerprefs.json");
         var prefs = JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file));
         prefs["gameID"] = new[] { "s", gameID.ToString() };
@@ -298,7 +283,7 @@ public class PokerPart2Tests
         using var b = Sit(4);
         string bn = b.Name;
         string data;
-        using (var a = NewPlayer(out _))
+        using (var a = Host.NewPlayer(server, out _))
         {
             data = a.Data;
             a.Send("wait 1");
