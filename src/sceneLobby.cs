@@ -124,7 +124,7 @@ public class sceneLobby : MonoBehaviour
 		// After a failed download tex stays null, and the fallback picture is used below.
 		try {
 			if (string.IsNullOrEmpty(www.error))
-			tex = www.texture;
+				tex = www.texture;
 		}
 		catch (Exception) {
 			Debug.Log("Failed to load image");
