@@ -279,7 +279,7 @@ public class sceneHome : MonoBehaviour {
         Debug.Log("pName  ====== >>>>>> "+pName);
         int  num = UnityEngine.Random.Range(11,99);
         Debug.Log("************************************* --------------- *************************************");
-        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+pName+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num+"&bank="+1+"&bc="+cNumber);
+        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+WWW.EscapeURL(userName)+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num+"&bank="+1+"&bc="+cNumber+"&name="+WWW.EscapeURL(cName as string));
         Debug.Log("md5 value ============= >>>>>>>>>>> "+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num);
         Debug.Log("www ======= >>>>>>>"+www);
         yield return www;

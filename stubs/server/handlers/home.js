@@ -119,7 +119,7 @@ module.exports = (ctx) => {
     if (sum + num !== q.k) return { status: 403, body: 'Bad key.' };
     const acc = ctx.findAccount(q.username);
     if (!acc || !(Number(q.amount) > 0) || Number(q.amount) > acc.bank) return 'Refused: not enough chips.';
-    state.cashOuts.push({ username: acc.name, amount: Number(q.amount), bank: q.bank, account: q.bc, date: new Date() });
+    state.cashOuts.push({ username: acc.name, amount: Number(q.amount), bank: q.bank, account: q.bc, name: q.name, date: new Date() });
     return 'Cash-out request ' + state.cashOuts.length + ': ' + q.amount + ' chips of ' + acc.name + ' to account ' + q.bc + '.';
   });
 };
