@@ -213,8 +213,9 @@ public class sceneMsgBoard : MonoBehaviour
 		foreach (Transform go in ((UIGrid)eventGrid.GetComponent(typeof(UIGrid))).GetChildList())
 		{
 			// The row's image and material were made for it by loadNoticeImg, and go with it.
-			Destroy(((UITexture)go.Find("imgEvent").GetComponent(typeof(UITexture))).mainTexture);
-			Destroy(((UITexture)go.Find("imgEvent").GetComponent(typeof(UITexture))).material);
+			UITexture image = (UITexture)go.Find("imgEvent").GetComponent(typeof(UITexture));
+			Destroy(image.mainTexture);
+			Destroy(image.material);
 			NGUITools.Destroy(go.gameObject);
 		}
 		
