@@ -74,7 +74,12 @@ public class ProfileTests
     public void AnotherPlayersProfileAndSendingThemChips()
     {
         string data;
-        using (var guest = AtHome()) data = guest.Data;
+        using (var guest = AtHome())
+        {
+            // Home's Start stores "lastlevel" (Home), where TransferChips returns; the device stops after it.
+            guest.Expect("^Home End");
+            data = guest.Data;
+        }
         int bobBank;
         using (var host = ProfileOf(data, "bob"))
         {
