@@ -47,7 +47,7 @@ public class Poker : MonoBehaviour
 
         // First call with no stored uid creates one and saves it, so later calls and the translate
         // requests reuse the same id.
-        if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(this.uid, string.Empty))
+        if (object.Equals(this.uid, string.Empty))
         {
             this.uid = Guid.NewGuid().ToString();
 
@@ -57,9 +57,9 @@ public class Poker : MonoBehaviour
         // Query shape: server + args + "&uid=" + uid + "&dealerKey=" + key. The server setting
         // must end where args can follow, and args must already start the query string (args are
         // not escaped here).
-        String url = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(this.server.ToString(), args), "&uid="), this.uid.ToString()), "&dealerKey="), this.key.ToString());
+        String url = this.server.ToString() + args + "&uid=" + this.uid.ToString() + "&dealerKey=" + this.key.ToString();
 
-        Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("API => ", HideKey(url)));
+        Debug.Log("API => " + HideKey(url));
 
         WWW www = new WWW(url);
 
@@ -71,7 +71,7 @@ public class Poker : MonoBehaviour
             this.data = www.text;
         else
         {
-            Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("WWW Error: ", www.error));
+            Debug.Log("WWW Error: " + www.error);
 
             // On failure data becomes the boolean false instead of a string; callers must check
             // its type before treating it as text.
@@ -145,20 +145,20 @@ public class Poker : MonoBehaviour
 
                 // prefKey still holds the previous label's key at this point, so this log shows
                 // the earlier key, not this label's.
-                Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Translate: ", prefKey), " TEXT "), text));
+                Debug.Log("Translate: " + prefKey + " TEXT " + text);
 
                 // Cache key is language, "-", text with spaces as underscores, upper-cased: "fr"
                 // and "Play now" give "fr-PLAY_NOW". Labels with the same text share one cached
                 // translation.
-                prefKey = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(lang, "-"), text.Replace(" ", "_").ToUpper());
+                prefKey = lang + "-" + text.Replace(" ", "_").ToUpper();
 
                 if (!PlayerPrefs.HasKey(prefKey))
                 {
-                    Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Key ", prefKey));
+                    Debug.Log("Key " + prefKey);
 
-                    Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("String ", text));
+                    Debug.Log("String " + text);
 
-                    string url = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(this.server.ToString(), "translate.php?type=interface&tl="), lang), "&t="), WWW.EscapeURL(text)), "&uid="), this.uid.ToString()), "&dealerKey="), this.key.ToString());
+                    string url = this.server.ToString() + "translate.php?type=interface&tl=" + lang + "&t=" + WWW.EscapeURL(text) + "&uid=" + this.uid.ToString() + "&dealerKey=" + this.key.ToString();
 
                     Debug.Log(HideKey(url));
 
@@ -170,7 +170,7 @@ public class Poker : MonoBehaviour
 
                     if (www.error == null)
                     {
-                        Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Translated: ", prefKey), " TEXT "), www.text));
+                        Debug.Log("Translated: " + prefKey + " TEXT " + www.text);
 
                         // Only successful replies are cached; on error the label keeps its text
                         // and the next run tries again.
@@ -182,14 +182,14 @@ public class Poker : MonoBehaviour
                     {
                         Debug.Log(HideKey(url));
 
-                        Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("WWW Error: ", www.error));
+                        Debug.Log("WWW Error: " + www.error);
 
                         ((UILabel) objects[i].GetComponent(typeof(UILabel))).text = text;
                     }
                 }
                 else
                 {
-                    Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Exists: ", prefKey));
+                    Debug.Log("Exists: " + prefKey);
 
                     ((UILabel) objects[i].GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString(prefKey);
                 }
@@ -211,18 +211,18 @@ public class Poker : MonoBehaviour
 
         // Same key format as ApplyLang, so a dynamic string and an interface label with the same
         // text share a cache entry.
-        String prefKey = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(lang, "-"), langString.Replace(" ", "_").ToUpper());
+        String prefKey = lang + "-" + langString.Replace(" ", "_").ToUpper();
 
         // Field must name an existing object with a UILabel in every branch.
         if (lang == "en")
             ((UILabel) GameObject.Find(Field).GetComponent(typeof(UILabel))).text = langString;
         else if (!PlayerPrefs.HasKey(prefKey))
         {
-            Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("Key ", prefKey));
+            Debug.Log("Key " + prefKey);
 
-            Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("String ", langString));
+            Debug.Log("String " + langString);
 
-            string url = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(this.server.ToString(), "translate.php?type=dynamic&tl="), lang), "&t="), WWW.EscapeURL(langString)), "&uid="), this.uid.ToString()), "&dealerKey="), this.key.ToString());
+            string url = this.server.ToString() + "translate.php?type=dynamic&tl=" + lang + "&t=" + WWW.EscapeURL(langString) + "&uid=" + this.uid.ToString() + "&dealerKey=" + this.key.ToString();
 
             Debug.Log(HideKey(url));
 
@@ -232,7 +232,7 @@ public class Poker : MonoBehaviour
 
             if (www.error == null)
             {
-                Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Translated: ", prefKey), " TEXT "), www.text), " FIELD "), Field));
+                Debug.Log("Translated: " + prefKey + " TEXT " + www.text + " FIELD " + Field);
                 //apply translated data
                 ((UILabel) GameObject.Find(Field).GetComponent(typeof(UILabel))).text = www.text;
 
@@ -242,7 +242,7 @@ public class Poker : MonoBehaviour
             {
                 Debug.Log(HideKey(url));
 
-                Debug.Log(Boo.Lang.Runtime.RuntimeServices.op_Addition("WWW Error: ", www.error));
+                Debug.Log("WWW Error: " + www.error);
 
                 //show original data by default
 
@@ -263,28 +263,28 @@ public class Poker : MonoBehaviour
         int tens = i % 100;
 
         if (remainder == 1 && tens != 11)
-            return Boo.Lang.Runtime.RuntimeServices.op_Addition(i, "st");
+            return i + "st";
         else
         {
             if (remainder == 2 && tens != 12)
-                return Boo.Lang.Runtime.RuntimeServices.op_Addition(i, "nd");
+                return i + "nd";
             else
             {
 
                 if (remainder == 3 && tens != 13)
-                    return Boo.Lang.Runtime.RuntimeServices.op_Addition(i, "rd");
+                    return i + "rd";
             }
         }
 
         // Zero and negative numbers whose remainder is not 1, 2 or 3 end here, e.g. 0 gives "0th".
-        return Boo.Lang.Runtime.RuntimeServices.op_Addition(i, "th");
+        return i + "th";
     }
 
     public virtual IEnumerator loadAvatar(GameObject pnlPlayer, string avatar)
     {
         Texture2D tex = default(Texture2D);
 
-        ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+        ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
 
         string url = String.Empty;
 
@@ -296,9 +296,9 @@ public class Poker : MonoBehaviour
         else
         {
             if (avatar.IndexOf(".jpg") > 0)
-                url = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
+                url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
             else
-                url = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("https://graph.facebook.com/", avatar), "/picture?type=large");
+                url = "https://graph.facebook.com/" + avatar + "/picture?type=large";
         }
 
         Debug.Log(url);
@@ -316,7 +316,7 @@ public class Poker : MonoBehaviour
             Debug.Log("Failed to load image");    
         }
         
-        ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = tex;
+        ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 
         // The mask image must be in a Resources folder under this name; if Resources.Load finds
         // nothing, mask is null.
@@ -333,18 +333,18 @@ public class Poker : MonoBehaviour
             if (tex != null)
                 material.mainTexture = tex;
             else
-                ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
 
             if (avatar == string.Empty)
-                ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
+                ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
             
             // The shader must define a "_Mask" texture property for the mask to apply.
             material.SetTexture("_Mask", mask);
 
             // The material that an earlier call made for this picture is freed as this one replaces it.
-            Destroy(((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).material);
+            Destroy(((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).material);
 
-            ((UITexture) GameObject.Find(Boo.Lang.Runtime.RuntimeServices.op_Addition(pnlPlayer.name, "/pnlFrame/imgAvatar")).GetComponent(typeof(UITexture))).material = material;
+            ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).material = material;
         }
     }
 
