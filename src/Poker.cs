@@ -65,7 +65,7 @@ public class Poker : MonoBehaviour
 
         // Caller must run this as a coroutine and read data only after it finishes; until then
         // data keeps the previous result.
-        yield return(object) www;
+        yield return www;
 
         if (String.IsNullOrEmpty(www.error))
             this.data = www.text;
@@ -128,19 +128,19 @@ public class Poker : MonoBehaviour
         // must carry a UILabel, or the cast below fails.
         var objects = Resources.FindObjectsOfTypeAll<GameObject>();
 
-        for (int length = ((System.Array) objects).Length; i < length; i++)
+        for (int length = objects.Length; i < length; i++)
         {
             // Destroyed objects compare false through Unity's bool operator and are skipped.
             if (!objects[i])
                 continue;
 
-            if ((objects[i].name.Contains("lbl") || (objects[i].name.Contains("Label"))))
+            if (objects[i].name.Contains("lbl") || objects[i].name.Contains("Label"))
             {
                 text = ((UILabel) objects[i].GetComponent(typeof(UILabel))).text;
 
                 // Skips labels holding "$", empty text, or "Ã". Sending such text would cache a
                 // key built from it.
-                if (text.Contains("$") || text.ToString() == string.Empty || text.Contains("Ã"))
+                if (text.Contains("$") || text == string.Empty || text.Contains("Ã"))
                     continue;
 
                 // prefKey still holds the previous label's key at this point, so this log shows
@@ -166,7 +166,7 @@ public class Poker : MonoBehaviour
 
                     // One request at a time; each untranslated label waits for the previous reply,
                     // so first runs in a new language take one round trip per label.
-                    yield return(object) www;
+                    yield return www;
 
                     if (www.error == null)
                     {
@@ -228,7 +228,7 @@ public class Poker : MonoBehaviour
 
             WWW www = new WWW(url);
 
-            yield return(object) www;
+            yield return www;
 
             if (www.error == null)
             {
@@ -282,7 +282,7 @@ public class Poker : MonoBehaviour
 
     public virtual IEnumerator loadAvatar(GameObject pnlPlayer, string avatar)
     {
-        Texture2D tex = default(Texture2D);
+        Texture2D tex = null;
 
         ((UITexture) GameObject.Find(pnlPlayer.name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D) Resources.Load("fail_pic", typeof(Texture2D));
 
@@ -326,7 +326,7 @@ public class Poker : MonoBehaviour
 
         // Without the MaskedTexture shader the picture is shown unmasked and no material is
         // assigned.
-        if ((shader != null))
+        if (shader != null)
         {
             Material material = new Material(shader);
 
