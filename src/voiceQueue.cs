@@ -6,12 +6,12 @@ using System;
 [System.Serializable]
 public class voiceQueue : MonoBehaviour
 {
-	public Queue<queueItem> rh;
+	public Queue<queueItem> queue;
 	public bool processFlag;
 	public AudioSource aud;
 	public int curNo;
 
-	public voiceQueue() => rh = new Queue<queueItem>();
+	public voiceQueue() => queue = new Queue<queueItem>();
 
 	public void Start() => aud = (AudioSource)GameObject.Find("UI Root").GetComponent(typeof(AudioSource));
 
@@ -22,7 +22,7 @@ public class voiceQueue : MonoBehaviour
 		item.timeTag = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(time);
 		item.pos = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos);
 		Debug.Log(item.username + " " + item.timeTag + " " + item.pos);
-		rh.Enqueue(item);
+		queue.Enqueue(item);
 		if (!processFlag)
 			StartCoroutine(playVoice());
 	}
@@ -32,12 +32,12 @@ public class voiceQueue : MonoBehaviour
 		processFlag = true;
 		try
 		{
-			while (rh.Count > 0)
+			while (queue.Count > 0)
 			{
-				queueItem voice = rh.Dequeue();
+				queueItem voice = queue.Dequeue();
 				if (voice.username == PlayerPrefs.GetString("playerName") || PlayerPrefs.GetInt("PlayerVoice") == 1 || ((UISprite)((scenePoker)GameObject.Find("UI Root").GetComponent(typeof(scenePoker))).playerPanel[voice.pos - 1].transform.Find("btnMute").GetComponent(typeof(UISprite))).spriteName == "notice_off")
 				{
-					if (rh.Count == 0)
+					if (queue.Count == 0)
 						processFlag = false;
 				}
 				else
@@ -68,13 +68,13 @@ public class voiceQueue : MonoBehaviour
 						((UISprite)((scenePoker)GameObject.Find("UI Root").GetComponent(typeof(scenePoker))).playerPanel[voice.pos - 1].transform.Find("talking").GetComponent(typeof(UISprite))).alpha = 0;
 						aud.Stop();
 						System.IO.File.Delete(filepath);
-						if (rh.Count == 0)
+						if (queue.Count == 0)
 							processFlag = false;
 					}
 					else
 					{
 						Debug.Log("WWW Error: " + www.error);
-						if (rh.Count == 0)
+						if (queue.Count == 0)
 							processFlag = false;
 					}
 				}
