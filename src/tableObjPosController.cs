@@ -62,7 +62,7 @@ public class tableObjPosController : MonoBehaviour
                 TweenPosition.Begin(gameObject, 0.4f, new Vector3(GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().x, GameObject.Find("btnSit" + i).GetComponent<tableObjPosController>().y, 0));
         }
 
-        this.setRelativePos();
+        setRelativePos();
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public class tableObjPosController : MonoBehaviour
         }
 
         tarPos = -1;
-        this.setRelativePos();
+        setRelativePos();
     }
 
     /// <summary>
@@ -122,8 +122,7 @@ public class tableObjPosController : MonoBehaviour
 
         // Offsets differ for each seat so the cards and action marker point toward the table
         // centre; the gift offset is the same for every seat.
-        int n = seatIndex;
-        if (n == 0)
+        if (seatIndex == 0)
         {
             // card1
             card1x = xx - 60;
@@ -135,7 +134,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 1)
+        else if (seatIndex == 1)
         {
             // card1
             card1x = xx - 84;
@@ -147,7 +146,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 2)
+        else if (seatIndex == 2)
         {
             // card1
             card1x = xx - 108;
@@ -159,7 +158,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 3)
+        else if (seatIndex == 3)
         {
             // card1
             card1x = xx - 50;
@@ -171,7 +170,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 4)
+        else if (seatIndex == 4)
         {
             // card1
             card1x = xx - 68;
@@ -183,7 +182,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 5)
+        else if (seatIndex == 5)
         {
             // card1
             card1x = xx + 34;
@@ -195,7 +194,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 6)
+        else if (seatIndex == 6)
         {
             // card1
             card1x = xx + 96;
@@ -207,7 +206,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 7)
+        else if (seatIndex == 7)
         {
             // card1
             card1x = xx + 68;
@@ -219,7 +218,7 @@ public class tableObjPosController : MonoBehaviour
             giftx = xx - 57;
             gifty = yy - 15;
         }
-        else if (n == 8)
+        else if (seatIndex == 8)
         {
             // card1
             card1x = xx - 32;
