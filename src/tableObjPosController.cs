@@ -104,19 +104,19 @@ public class tableObjPosController : MonoBehaviour
         {
             if (pos == 1 || pos == 3 || pos == 5 || pos == 7) return;
         }
-        int xx;
-        int yy;
+        int seatX;
+        int seatY;
         int seatIndex;
         if (tarPos == -1)
         {
-            xx = x;
-            yy = y;
+            seatX = x;
+            seatY = y;
             seatIndex = pos;
         }
         else
         {
-            xx = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().x;
-            yy = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().y;
+            seatX = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().x;
+            seatY = GameObject.Find("btnSit" + tarPos).GetComponent<tableObjPosController>().y;
             seatIndex = tarPos;
         }
 
@@ -125,110 +125,110 @@ public class tableObjPosController : MonoBehaviour
         if (seatIndex == 0)
         {
             // card1
-            card1x = xx - 60;
-            card1y = yy - 81;
+            card1x = seatX - 60;
+            card1y = seatY - 81;
             // action
-            actionx = xx - 76;
-            actiony = yy - 117;
+            actionx = seatX - 76;
+            actiony = seatY - 117;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 1)
         {
             // card1
-            card1x = xx - 84;
-            card1y = yy - 63;
+            card1x = seatX - 84;
+            card1y = seatY - 63;
             // action
-            actionx = xx - 100;
-            actiony = yy - 109;
+            actionx = seatX - 100;
+            actiony = seatY - 109;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 2)
         {
             // card1
-            card1x = xx - 108;
-            card1y = yy + 13;
+            card1x = seatX - 108;
+            card1y = seatY + 13;
             // action
-            actionx = xx - 177;
-            actiony = yy - 45;
+            actionx = seatX - 177;
+            actiony = seatY - 45;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 3)
         {
             // card1
-            card1x = xx - 50;
-            card1y = yy + 80;
+            card1x = seatX - 50;
+            card1y = seatY + 80;
             // action
-            actionx = xx - 151;
-            actiony = yy + 57;
+            actionx = seatX - 151;
+            actiony = seatY + 57;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 4)
         {
             // card1
-            card1x = xx - 68;
-            card1y = yy + 80;
+            card1x = seatX - 68;
+            card1y = seatY + 80;
             // action
-            actionx = xx + 109;
-            actiony = yy + 33;
+            actionx = seatX + 109;
+            actiony = seatY + 33;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 5)
         {
             // card1
-            card1x = xx + 34;
-            card1y = yy + 72;
+            card1x = seatX + 34;
+            card1y = seatY + 72;
             // action
-            actionx = xx + 68;
-            actiony = yy + 50;
+            actionx = seatX + 68;
+            actiony = seatY + 50;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 6)
         {
             // card1
-            card1x = xx + 96;
-            card1y = yy - 1;
+            card1x = seatX + 96;
+            card1y = seatY - 1;
             // action
-            actionx = xx + 104;
-            actiony = yy - 40;
+            actionx = seatX + 104;
+            actiony = seatY - 40;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 7)
         {
             // card1
-            card1x = xx + 68;
-            card1y = yy - 76;
+            card1x = seatX + 68;
+            card1y = seatY - 76;
             // action
-            actionx = xx + 45;
-            actiony = yy - 110;
+            actionx = seatX + 45;
+            actiony = seatY - 110;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
         else if (seatIndex == 8)
         {
             // card1
-            card1x = xx - 32;
-            card1y = yy - 92;
+            card1x = seatX - 32;
+            card1y = seatY - 92;
             // action
-            actionx = xx + 23;
-            actiony = yy - 116;
+            actionx = seatX + 23;
+            actiony = seatY - 116;
             // gift
-            giftx = xx - 57;
-            gifty = yy - 15;
+            giftx = seatX - 57;
+            gifty = seatY - 15;
         }
 
         // The second card sits 10 units to the right of the first, at the same height.
