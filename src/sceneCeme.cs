@@ -50,7 +50,7 @@ public class sceneCeme : MonoBehaviour
     // gameID is fixed at 1 here; the gameID field below is serialized from it, and changing one
     // without the other would send a stale value.
     this.gameID = 1;
-    this.usr.AddField(nameof (gameID), this.gameID);
+    this.usr.AddField("gameID", this.gameID);
     this.usr.AddField("game", "ceme");
   }
 
@@ -85,15 +85,11 @@ public class sceneCeme : MonoBehaviour
     // Each clone is nudged 0.2 right and 0.1 down in world units from its seat button's position.
     for (int index = 1; index < 9; ++index)
     {
-      double num1 = (double) this.playerPanel[index].GetComponent<UIPanel>().transform.position.x + 0.200000002980232;
       Vector3 position1 = this.playerPanel[index].GetComponent<UIPanel>().transform.position;
-      float num2 = (float) num1;
-      position1.x = num2;
+      position1.x = this.playerPanel[index].GetComponent<UIPanel>().transform.position.x + 0.2f;
       this.playerPanel[index].GetComponent<UIPanel>().transform.position = position1;
-      double num3 = (double) this.playerPanel[index].GetComponent<UIPanel>().transform.position.y - 0.100000001490116;
       Vector3 position2 = this.playerPanel[index].GetComponent<UIPanel>().transform.position;
-      float num4 = (float) num3;
-      position2.y = num4;
+      position2.y = this.playerPanel[index].GetComponent<UIPanel>().transform.position.y - 0.1f;
       this.playerPanel[index].GetComponent<UIPanel>().transform.position = position2;
     }
     UIEventListener.Get(GameObject.Find("btnSit1")).onClick = go => this.btnSit1();
@@ -104,15 +100,14 @@ public class sceneCeme : MonoBehaviour
     UIEventListener.Get(GameObject.Find("btnSit6")).onClick = go => this.btnSit6();
     UIEventListener.Get(GameObject.Find("btnSit7")).onClick = go => this.btnSit7();
     UIEventListener.Get(GameObject.Find("btnSit8")).onClick = go => this.btnSit8();
-    GameObject gameObject = GameObject.Find("SocketIO");
-    this.socket = (SocketIOComponent) gameObject.GetComponent("SocketIOComponent");
-    this.socket.On("open", new Action<SocketIO.SocketIOEvent>(this.TestOpen));
-    this.socket.On("gotPoker", new Action<SocketIO.SocketIOEvent>(this.gotPoker));
-    this.socket.On("gotChat", new Action<SocketIO.SocketIOEvent>(this.gotChat));
-    this.socket.On("gotRank", new Action<SocketIO.SocketIOEvent>(this.gotRank));
-    this.socket.On("gotJoinGame", new Action<SocketIO.SocketIOEvent>(this.gotJoinGame));
-    this.socket.On("error", new Action<SocketIO.SocketIOEvent>(this.TestError));
-    this.socket.On("close", new Action<SocketIO.SocketIOEvent>(this.TestClose));
+    this.socket = (SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent");
+    this.socket.On("open", this.TestOpen);
+    this.socket.On("gotPoker", this.gotPoker);
+    this.socket.On("gotChat", this.gotChat);
+    this.socket.On("gotRank", this.gotRank);
+    this.socket.On("gotJoinGame", this.gotJoinGame);
+    this.socket.On("error", this.TestError);
+    this.socket.On("close", this.TestClose);
     // sid may not be assigned yet on the first frame, which is why TestOpen sets it again and
     // repeats the sync.
     this.usr.SetField("socketId", this.socket.sid);
@@ -124,7 +119,7 @@ public class sceneCeme : MonoBehaviour
     // Runs on each (re)connect so the server gets the current socket id and a fresh table state.
     this.usr.SetField("socketId", this.socket.sid);
     this.socket.Emit("get_sync", this.usr);
-    Debug.Log((object) ("[SocketIO] Open received: " + e.name + " " + (object) e.data));
+    Debug.Log("[SocketIO] Open received: " + e.name + " " + e.data);
   }
 
   public virtual void gotPoker(SocketIO.SocketIOEvent e)
@@ -132,14 +127,14 @@ public class sceneCeme : MonoBehaviour
     this.pollServerResponse(e.data);
   }
 
-  public virtual void sitoutRsp(SocketIO.SocketIOEvent e) => Debug.Log((object) ("[SocketIO] sitoutRsp received: " + e.name + " " + (object) e.data));
+  public virtual void sitoutRsp(SocketIO.SocketIOEvent e) => Debug.Log("[SocketIO] sitoutRsp received: " + e.name + " " + e.data);
 
   public virtual void gotChat(SocketIO.SocketIOEvent e)
   {
-    Debug.Log((object) ("[SocketIO] gotChat received: " + e.name + " " + (object) e.data));
+    Debug.Log("[SocketIO] gotChat received: " + e.name + " " + e.data);
   }
 
-  public virtual void tableNotice(SocketIO.SocketIOEvent e) => Debug.Log((object) ("[SocketIO] tableNotice received: " + e.name + " " + (object) e.data));
+  public virtual void tableNotice(SocketIO.SocketIOEvent e) => Debug.Log("[SocketIO] tableNotice received: " + e.name + " " + e.data);
 
   public virtual void gotRank(SocketIO.SocketIOEvent e)
   {
@@ -147,17 +142,17 @@ public class sceneCeme : MonoBehaviour
 
   public virtual void gotJoinGame(SocketIO.SocketIOEvent e)
   {
-    Debug.Log((object) ("[SocketIO] gotJoinGame received: " + e.name + " " + (object) e.data));
+    Debug.Log("[SocketIO] gotJoinGame received: " + e.name + " " + e.data);
   }
 
   public virtual void gotPlayerMove(SocketIO.SocketIOEvent e)
   {
-    Debug.Log((object) ("[SocketIO] Move received: " + e.name + " " + (object) e.data));
+    Debug.Log("[SocketIO] Move received: " + e.name + " " + e.data);
   }
 
   public virtual void gotHeartbeat(SocketIO.SocketIOEvent e)
   {
-    Debug.Log((object) ("[SocketIO] gotHeartbeat: " + e.name + " " + (object) e.data));
+    Debug.Log("[SocketIO] gotHeartbeat: " + e.name + " " + e.data);
     // Only gotHeartbeat starts HeartBeat, and each call schedules one get_heartbeat after 45
     // seconds.
     this.StartCoroutine(HeartBeat(45));
@@ -165,42 +160,42 @@ public class sceneCeme : MonoBehaviour
 
   public virtual IEnumerator HeartBeat(int waitTime)
   {
-    yield return new WaitForSeconds((float) waitTime);
+    yield return new WaitForSeconds(waitTime);
     this.socket.Emit("get_heartbeat", this.usr);
   }
 
   public virtual void TestError(SocketIO.SocketIOEvent e)
   {
-    Debug.Log((object) ("[SocketIO] Error received: " + e.name + " " + (object) e.data));
-    Debug.Log((object) e);
+    Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
+    Debug.Log(e);
   }
 
-  public virtual void TestClose(SocketIO.SocketIOEvent e) => Debug.Log((object) ("[SocketIO] Close received: " + e.name + " " + (object) e.data));
+  public virtual void TestClose(SocketIO.SocketIOEvent e) => Debug.Log("[SocketIO] Close received: " + e.name + " " + e.data);
 
   public virtual void pollServerResponse(JSONObject data)
   {
     // A null or empty payload is dropped before any key is read.
-    if (!(bool) data)
+    if (!data)
       return;
-    Debug.Log((object) data);
+    Debug.Log(data);
     try
     {
       // The indexers throw when a key is missing; the catch below logs the error instead of
       // letting the socket callback fail.
-      Debug.Log((object) ("Hand => " + data["hand"].str));
+      Debug.Log("Hand => " + data["hand"].str);
       string str = data["hand"].str;
       switch (str)
       {
         // Hand "5" is the only stage that shows the controls; stages empty and "1" to "4" sync
         // seats but hide them.
         case "5":
-          Debug.Log((object) "Hand 5");
+          Debug.Log("Hand 5");
           this.checkGameState(data);
           this.showControls(1f);
           break;
         default:
           // Any other hand value leaves both seats and controls untouched.
-          if (!(str == string.Empty) && !(str == "1") && !(str == "2") && !(str == "3") && !(str == "4"))
+          if (str != string.Empty && str != "1" && str != "2" && str != "3" && str != "4")
             break;
           this.checkGameState(data);
           this.showControls(0.0f);
@@ -209,7 +204,7 @@ public class sceneCeme : MonoBehaviour
     }
     catch (Exception ex)
     {
-      Debug.Log((object) ("ERROR: " + (object) ex));
+      Debug.Log("ERROR: " + ex);
     }
   }
 
@@ -223,19 +218,19 @@ public class sceneCeme : MonoBehaviour
     int index1 = 1;
     for (int index2 = 1; index2 <= 8; ++index2)
     {
-      Debug.Log((object) ("Player " + (object) index2 + " => " + data["p" + (object) index2 + "name"].str));
+      Debug.Log("Player " + index2 + " => " + data["p" + index2 + "name"].str);
       // The seat whose number equals "dealer" is drawn on panel 1 and seat 1 on the dealer's panel;
       // every other seat uses its own panel. Example: with dealer "3", seat 3 writes to panel 1.
-      index1 = !(data["dealer"].str == index2.ToString()) ? (index2 == 1 && data["dealer"].str != string.Empty ? int.Parse(data["dealer"].str) : index2) : 1;
-      if (!(data["p" + (object) index2 + "name"].str == string.Empty))
+      index1 = data["dealer"].str != index2.ToString() ? (index2 == 1 && data["dealer"].str != string.Empty ? int.Parse(data["dealer"].str) : index2) : 1;
+      if (data["p" + index2 + "name"].str != string.Empty)
       {
         // Panels are rewritten only when the name changes, so a new pot for the same player does
         // not update lblBank.
-        if (!(data["p" + (object) index2 + "name"].str == this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text))
+        if (data["p" + index2 + "name"].str != this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text)
         {
-          this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = data["p" + (object) index2 + "name"].str;
-          this.playerPanel[index1].transform.Find("lblBank").GetComponent<UILabel>().text = this.poker.CurrencyFormatString(data["p" + (object) index2 + "pot"].str);
-          this.StartCoroutine(this.poker.loadAvatar(this.playerPanel[index1], data["p" + (object) index2 + "avatar"].str));
+          this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = data["p" + index2 + "name"].str;
+          this.playerPanel[index1].transform.Find("lblBank").GetComponent<UILabel>().text = this.poker.CurrencyFormatString(data["p" + index2 + "pot"].str);
+          this.StartCoroutine(this.poker.loadAvatar(this.playerPanel[index1], data["p" + index2 + "avatar"].str));
           // A later empty name hides the panel again through the branch below.
           this.playerPanel[index1].GetComponent<UIPanel>().alpha = 1f;
         }
@@ -267,21 +262,21 @@ public class sceneCeme : MonoBehaviour
     pnlPlayer.transform.Find("pnlFrame/imgFold").GetComponent<UISprite>().alpha = 0.0f;
   }
 
-  public virtual void btnSit1() => this.btnSit((object) 1);
+  public virtual void btnSit1() => this.btnSit(1);
 
-  public virtual void btnSit2() => this.btnSit((object) 2);
+  public virtual void btnSit2() => this.btnSit(2);
 
-  public virtual void btnSit3() => this.btnSit((object) 3);
+  public virtual void btnSit3() => this.btnSit(3);
 
-  public virtual void btnSit4() => this.btnSit((object) 4);
+  public virtual void btnSit4() => this.btnSit(4);
 
-  public virtual void btnSit5() => this.btnSit((object) 5);
+  public virtual void btnSit5() => this.btnSit(5);
 
-  public virtual void btnSit6() => this.btnSit((object) 6);
+  public virtual void btnSit6() => this.btnSit(6);
 
-  public virtual void btnSit7() => this.btnSit((object) 7);
+  public virtual void btnSit7() => this.btnSit(7);
 
-  public virtual void btnSit8() => this.btnSit((object) 8);
+  public virtual void btnSit8() => this.btnSit(8);
 
   /// <summary>
   /// pos is a boxed int from 1 to 8; the object.Equals checks against clickPos and myPos - 1
@@ -317,7 +312,7 @@ public class sceneCeme : MonoBehaviour
         PlayerPrefs.SetString("playerProfile", GameObject.Find(this.playerPanel[(int) pos].name + "/pnlFrame/lblName").GetComponent<UILabel>().text);
       // Avatar alpha 1 means closed: the click hides the avatar and shows the controls; any other
       // alpha closes them again.
-      if ((double) GameObject.Find(this.playerPanel[(int) pos].name + "/pnlFrame/imgAvatar").GetComponent<UITexture>().alpha == 1.0)
+      if (GameObject.Find(this.playerPanel[(int) pos].name + "/pnlFrame/imgAvatar").GetComponent<UITexture>().alpha == 1f)
       {
         GameObject.Find(this.playerPanel[(int) pos].name + "/pnlFrame/imgAvatar").GetComponent<UITexture>().alpha = 0.0f;
         GameObject.Find(this.playerPanel[(int) pos].name + "/btnProfile").GetComponent<UIButton>().isEnabled = true;
