@@ -183,8 +183,8 @@ public class sceneCeme : MonoBehaviour
       // The indexers throw when a key is missing; the catch below logs the error instead of
       // letting the socket callback fail.
       Debug.Log("Hand => " + data["hand"].str);
-      string str = data["hand"].str;
-      switch (str)
+      string hand = data["hand"].str;
+      switch (hand)
       {
         // Hand "5" is the only stage that shows the controls; stages empty and "1" to "4" sync
         // seats but hide them.
@@ -195,7 +195,7 @@ public class sceneCeme : MonoBehaviour
           break;
         default:
           // Any other hand value leaves both seats and controls untouched.
-          if (str != string.Empty && str != "1" && str != "2" && str != "3" && str != "4")
+          if (hand != string.Empty && hand != "1" && hand != "2" && hand != "3" && hand != "4")
             break;
           this.checkGameState(data);
           this.showControls(0.0f);
@@ -215,30 +215,30 @@ public class sceneCeme : MonoBehaviour
   /// </summary>
   public virtual void checkGameState(JSONObject data)
   {
-    int index1 = 1;
-    for (int index2 = 1; index2 <= 8; ++index2)
+    int panel = 1;
+    for (int seat = 1; seat <= 8; ++seat)
     {
-      Debug.Log("Player " + index2 + " => " + data["p" + index2 + "name"].str);
+      Debug.Log("Player " + seat + " => " + data["p" + seat + "name"].str);
       // The seat whose number equals "dealer" is drawn on panel 1 and seat 1 on the dealer's panel;
       // every other seat uses its own panel. Example: with dealer "3", seat 3 writes to panel 1.
-      index1 = data["dealer"].str != index2.ToString() ? (index2 == 1 && data["dealer"].str != string.Empty ? int.Parse(data["dealer"].str) : index2) : 1;
-      if (data["p" + index2 + "name"].str != string.Empty)
+      panel = data["dealer"].str != seat.ToString() ? (seat == 1 && data["dealer"].str != string.Empty ? int.Parse(data["dealer"].str) : seat) : 1;
+      if (data["p" + seat + "name"].str != string.Empty)
       {
         // Panels are rewritten only when the name changes, so a new pot for the same player does
         // not update lblBank.
-        if (data["p" + index2 + "name"].str != this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text)
+        if (data["p" + seat + "name"].str != this.playerPanel[panel].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text)
         {
-          this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = data["p" + index2 + "name"].str;
-          this.playerPanel[index1].transform.Find("lblBank").GetComponent<UILabel>().text = this.poker.CurrencyFormatString(data["p" + index2 + "pot"].str);
-          this.StartCoroutine(this.poker.loadAvatar(this.playerPanel[index1], data["p" + index2 + "avatar"].str));
+          this.playerPanel[panel].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = data["p" + seat + "name"].str;
+          this.playerPanel[panel].transform.Find("lblBank").GetComponent<UILabel>().text = this.poker.CurrencyFormatString(data["p" + seat + "pot"].str);
+          this.StartCoroutine(this.poker.loadAvatar(this.playerPanel[panel], data["p" + seat + "avatar"].str));
           // A later empty name hides the panel again through the branch below.
-          this.playerPanel[index1].GetComponent<UIPanel>().alpha = 1f;
+          this.playerPanel[panel].GetComponent<UIPanel>().alpha = 1f;
         }
       }
-      else if (this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text != string.Empty)
+      else if (this.playerPanel[panel].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text != string.Empty)
       {
-        this.playerPanel[index1].GetComponent<UIPanel>().alpha = 0.0f;
-        this.playerPanel[index1].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = string.Empty;
+        this.playerPanel[panel].GetComponent<UIPanel>().alpha = 0.0f;
+        this.playerPanel[panel].transform.Find("pnlFrame/lblName").GetComponent<UILabel>().text = string.Empty;
       }
     }
   }
