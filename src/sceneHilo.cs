@@ -3,7 +3,6 @@ using System.Collections;
 using LitJson;
 using SocketIO;
 using UnityEngine;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 
 [Serializable]
@@ -71,8 +70,7 @@ public class sceneHilo : MonoBehaviour
 
 	public virtual void Start()
 	{
-		var component = GameObject.Find("SocketIO").GetComponent("SocketIOComponent");
-		socket = (SocketIOComponent)component;
+		socket = (SocketIOComponent)GameObject.Find("SocketIO").GetComponent("SocketIOComponent");
 		socket.On("open", TestOpen);
 		socket.On("error", TestError);
 		socket.On("close", TestClose);
@@ -102,8 +100,8 @@ public class sceneHilo : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("btnBuyChips1")).onClick = go => btnBuyENG6();
 		UIEventListener.Get(GameObject.Find("btnCloseBuyChips")).onClick = go => btnCloseBuyChips();
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", PlayerPrefs.GetString("playerName"));
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);
@@ -297,12 +295,11 @@ public class sceneHilo : MonoBehaviour
 	/// culture.
 	/// </summary>
 	public virtual string CurrencyFormat(float number) =>
-		RuntimeServices.op_Addition("$", number.ToString("n0"));
+		"$" + number.ToString("n0");
 
 	public virtual void gotHilo(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotHilo received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotHilo received: " + e.name + " " + e.data);
 		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 0;
 		// e is dereferenced in the log line above, so this check comes after any null access.
 		if (e != null)
@@ -458,9 +455,9 @@ public class sceneHilo : MonoBehaviour
 	{
 		try
 		{
-			Debug.Log(RuntimeServices.op_Addition("Playing Sound ", file));
+			Debug.Log("Playing Sound " + file);
 			AudioClip clip =
-				(AudioClip)Resources.Load(RuntimeServices.op_Addition("Sounds/", file),
+				(AudioClip)Resources.Load("Sounds/" + file,
 					typeof(AudioClip));
 			// A missing clip makes Resources.Load return null; the catch only logs, so sound
 			// errors never stop the game flow.
@@ -468,7 +465,7 @@ public class sceneHilo : MonoBehaviour
 		}
 		catch (Exception ex)
 		{
-			Debug.Log(RuntimeServices.op_Addition("Playing Sound Error: ", ex));
+			Debug.Log("Playing Sound Error: " + ex);
 		}
 	}
 
@@ -478,18 +475,14 @@ public class sceneHilo : MonoBehaviour
 		// is sent.
 		usr.SetField("socketId", socket.sid);
 		socket.Emit("get_sync", usr);
-		Debug.Log(RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Open received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Open received: " + e.name + " " + e.data);
 	}
 
 	public virtual void TestError(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Error received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
 		Debug.Log(e);
 	}
 
-	public virtual void TestClose(SocketIOEvent e) => Debug.Log(
-		RuntimeServices.op_Addition(
-			RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Close received: ", e.name), " "), e.data));
+	public virtual void TestClose(SocketIOEvent e) => Debug.Log("[SocketIO] Close received: " + e.name + " " + e.data);
 }
