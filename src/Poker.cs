@@ -122,13 +122,11 @@ public class Poker : MonoBehaviour
 
         String text = "";
 
-        int i = 0;
-
         // Includes inactive and non-scene objects. Any object whose name contains "lbl" or "Label"
         // must carry a UILabel, or the cast below fails.
         var objects = Resources.FindObjectsOfTypeAll<GameObject>();
 
-        for (int length = objects.Length; i < length; i++)
+        for (int i = 0; i < objects.Length; i++)
         {
             // Destroyed objects compare false through Unity's bool operator and are skipped.
             if (!objects[i])
