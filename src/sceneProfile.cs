@@ -26,19 +26,19 @@ public class sceneProfile : MonoBehaviour
 	
 	public GameObject vCashOut;
 	
-	public int cashAmount = (int)0;
+	public int cashAmount = 0;
 	
 	public virtual void  Awake()
 	{
 		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
 		{
-			((UIButton) ((UIButton) GameObject.Find("btnLogout").GetComponent(typeof(UIButton)))).isEnabled = false;
+			((UIButton) GameObject.Find("btnLogout").GetComponent(typeof(UIButton))).isEnabled = false;
 		}
 		
 		// The scene shows the slider's value in its Percent label, which setCashOutAmount reads.
 		EventDelegate.Add(((UISlider) GameObject.Find("pnlCashOut/cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(((UILabel) GameObject.Find("pnlCashOut/cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).SetCurrentProgress));
-		EventDelegate.Add(((UIProgressBar) (UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashOutAmount));
-		socket = (SocketIOComponent) ((SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent"));
+		EventDelegate.Add(((UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashOutAmount));
+		socket = (SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent");
 		socket.On("open", this.TestOpen);
 		socket.On("error", this.TestError);
 		socket.On("close", this.TestClose);
@@ -51,7 +51,7 @@ public class sceneProfile : MonoBehaviour
 		string[] arr = loadVocab.Split(new char[] {','});
 		string strText = string.Empty;
 		strText = arr[UnityEngine.Random.Range(0, arr.Length)];
-		((UILabel) ((UILabel) GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)))).text = (string) arr[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(arr))];
+		((UILabel) GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel))).text = arr[UnityEngine.Random.Range(0, arr.Length)];
 	}
 	
 	public virtual void  Start()
@@ -81,8 +81,8 @@ public class sceneProfile : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("pnlCashOut/btnCashoutClose")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashoutClose());
 		if (PlayerPrefs.GetString("playerLanguage") != "en" && PlayerPrefs.GetString("playerLanguage") != string.Empty)
 		{
-			((UISprite) ((UISprite) GameObject.Find("btnLanguage").GetComponent(typeof(UISprite)))).spriteName = PlayerPrefs.GetString("playerLanguageIcon");
-			((UILabel) ((UILabel) GameObject.Find("btnLanguage/Static").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerLanguageTitle");
+			((UISprite) GameObject.Find("btnLanguage").GetComponent(typeof(UISprite))).spriteName = PlayerPrefs.GetString("playerLanguageIcon");
+			((UILabel) GameObject.Find("btnLanguage/Static").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerLanguageTitle");
 		}
 		
 		vHistory = GameObject.Find("pnlHistory");
@@ -99,60 +99,60 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  setCashOutAmount()
 	{
-		string cPercent = ((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text;
+		string cPercent = ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text;
 		if (cPercent == "0.10")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "bolomjgui !!!";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "bolomjgui !!!";
 			cashAmount = 0;
 		}
 		else if (cPercent == "0.20")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "20,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "20,000";
 			cashAmount = 20000;
 		}
 		else if (cPercent == "0.30")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "30,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "30,000";
 			cashAmount = 30000;
 		}
 		else if (cPercent == "0.40")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "40,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "40,000";
 			cashAmount = 40000;
 		}
 		else if (cPercent == "0.50")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "50,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "50,000";
 			cashAmount = 50000;
 		}
 		else if (cPercent == "0.60")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "60,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "60,000";
 			cashAmount = 60000;
 		}
 		else if (cPercent == "0.70")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "70,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "70,000";
 			cashAmount = 70000;
 		}
 		else if (cPercent == "0.80")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "80,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "80,000";
 			cashAmount = 80000;
 		}
 		else if (cPercent == "0.90")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "90,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "90,000";
 			cashAmount = 90000;
 		}
 		else if (cPercent == "1.00")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "100,000";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "100,000";
 			cashAmount = 100000;
 		}
 		else if (cPercent == "0.00")
 		{
-			((UILabel) ((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel)))).text = "bolomjgui !!!";
+			((UILabel) vCashOut.transform.Find("cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).text = "bolomjgui !!!";
 			cashAmount = 0;
 		}
 		
@@ -172,18 +172,18 @@ public class sceneProfile : MonoBehaviour
 	{
 		Debug.Log("My cash button clicked ... ");
 		Debug.Log(RuntimeServices.op_Addition("playerName ===== >>>", PlayerPrefs.GetString("playerName")));
-		Debug.Log(RuntimeServices.op_Addition("account number ===== >>>", ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput)))).value));
-		Debug.Log(RuntimeServices.op_Addition("account name ===== >>>", ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput)))).value));
+		Debug.Log(RuntimeServices.op_Addition("account number ===== >>>", ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value));
+		Debug.Log(RuntimeServices.op_Addition("account name ===== >>>", ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value));
 		Debug.Log(RuntimeServices.op_Addition("cashAmount == ", cashAmount));
 		string pName = PlayerPrefs.GetString("playerName");
-		string cNumber = ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput)))).value;
-		string cName = ((UIInput) ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput)))).value;
+		string cNumber = ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value;
+		string cName = ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value;
 		cName = md5functions.Md5Sum("CASHOUT_SECRET_PLACEHOLDER");
 		int len = cNumber.Length;
 		Debug.Log(RuntimeServices.op_Addition("khanbank dansnii urt == ", len));
 		float pAmount = poker.strToFloat(PlayerPrefs.GetString("playerBankAmount"));
 		Debug.Log(RuntimeServices.op_Addition("player bank amount == ", pAmount));
-		if (len == (int)10 && !(pAmount <= cashAmount) && 0 < cashAmount)
+		if (len == 10 && !(pAmount <= cashAmount) && 0 < cashAmount)
 		{
 			StartCoroutine(getPosition(cNumber, cName, pName, cashAmount));
 		}
@@ -229,32 +229,32 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  gotProfile(SocketIOEvent e)
 	{
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotProfile received: ", e.name), " "), e.data));
-		if ((object) e != (object) (null))
+		if (e != null)
 		{
-			JsonData profile = (JsonData) JsonMapper.ToObject(e.data.ToString());
+			JsonData profile = JsonMapper.ToObject(e.data.ToString());
 			try
 			{
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerHandsPlayed").GetComponent(typeof(UILabel)))).text = profile["response"]["handsplayed"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerHandsWon").GetComponent(typeof(UILabel)))).text = profile["response"]["handsperc"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel)))).text = profile["response"]["playerName"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerBank").GetComponent(typeof(UILabel)))).text = profile["response"]["playerBank"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel)))).text = profile["response"]["playerRank"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerTPlayed").GetComponent(typeof(UILabel)))).text = profile["response"]["tournamentsplayed"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerTWon").GetComponent(typeof(UILabel)))).text = profile["response"]["tournamentswon"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblPlayerGold").GetComponent(typeof(UILabel)))).text = profile["response"]["playerGold"].ToString();
-				((UILabel) ((UILabel) GameObject.Find("lblCountry").GetComponent(typeof(UILabel)))).text = profile["response"]["countryName"].ToString();
+				((UILabel) GameObject.Find("lblPlayerHandsPlayed").GetComponent(typeof(UILabel))).text = profile["response"]["handsplayed"].ToString();
+				((UILabel) GameObject.Find("lblPlayerHandsWon").GetComponent(typeof(UILabel))).text = profile["response"]["handsperc"].ToString();
+				((UILabel) GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = profile["response"]["playerName"].ToString();
+				((UILabel) GameObject.Find("lblPlayerBank").GetComponent(typeof(UILabel))).text = profile["response"]["playerBank"].ToString();
+				((UILabel) GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = profile["response"]["playerRank"].ToString();
+				((UILabel) GameObject.Find("lblPlayerTPlayed").GetComponent(typeof(UILabel))).text = profile["response"]["tournamentsplayed"].ToString();
+				((UILabel) GameObject.Find("lblPlayerTWon").GetComponent(typeof(UILabel))).text = profile["response"]["tournamentswon"].ToString();
+				((UILabel) GameObject.Find("lblPlayerGold").GetComponent(typeof(UILabel))).text = profile["response"]["playerGold"].ToString();
+				((UILabel) GameObject.Find("lblCountry").GetComponent(typeof(UILabel))).text = profile["response"]["countryName"].ToString();
 				if (profile["response"]["country"].ToString() == string.Empty)
 				{
-					((UISprite) ((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite)))).spriteName = PlayerPrefs.GetString("playerLanguage");
+					((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite))).spriteName = PlayerPrefs.GetString("playerLanguage");
 				}
 				else
 				{
-					((UISprite) ((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite)))).spriteName = profile["response"]["country"].ToString();
+					((UISprite) GameObject.Find("imgFlag").GetComponent(typeof(UISprite))).spriteName = profile["response"]["country"].ToString();
 				}
 				
 				PlayerPrefs.SetString("loadVocab", profile["response"]["loadVocab"].ToString());
-				((UILabel) ((UILabel) GameObject.Find("lblLevel").GetComponent(typeof(UILabel)))).text = profile["response"]["playerLevel"].ToString();
-				((UIProgressBar) ((UISlider) GameObject.Find("prgLevel").GetComponent(typeof(UISlider)))).value = poker.strToFloat(profile["response"]["playerLevelPrg"].ToString());
+				((UILabel) GameObject.Find("lblLevel").GetComponent(typeof(UILabel))).text = profile["response"]["playerLevel"].ToString();
+				((UISlider) GameObject.Find("prgLevel").GetComponent(typeof(UISlider))).value = poker.strToFloat(profile["response"]["playerLevelPrg"].ToString());
 				PlayerPrefs.SetString("playerAvatar", profile["response"]["playerAvatar"].ToString());
 				StartCoroutine(loadAvatar(profile["response"]["playerAvatar"].ToString()));
 				StartCoroutine(poker.ApplyLang());
@@ -271,12 +271,12 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  gotHistory(SocketIOEvent e)
 	{
 		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotHistory received: ", e.name), " "), e.data));
-		if ((object) e != (object) (null))
+		if (e != null)
 		{
-			JsonData history = (JsonData) JsonMapper.ToObject(e.data.ToString());
+			JsonData history = JsonMapper.ToObject(e.data.ToString());
 			GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
 			IEnumerator iterator;
-			for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+			for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
 			{
 				Transform child = (Transform) iterator.Current;
 				UnityEngine.Object.Destroy(child.gameObject);
@@ -296,34 +296,34 @@ public class sceneProfile : MonoBehaviour
 						Debug.Log(row["daykey"].ToString());
 						from = GameObject.Find("pnlHistory/btnHistoryGroupRow");
 						to = NGUITools.AddChild(gridHistory, from);
-						((genericRow) to.transform.GetComponent(typeof(genericRow))).key = (string) row["daykey"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel)))).text = (string) row["day"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Hands").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["hands"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalBet"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalWinAmount"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("Total").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["totalWin"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bank"].ToString()));
+						((genericRow) to.transform.GetComponent(typeof(genericRow))).key = row["daykey"].ToString();
+						((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel))).text = row["day"].ToString();
+						((UILabel) to.transform.Find("Hands").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["hands"].ToString()));
+						((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["totalBet"].ToString()));
+						((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["totalWinAmount"].ToString()));
+						((UILabel) to.transform.Find("Total").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["totalWin"].ToString()));
+						((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["bank"].ToString()));
 						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenDay);
 					}
 					else
 					{
 						from = GameObject.Find("pnlHistory/btnHistoryDayRow");
 						to = NGUITools.AddChild(gridHistory, from);
-						((genericRow) to.transform.GetComponent(typeof(genericRow))).data = (JsonData) row;
-						((UILabel) ((UILabel) GameObject.Find("dayBarTitile/Day").GetComponent(typeof(UILabel)))).text = (string) row["day"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel)))).text = (string) row["dayTime"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Table").GetComponent(typeof(UILabel)))).text = (string) row["tablename"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("Jackpot").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
-						((UILabel) ((UILabel) to.transform.Find("Status").GetComponent(typeof(UILabel)))).text = (string) row["status"].ToString();
-						((UILabel) ((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+						((genericRow) to.transform.GetComponent(typeof(genericRow))).data = row;
+						((UILabel) GameObject.Find("dayBarTitile/Day").GetComponent(typeof(UILabel))).text = row["day"].ToString();
+						((UILabel) to.transform.Find("Day").GetComponent(typeof(UILabel))).text = row["dayTime"].ToString();
+						((UILabel) to.transform.Find("Table").GetComponent(typeof(UILabel))).text = row["tablename"].ToString();
+						((UILabel) to.transform.Find("Bet").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
+						((UILabel) to.transform.Find("Jackpot").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
+						((UILabel) to.transform.Find("Status").GetComponent(typeof(UILabel))).text = row["status"].ToString();
+						((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()));
 						if (playMoney)
 						{
-							((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["playMoneyChips"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+							((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["playMoneyChips"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
 						}
 						else
 						{
-							((UILabel) ((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winpot"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
+							((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["winpot"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
 						}
 						
 						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenHand);
@@ -336,7 +336,7 @@ public class sceneProfile : MonoBehaviour
 				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
 			}
 			
-			((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).Reposition();
+			((UITable) gridHistory.GetComponent(typeof(UITable))).Reposition();
 		}
 		
 	}
@@ -345,14 +345,14 @@ public class sceneProfile : MonoBehaviour
 	{
 		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
 		IEnumerator iterator;
-		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
 		{
 			Transform child = (Transform) iterator.Current;
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		
-		((UISprite) ((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite)))).color = Color.clear;
-		((UISprite) ((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite)))).color = Color.white;
+		((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite))).color = Color.clear;
+		((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite))).color = Color.white;
 		group = false;
 		if (playMoney)
 		{
@@ -370,30 +370,30 @@ public class sceneProfile : MonoBehaviour
 	{
 		JsonData row = ((genericRow) go.GetComponent(typeof(genericRow))).data;
 		NGUITools.SetActive(vHand, true);
-		((UILabel) ((UILabel) GameObject.Find("lblTableName").GetComponent(typeof(UILabel)))).text = (string) row["tablename"].ToString();
-		((UILabel) ((UILabel) GameObject.Find("lblTime").GetComponent(typeof(UILabel)))).text = (string) row["dayTime"].ToString();
-		((UILabel) ((UILabel) GameObject.Find("lblGameNo").GetComponent(typeof(UILabel)))).text = (string) RuntimeServices.op_Addition(RuntimeServices.op_Addition(row["gameId"].ToString(), "-"), row["gameNo"].ToString());
+		((UILabel) GameObject.Find("lblTableName").GetComponent(typeof(UILabel))).text = row["tablename"].ToString();
+		((UILabel) GameObject.Find("lblTime").GetComponent(typeof(UILabel))).text = row["dayTime"].ToString();
+		((UILabel) GameObject.Find("lblGameNo").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(row["gameId"].ToString(), "-"), row["gameNo"].ToString());
 		if (row["isPlayMoney"].ToString() == "1")
 		{
-			((UILabel) ((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel)))).text = "Play Money";
+			((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel))).text = "Play Money";
 		}
 		else
 		{
-			((UILabel) ((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel)))).text = "Real Money";
+			((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel))).text = "Real Money";
 		}
 		
-		((UILabel) ((UILabel) GameObject.Find("lblTableCards").GetComponent(typeof(UILabel)))).text = (string) row["tablecards"].ToString();
-		((UILabel) ((UILabel) GameObject.Find("lblMyCards").GetComponent(typeof(UILabel)))).text = (string) row["cards"].ToString();
-		((UILabel) ((UILabel) GameObject.Find("lblStatus").GetComponent(typeof(UILabel)))).text = (string) row["status"].ToString();
-		((UILabel) ((UILabel) GameObject.Find("lblBet").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
-		((UILabel) ((UILabel) GameObject.Find("lblJackpot").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
+		((UILabel) GameObject.Find("lblTableCards").GetComponent(typeof(UILabel))).text = row["tablecards"].ToString();
+		((UILabel) GameObject.Find("lblMyCards").GetComponent(typeof(UILabel))).text = row["cards"].ToString();
+		((UILabel) GameObject.Find("lblStatus").GetComponent(typeof(UILabel))).text = row["status"].ToString();
+		((UILabel) GameObject.Find("lblBet").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["bet"].ToString()));
+		((UILabel) GameObject.Find("lblJackpot").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
 		if (UnityBuiltins.parseFloat(row["winAmount"].ToString()) == 0)
 		{
-			((UILabel) ((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(RuntimeServices.op_Addition("-", row["bet"].ToString())));
+			((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(RuntimeServices.op_Addition("-", row["bet"].ToString())));
 		}
 		else
 		{
-			((UILabel) ((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel)))).text = (string) CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()) - UnityBuiltins.parseFloat(row["bet"].ToString()));
+			((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["winAmount"].ToString()) - UnityBuiltins.parseFloat(row["bet"].ToString()));
 		}
 		
 	}
@@ -406,16 +406,16 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  btnRealMoney(GameObject go)
 	{
 		playMoney = false;
-		((UISprite) ((UISprite) go.GetComponent(typeof(UISprite)))).spriteName = "btnTabOn";
-		((UISprite) ((UISprite) GameObject.Find("btnPlayMoney").GetComponent(typeof(UISprite)))).spriteName = "btnTabOff";
+		((UISprite) go.GetComponent(typeof(UISprite))).spriteName = "btnTabOn";
+		((UISprite) GameObject.Find("btnPlayMoney").GetComponent(typeof(UISprite))).spriteName = "btnTabOff";
 		btnHandHistory();
 	}
 	
 	public virtual void  btnPlayMoney(GameObject go)
 	{
 		playMoney = true;
-		((UISprite) ((UISprite) go.GetComponent(typeof(UISprite)))).spriteName = "btnTabOn";
-		((UISprite) ((UISprite) GameObject.Find("btnRealMoney").GetComponent(typeof(UISprite)))).spriteName = "btnTabOff";
+		((UISprite) go.GetComponent(typeof(UISprite))).spriteName = "btnTabOn";
+		((UISprite) GameObject.Find("btnRealMoney").GetComponent(typeof(UISprite))).spriteName = "btnTabOff";
 		btnHandHistory();
 	}
 	
@@ -423,11 +423,11 @@ public class sceneProfile : MonoBehaviour
 	{
 		group = true;
 		NGUITools.SetActive(vHistory, true);
-		((UISprite) ((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite)))).color = Color.white;
-		((UISprite) ((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite)))).color = Color.clear;
+		((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite))).color = Color.white;
+		((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite))).color = Color.clear;
 		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
 		IEnumerator iterator;
-		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) ((UITable) gridHistory.GetComponent(typeof(UITable)))).GetChildList()); iterator.MoveNext(); )
+		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
 		{
 			Transform child = (Transform) iterator.Current;
 			UnityEngine.Object.Destroy(child.gameObject);
@@ -466,7 +466,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  btnLogout()
 	{
-		if (PlayerPrefs.GetInt("guest") == (int)0)
+		if (PlayerPrefs.GetInt("guest") == 0)
 		{
 			Logout();
 		}
@@ -494,7 +494,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual IEnumerator loadAvatar(string avatar)
 	{
-		Texture2D tex = default(Texture2D);
+		Texture2D tex = null;
 		string url = string.Empty;
 		if (avatar.IndexOf(".jpg") > 0)
 		{
@@ -516,28 +516,28 @@ public class sceneProfile : MonoBehaviour
 			Debug.Log("Failed to load image");
 		}
 		
-		((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = tex;
+		((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 		UnityEngine.Texture2D mask = Resources.Load<UnityEngine.Texture2D>("avatar_mask");
 		UnityEngine.Shader shader = UnityEngine.Shader.Find("MaskedTexture");
-		if (((UnityEngine.Object) shader) != ((UnityEngine.Object) null))
+		if (shader != null)
 		{
-			UnityEngine.Material material = new UnityEngine.Material((UnityEngine.Shader) shader);
-			if (((UnityEngine.Object) tex) != ((UnityEngine.Object) null))
+			UnityEngine.Material material = new UnityEngine.Material(shader);
+			if (tex != null)
 			{
-				material.mainTexture = (UnityEngine.Texture) tex;
+				material.mainTexture = tex;
 			}
 			else
 			{
-				((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = Resources.Load<Texture2D>("fail_pic");
+				((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			}
 			
 			if (avatar == string.Empty)
 			{
-				((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = Resources.Load<Texture2D>("fail_pic");
+				((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			}
 			
-			material.SetTexture("_Mask", (UnityEngine.Texture) mask);
-			((UITexture) ((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).material = material;
+			material.SetTexture("_Mask", mask);
+			((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).material = material;
 		}
 		
 	}
