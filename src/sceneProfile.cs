@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 using SocketIO;
 
@@ -171,18 +170,18 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  btnCash()
 	{
 		Debug.Log("My cash button clicked ... ");
-		Debug.Log(RuntimeServices.op_Addition("playerName ===== >>>", PlayerPrefs.GetString("playerName")));
-		Debug.Log(RuntimeServices.op_Addition("account number ===== >>>", ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value));
-		Debug.Log(RuntimeServices.op_Addition("account name ===== >>>", ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value));
-		Debug.Log(RuntimeServices.op_Addition("cashAmount == ", cashAmount));
+		Debug.Log("playerName ===== >>>" + PlayerPrefs.GetString("playerName"));
+		Debug.Log("account number ===== >>>" + ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value);
+		Debug.Log("account name ===== >>>" + ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value);
+		Debug.Log("cashAmount == " + cashAmount);
 		string pName = PlayerPrefs.GetString("playerName");
 		string cNumber = ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value;
 		string cName = ((UIInput) vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value;
 		cName = md5functions.Md5Sum("CASHOUT_SECRET_PLACEHOLDER");
 		int len = cNumber.Length;
-		Debug.Log(RuntimeServices.op_Addition("khanbank dansnii urt == ", len));
+		Debug.Log("khanbank dansnii urt == " + len);
 		float pAmount = poker.strToFloat(PlayerPrefs.GetString("playerBankAmount"));
-		Debug.Log(RuntimeServices.op_Addition("player bank amount == ", pAmount));
+		Debug.Log("player bank amount == " + pAmount);
 		if (len == 10 && !(pAmount <= cashAmount) && 0 < cashAmount)
 		{
 			StartCoroutine(getPosition(cNumber, cName, pName, cashAmount));
@@ -198,11 +197,11 @@ public class sceneProfile : MonoBehaviour
 		string bankNameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cName));
 		string nameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(pName));
 		string amountParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cashAmount));
-		var www = new UnityEngine.WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("https://www.cardroom.example/account/cash_out_add.php?bank=", 1), "&bank_account="), accountParam), "&bank_name="), bankNameParam), "&name="), nameParam), "&amount="), amountParam));
+		var www = new UnityEngine.WWW("https://www.cardroom.example/account/cash_out_add.php?bank=" + 1 + "&bank_account=" + accountParam + "&bank_name=" + bankNameParam + "&name=" + nameParam + "&amount=" + amountParam);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
 		{
-			Debug.Log(RuntimeServices.op_Addition("There was an error getting the position : ", www.error));
+			Debug.Log("There was an error getting the position : " + www.error);
 		}
 		else
 		{
@@ -216,11 +215,11 @@ public class sceneProfile : MonoBehaviour
 	{
 		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
 		{
-			usr.SetField("data", RuntimeServices.op_Addition("&username=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerProfile"))));
+			usr.SetField("data", "&username=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerProfile")));
 		}
 		else
 		{
-			usr.SetField("data", RuntimeServices.op_Addition("&username=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
+			usr.SetField("data", "&username=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
 		}
 		
 		socket.Emit("get_profile", usr);
@@ -228,7 +227,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  gotProfile(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotProfile received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotProfile received: " + e.name + " " + e.data);
 		if (e != null)
 		{
 			JsonData profile = JsonMapper.ToObject(e.data.ToString());
@@ -258,11 +257,11 @@ public class sceneProfile : MonoBehaviour
 				PlayerPrefs.SetString("playerAvatar", profile["response"]["playerAvatar"].ToString());
 				StartCoroutine(loadAvatar(profile["response"]["playerAvatar"].ToString()));
 				StartCoroutine(poker.ApplyLang());
-				Debug.Log(RuntimeServices.op_Addition("profile2 ", PlayerPrefs.GetString("playerName")));
+				Debug.Log("profile2 " + PlayerPrefs.GetString("playerName"));
 			}
 			catch (Exception err)
 			{
-				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
+				Debug.Log("Err " + err.Message);
 			}
 		}
 		
@@ -270,7 +269,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  gotHistory(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotHistory received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotHistory received: " + e.name + " " + e.data);
 		if (e != null)
 		{
 			JsonData history = JsonMapper.ToObject(e.data.ToString());
@@ -333,7 +332,7 @@ public class sceneProfile : MonoBehaviour
 			}
 			catch (Exception err)
 			{
-				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
+				Debug.Log("Err " + err.Message);
 			}
 			
 			((UITable) gridHistory.GetComponent(typeof(UITable))).Reposition();
@@ -356,11 +355,11 @@ public class sceneProfile : MonoBehaviour
 		group = false;
 		if (playMoney)
 		{
-			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition("&byday=&datekey=", ((genericRow) go.GetComponent(typeof(genericRow))).key), "&playMoney=1"));
+			usr.SetField("data", "&byday=&datekey=" + ((genericRow) go.GetComponent(typeof(genericRow))).key + "&playMoney=1");
 		}
 		else
 		{
-			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition("&byday=&datekey=", ((genericRow) go.GetComponent(typeof(genericRow))).key), "&playMoney=0"));
+			usr.SetField("data", "&byday=&datekey=" + ((genericRow) go.GetComponent(typeof(genericRow))).key + "&playMoney=0");
 		}
 		
 		socket.Emit("get_history", usr);
@@ -372,7 +371,7 @@ public class sceneProfile : MonoBehaviour
 		NGUITools.SetActive(vHand, true);
 		((UILabel) GameObject.Find("lblTableName").GetComponent(typeof(UILabel))).text = row["tablename"].ToString();
 		((UILabel) GameObject.Find("lblTime").GetComponent(typeof(UILabel))).text = row["dayTime"].ToString();
-		((UILabel) GameObject.Find("lblGameNo").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(row["gameId"].ToString(), "-"), row["gameNo"].ToString());
+		((UILabel) GameObject.Find("lblGameNo").GetComponent(typeof(UILabel))).text = row["gameId"].ToString() + "-" + row["gameNo"].ToString();
 		if (row["isPlayMoney"].ToString() == "1")
 		{
 			((UILabel) GameObject.Find("lblIsPlayMoney").GetComponent(typeof(UILabel))).text = "Play Money";
@@ -389,7 +388,7 @@ public class sceneProfile : MonoBehaviour
 		((UILabel) GameObject.Find("lblJackpot").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["jackpotBuy"].ToString()));
 		if (UnityBuiltins.parseFloat(row["winAmount"].ToString()) == 0)
 		{
-			((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(RuntimeServices.op_Addition("-", row["bet"].ToString())));
+			((UILabel) GameObject.Find("lblWin").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat("-" + row["bet"].ToString()));
 		}
 		else
 		{
@@ -459,7 +458,7 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  btnBack()
 	{
 		PlayerPrefs.SetString("playerProfile", string.Empty);
-		Debug.Log(RuntimeServices.op_Addition("profile ", PlayerPrefs.GetString("playerName")));
+		Debug.Log("profile " + PlayerPrefs.GetString("playerName"));
 		unbindSocket();
 		Application.LoadLevel(PlayerPrefs.GetString("lastlevel"));
 	}
@@ -480,7 +479,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  Logout()
 	{
-		usr.SetField("data", RuntimeServices.op_Addition("&action=logout&usr=", UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName"))));
+		usr.SetField("data", "&action=logout&usr=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
 		socket.Emit("get_login", usr);
 		unbindSocket();
 		Application.LoadLevel("Login");
@@ -498,11 +497,11 @@ public class sceneProfile : MonoBehaviour
 		string url = string.Empty;
 		if (avatar.IndexOf(".jpg") > 0)
 		{
-			url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
+			url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
 		}
 		else
 		{
-			url = RuntimeServices.op_Addition(RuntimeServices.op_Addition("https://graph.facebook.com/", avatar), "/picture?type=large");
+			url = "https://graph.facebook.com/" + avatar + "/picture?type=large";
 		}
 		
 		var www = new UnityEngine.WWW(url);
@@ -546,18 +545,18 @@ public class sceneProfile : MonoBehaviour
 	{
 		usr.SetField("socketId", socket.sid);
 		socket.Emit("get_sync", usr);
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Open received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Open received: " + e.name + " " + e.data);
 	}
 	
 	public virtual void  TestError(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Error received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
 		Debug.Log(e);
 	}
 	
 	public virtual void  TestClose(SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Close received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Close received: " + e.name + " " + e.data);
 	}
 	
 	public virtual void  unbindSocket()
