@@ -274,19 +274,15 @@ public class sceneProfile : MonoBehaviour
 		{
 			JsonData history = JsonMapper.ToObject(e.data.ToString());
 			GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
-			IEnumerator iterator;
-			for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
+			foreach (Transform child in ((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList())
 			{
-				Transform child = (Transform) iterator.Current;
 				UnityEngine.Object.Destroy(child.gameObject);
 			}
 			
 			try
 			{
-				IEnumerator iterator2;
-				for (iterator2 = UnityRuntimeServices.GetEnumerator(history["response"]); iterator2.MoveNext(); )
+				foreach (JsonData row in history["response"])
 				{
-					JsonData row = (JsonData) iterator2.Current;
 					Debug.Log(row.ToString());
 					GameObject from = null;
 					GameObject to = null;
@@ -343,10 +339,8 @@ public class sceneProfile : MonoBehaviour
 	public virtual void  btnOpenDay(GameObject go)
 	{
 		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
-		IEnumerator iterator;
-		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
+		foreach (Transform child in ((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList())
 		{
-			Transform child = (Transform) iterator.Current;
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		
@@ -425,10 +419,8 @@ public class sceneProfile : MonoBehaviour
 		((UISprite) GameObject.Find("groupBarTitile").GetComponent(typeof(UISprite))).color = Color.white;
 		((UISprite) GameObject.Find("dayBarTitile").GetComponent(typeof(UISprite))).color = Color.clear;
 		GameObject gridHistory = GameObject.Find("pnlHistory/pnlHistoryGrid/historyList/gridHistory");
-		IEnumerator iterator;
-		for (iterator = UnityRuntimeServices.GetEnumerator(((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList()); iterator.MoveNext(); )
+		foreach (Transform child in ((UITable) gridHistory.GetComponent(typeof(UITable))).GetChildList())
 		{
-			Transform child = (Transform) iterator.Current;
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		
