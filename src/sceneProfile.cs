@@ -35,8 +35,8 @@ public class sceneProfile : MonoBehaviour
 		}
 		
 		// The scene shows the slider's value in its Percent label, which setCashOutAmount reads.
-		EventDelegate.Add(((UISlider) GameObject.Find("pnlCashOut/cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(((UILabel) GameObject.Find("pnlCashOut/cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).SetCurrentProgress));
-		EventDelegate.Add(((UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashOutAmount));
+		EventDelegate.Add(((UISlider) GameObject.Find("pnlCashOut/cashout_scroll").GetComponent(typeof(UISlider))).onChange, ((UILabel) GameObject.Find("pnlCashOut/cashout_scroll/Thumb/Percent").GetComponent(typeof(UILabel))).SetCurrentProgress);
+		EventDelegate.Add(((UISlider) GameObject.Find("cashout_scroll").GetComponent(typeof(UISlider))).onChange, this.setCashOutAmount);
 		socket = (SocketIOComponent) GameObject.Find("SocketIO").GetComponent("SocketIOComponent");
 		socket.On("open", this.TestOpen);
 		socket.On("error", this.TestError);
@@ -66,18 +66,18 @@ public class sceneProfile : MonoBehaviour
 		usr.AddField("socketId", socket.sid);
 		usr.AddField("language", PlayerPrefs.GetString("playerLanguage"));
 		usr.AddField("gameID", string.Empty);
-		UIEventListener.Get(GameObject.Find("btnBack")).onClick = new UIEventListener.VoidDelegate(go => this.btnBack());
-		UIEventListener.Get(GameObject.Find("btnLanguage")).onClick = new UIEventListener.VoidDelegate(go => this.btnLanguage());
-		UIEventListener.Get(GameObject.Find("btnSend")).onClick = new UIEventListener.VoidDelegate(go => this.btnSend());
-		UIEventListener.Get(GameObject.Find("btnCashOut")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashOut());
-		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = new UIEventListener.VoidDelegate(go => this.btnLogout());
-		UIEventListener.Get(GameObject.Find("btnHandHistory")).onClick = new UIEventListener.VoidDelegate(go => this.btnHandHistory());
-		UIEventListener.Get(GameObject.Find("btnRealMoney")).onClick = new UIEventListener.VoidDelegate(this.btnRealMoney);
-		UIEventListener.Get(GameObject.Find("btnPlayMoney")).onClick = new UIEventListener.VoidDelegate(this.btnPlayMoney);
-		UIEventListener.Get(GameObject.Find("pnlHistory/BG")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseHistory());
-		UIEventListener.Get(GameObject.Find("viewHand/btnClose")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseHand());
-		UIEventListener.Get(GameObject.Find("cashout_button")).onClick = new UIEventListener.VoidDelegate(go => this.btnCash());
-		UIEventListener.Get(GameObject.Find("pnlCashOut/btnCashoutClose")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashoutClose());
+		UIEventListener.Get(GameObject.Find("btnBack")).onClick = go => this.btnBack();
+		UIEventListener.Get(GameObject.Find("btnLanguage")).onClick = go => this.btnLanguage();
+		UIEventListener.Get(GameObject.Find("btnSend")).onClick = go => this.btnSend();
+		UIEventListener.Get(GameObject.Find("btnCashOut")).onClick = go => this.btnCashOut();
+		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = go => this.btnLogout();
+		UIEventListener.Get(GameObject.Find("btnHandHistory")).onClick = go => this.btnHandHistory();
+		UIEventListener.Get(GameObject.Find("btnRealMoney")).onClick = this.btnRealMoney;
+		UIEventListener.Get(GameObject.Find("btnPlayMoney")).onClick = this.btnPlayMoney;
+		UIEventListener.Get(GameObject.Find("pnlHistory/BG")).onClick = go => this.btnCloseHistory();
+		UIEventListener.Get(GameObject.Find("viewHand/btnClose")).onClick = go => this.btnCloseHand();
+		UIEventListener.Get(GameObject.Find("cashout_button")).onClick = go => this.btnCash();
+		UIEventListener.Get(GameObject.Find("pnlCashOut/btnCashoutClose")).onClick = go => this.btnCashoutClose();
 		if (PlayerPrefs.GetString("playerLanguage") != "en" && PlayerPrefs.GetString("playerLanguage") != string.Empty)
 		{
 			((UISprite) GameObject.Find("btnLanguage").GetComponent(typeof(UISprite))).spriteName = PlayerPrefs.GetString("playerLanguageIcon");
@@ -193,11 +193,11 @@ public class sceneProfile : MonoBehaviour
 	{
 		NGUITools.SetActive(vCashOut, false);
 		Debug.Log("************************************* --------------- *************************************");
-		string accountParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cNumber));
-		string bankNameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cName));
-		string nameParam = UnityEngine.WWW.EscapeURL(Convert.ToString(pName));
-		string amountParam = UnityEngine.WWW.EscapeURL(Convert.ToString(cashAmount));
-		var www = new UnityEngine.WWW("https://www.cardroom.example/account/cash_out_add.php?bank=" + 1 + "&bank_account=" + accountParam + "&bank_name=" + bankNameParam + "&name=" + nameParam + "&amount=" + amountParam);
+		string accountParam = WWW.EscapeURL(Convert.ToString(cNumber));
+		string bankNameParam = WWW.EscapeURL(Convert.ToString(cName));
+		string nameParam = WWW.EscapeURL(Convert.ToString(pName));
+		string amountParam = WWW.EscapeURL(Convert.ToString(cashAmount));
+		var www = new WWW("https://www.cardroom.example/account/cash_out_add.php?bank=" + 1 + "&bank_account=" + accountParam + "&bank_name=" + bankNameParam + "&name=" + nameParam + "&amount=" + amountParam);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
 		{
@@ -215,11 +215,11 @@ public class sceneProfile : MonoBehaviour
 	{
 		if (PlayerPrefs.GetString("playerProfile") != string.Empty)
 		{
-			usr.SetField("data", "&username=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerProfile")));
+			usr.SetField("data", "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerProfile")));
 		}
 		else
 		{
-			usr.SetField("data", "&username=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
+			usr.SetField("data", "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
 		}
 		
 		socket.Emit("get_profile", usr);
@@ -298,7 +298,7 @@ public class sceneProfile : MonoBehaviour
 						((UILabel) to.transform.Find("Win").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["totalWinAmount"].ToString()));
 						((UILabel) to.transform.Find("Total").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["totalWin"].ToString()));
 						((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["bank"].ToString()));
-						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenDay);
+						UIEventListener.Get(to).onClick = this.btnOpenDay;
 					}
 					else
 					{
@@ -321,7 +321,7 @@ public class sceneProfile : MonoBehaviour
 							((UILabel) to.transform.Find("BankBalance").GetComponent(typeof(UILabel))).text = CurrencyFormat(UnityBuiltins.parseFloat(row["winpot"].ToString()) + UnityBuiltins.parseFloat(row["pot"].ToString()) + UnityBuiltins.parseFloat(row["winAmount"].ToString()));
 						}
 						
-						UIEventListener.Get(to).onClick = new UIEventListener.VoidDelegate(this.btnOpenHand);
+						UIEventListener.Get(to).onClick = this.btnOpenHand;
 					}
 					
 				}
@@ -471,7 +471,7 @@ public class sceneProfile : MonoBehaviour
 	
 	public virtual void  Logout()
 	{
-		usr.SetField("data", "&action=logout&usr=" + UnityEngine.WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
+		usr.SetField("data", "&action=logout&usr=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
 		socket.Emit("get_login", usr);
 		unbindSocket();
 		Application.LoadLevel("Login");
@@ -496,7 +496,7 @@ public class sceneProfile : MonoBehaviour
 			url = "https://graph.facebook.com/" + avatar + "/picture?type=large";
 		}
 		
-		var www = new UnityEngine.WWW(url);
+		var www = new WWW(url);
 		yield return www;
 		try
 		{
@@ -508,11 +508,11 @@ public class sceneProfile : MonoBehaviour
 		}
 		
 		((UITexture) GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
-		UnityEngine.Texture2D mask = Resources.Load<UnityEngine.Texture2D>("avatar_mask");
-		UnityEngine.Shader shader = UnityEngine.Shader.Find("MaskedTexture");
+		Texture2D mask = Resources.Load<Texture2D>("avatar_mask");
+		Shader shader = Shader.Find("MaskedTexture");
 		if (shader != null)
 		{
-			UnityEngine.Material material = new UnityEngine.Material(shader);
+			Material material = new Material(shader);
 			if (tex != null)
 			{
 				material.mainTexture = tex;
