@@ -31,8 +31,8 @@ public class sceneAvatar : MonoBehaviour
 	{
 		this.usr = new JSONObject(JSONObject.Type.OBJECT);
 		// The stored uid and key go into every request sent from this screen.
-		this.usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		this.usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+		this.usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		this.usr.AddField("key",PlayerPrefs.GetString("key"));
 		this.usr.AddField("username",PlayerPrefs.GetString("playerName"));
 		this.usr.AddField("playerMove",String.Empty);
 		this.usr.AddField("joinGame",String.Empty);

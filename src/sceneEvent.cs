@@ -30,7 +30,7 @@ public  class sceneEvent : UnityEngine.MonoBehaviour
 		// A positive id fetches that notice; zero or negative shows an info page chosen by title.
 		if (noticeId > 0)
 		{
-			(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).url =PlayerPrefs.GetString("server")+"notification_download.php?id="+ noticeId +"&uid=" + PlayerPrefs.GetString("uid").ToString() +"&key=" +PlayerPrefs.GetString("key").ToString()+"&username="+PlayerPrefs.GetString("playerName")+ "&type=message";
+			(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).url =PlayerPrefs.GetString("server")+"notification_download.php?id="+ noticeId +"&uid=" + PlayerPrefs.GetString("uid") +"&key=" +PlayerPrefs.GetString("key")+"&username="+PlayerPrefs.GetString("playerName")+ "&type=message";
 		}
 		else
 		{
@@ -42,7 +42,7 @@ public  class sceneEvent : UnityEngine.MonoBehaviour
 				type = "service";
 			else
 				type = "policy";
-			(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).url =PlayerPrefs.GetString("server")+"dealerInfo.php?&uid=" + PlayerPrefs.GetString("uid").ToString() +"&key=" +PlayerPrefs.GetString("key").ToString()+"&username="+PlayerPrefs.GetString("playerName")+ "&type=" + type;
+			(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).url =PlayerPrefs.GetString("server")+"dealerInfo.php?&uid=" + PlayerPrefs.GetString("uid") +"&key=" +PlayerPrefs.GetString("key")+"&username="+PlayerPrefs.GetString("playerName")+ "&type=" + type;
 		}
 		string loadedUrl = (webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).url;
 		// Only the part before '?' is logged, keeping uid and key out of the log.

@@ -15,8 +15,8 @@ public class sceneForgot : MonoBehaviour
 		socket.On("forgoten", forgoten);
 		// The server reads every field, so unused ones are sent as empty strings.
 		usr=new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		usr.AddField("key",PlayerPrefs.GetString("key"));
 		usr.AddField("username",string.Empty);
 		usr.AddField("playerMove",string.Empty);
 		usr.AddField("joinGame",string.Empty);

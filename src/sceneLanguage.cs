@@ -22,8 +22,8 @@ public class sceneLanguage : MonoBehaviour
 		// Request envelope reused for every socket emit from this screen; only "data" is rewritten
 		// before sending, so every other field keeps the values read here at start.
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		usr.AddField("key",PlayerPrefs.GetString("key"));
 		usr.AddField("username", PlayerPrefs.GetString("playerName"));
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);

@@ -134,10 +134,9 @@ public class sceneLogin : MonoBehaviour {
 		
 		// Get Login Info
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		// Both values are empty strings when nothing was stored before. ToString on the returned
-		// string changes nothing.
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString() );
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString() ); 
+		// Both values are empty strings when nothing was stored before.
+		usr.AddField("uid", PlayerPrefs.GetString("uid") );
+		usr.AddField("key", PlayerPrefs.GetString("key") ); 
 		usr.AddField("username", string.Empty);
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);

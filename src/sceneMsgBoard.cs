@@ -68,9 +68,9 @@ public class sceneMsgBoard : MonoBehaviour
 			// Built once and reused for every emit; only the "data" field changes per request, so
 			// each emit must set "data" first.
 			usr = new JSONObject(JSONObject.Type.OBJECT);
-			usr.AddField("uid", PlayerPrefs.GetString("uid").ToString() );
-			usr.AddField("key", PlayerPrefs.GetString("key").ToString() );
-			usr.AddField("username", PlayerPrefs.GetString("playerName").ToString() );
+			usr.AddField("uid", PlayerPrefs.GetString("uid") );
+			usr.AddField("key", PlayerPrefs.GetString("key") );
+			usr.AddField("username", PlayerPrefs.GetString("playerName") );
 			usr.AddField("data", "" );
 			// socket.sid is read once here, so a later reconnect with a new sid is not reflected
 			// in usr.
@@ -100,7 +100,7 @@ public class sceneMsgBoard : MonoBehaviour
 		
 		// Always re-requests the list, even when the mail tab is already active, so clicking the
 		// tab acts as a refresh.
-		usr.SetField("data", "&action=look&playerId=" + PlayerPrefs.GetString("playerId").ToString() );
+		usr.SetField("data", "&action=look&playerId=" + PlayerPrefs.GetString("playerId") );
 		socket.Emit("get_mail", usr);
 	}
 	
@@ -255,7 +255,7 @@ public class sceneMsgBoard : MonoBehaviour
 	public virtual IEnumerator loadNoticeImg( int noticeId , GameObject frame )
     {
 		// The server is expected to answer with the image as base64 text, not raw bytes.
-		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid").ToString() + "&key=" + PlayerPrefs.GetString("key").ToString() + "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&type=imageUrl";
+		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid") + "&key=" + PlayerPrefs.GetString("key") + "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&type=imageUrl";
         WWW www = new WWW(url);
         yield return www;
 		// A failed request or non-base64 body makes FromBase64String throw, ending the coroutine

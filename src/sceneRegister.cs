@@ -42,8 +42,8 @@ public class sceneRegister : MonoBehaviour
 		// Request envelope sent with every emit; fields left empty are still included so the
 		// payload always has the same keys.
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", string.Empty);		
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);

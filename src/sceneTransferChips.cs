@@ -28,8 +28,8 @@ public class sceneTransferChips : MonoBehaviour
         // Request envelope sent with every emit; only "data" changes per request, carrying the
         // transfer as a query-style string.
         usr = new JSONObject(JSONObject.Type.OBJECT);
-        usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-        usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+        usr.AddField("uid", PlayerPrefs.GetString("uid"));
+        usr.AddField("key", PlayerPrefs.GetString("key"));
         usr.AddField("username", PlayerPrefs.GetString("playerName"));
         usr.AddField("playerMove", string.Empty);
         usr.AddField("joinGame", string.Empty);

@@ -65,7 +65,7 @@ public class sceneWelcome : MonoBehaviour
         if (localId == string.Empty)
         {
             localId = System.Guid.NewGuid().ToString();
-            PlayerPrefs.SetString("uid", localId.ToString());
+            PlayerPrefs.SetString("uid", localId);
         }
 
         socket = GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
@@ -77,8 +77,8 @@ public class sceneWelcome : MonoBehaviour
         socket.On("close", TestClose);
 
         usr = new JSONObject(JSONObject.Type.OBJECT);
-        usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-        usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+        usr.AddField("uid", PlayerPrefs.GetString("uid"));
+        usr.AddField("key", PlayerPrefs.GetString("key"));
         usr.AddField("username", string.Empty);
         usr.AddField("playerMove", string.Empty);
         usr.AddField("joinGame", string.Empty);
