@@ -32,15 +32,15 @@ public class sceneMsgBoard : MonoBehaviour
 	public virtual void Start()
 	{	
 		vMailRead = GameObject.Find("vMailRead");
-		UIEventListener.Get(GameObject.Find("vMailRead/btnCloseMSG")).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { btnCloseMSG(); });
-		UIEventListener.Get(GameObject.Find("vMailRead/btnDelete")).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { btnDeleteMail(); });
+		UIEventListener.Get(GameObject.Find("vMailRead/btnCloseMSG")).onClick = delegate(GameObject go) { btnCloseMSG(); };
+		UIEventListener.Get(GameObject.Find("vMailRead/btnDelete")).onClick = delegate(GameObject go) { btnDeleteMail(); };
 		
 		TweenPosition.Begin(vMailRead, 0f, new Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(vMailRead, false);
 		
-		UIEventListener.Get(returnBtn).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { returnBtnClick(); });
-		UIEventListener.Get(btnMail).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { mailBtnClick(); });
-		UIEventListener.Get(btnEvent).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { eventBtnClick(); });
+		UIEventListener.Get(returnBtn).onClick = delegate(GameObject go) { returnBtnClick(); };
+		UIEventListener.Get(btnMail).onClick = delegate(GameObject go) { mailBtnClick(); };
+		UIEventListener.Get(btnEvent).onClick = delegate(GameObject go) { eventBtnClick(); };
 		
 	}
 	
@@ -58,9 +58,9 @@ public class sceneMsgBoard : MonoBehaviour
 			// reuse them, so handlers are never registered twice.
 			socket = ((sceneHome)GameObject.Find("UI Root").GetComponent(typeof(sceneHome))).socket;
         // dtbase touch socket events
-			socket.On("gotMail", new Action<SocketIO.SocketIOEvent>(gotMail));
-			socket.On("gotNoticeList", new Action<SocketIO.SocketIOEvent>(gotNoticeList));
-			socket.On("gotMailAction", new Action<SocketIO.SocketIOEvent>(gotMailAction));
+			socket.On("gotMail", gotMail);
+			socket.On("gotNoticeList", gotNoticeList);
+			socket.On("gotMailAction", gotMailAction);
 		}
 		
 		if( !usr )
@@ -113,7 +113,7 @@ public class sceneMsgBoard : MonoBehaviour
 			NGUITools.SetActive(eventPnl, true);
 			((UISprite)btnEvent.GetComponent(typeof(UISprite))).spriteName = "btnTabOn";
 			((UISprite)btnMail.GetComponent(typeof(UISprite))).spriteName = "btnTabOff";
-			((UIWidget)((UISprite)GameObject.Find("pnlMsgBoard/noResults").GetComponent(typeof(UISprite)))).alpha = 0f;
+			((UISprite)GameObject.Find("pnlMsgBoard/noResults").GetComponent(typeof(UISprite))).alpha = 0f;
 		}
 		
 		// Like the mail tab, this re-requests notices on every click, not only when switching
@@ -124,7 +124,7 @@ public class sceneMsgBoard : MonoBehaviour
 	
 	public virtual void  gotMail( SocketIO.SocketIOEvent e  )
     {
-        Debug.Log(("[SocketIO] gotMail received: " + e.name + " " + e.data));
+        Debug.Log("[SocketIO] gotMail received: " + e.name + " " + e.data);
 		
 		//Clear exist
 		
@@ -208,7 +208,7 @@ public class sceneMsgBoard : MonoBehaviour
 	
 	public virtual void  gotNoticeList( SocketIO.SocketIOEvent e  )
     {
-        Debug.Log(("[SocketIO] gotNoticeList received: " + e.name + " " + e.data));
+        Debug.Log("[SocketIO] gotNoticeList received: " + e.name + " " + e.data);
 		
 		foreach (Transform go in ((UIGrid)eventGrid.GetComponent(typeof(UIGrid))).GetChildList())
 		{
@@ -227,7 +227,7 @@ public class sceneMsgBoard : MonoBehaviour
 				go = NGUITools.AddChild(eventGrid, eventRow);
 				// noticeId is parsed for the image request before it is stored on the row; a bad
 				// id throws here and skips the rest.
-				StartCoroutine(loadNoticeImg(Int32.Parse(item["noticeId"].ToString()), ((GameObject)go.transform.Find("imgEvent").gameObject)));
+				StartCoroutine(loadNoticeImg(Int32.Parse(item["noticeId"].ToString()), go.transform.Find("imgEvent").gameObject));
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).noticeId = Int32.Parse(item["noticeId"].ToString());
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).noticeSubject = item["subject"].ToString();
 
