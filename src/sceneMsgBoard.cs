@@ -134,17 +134,13 @@ public class sceneMsgBoard : MonoBehaviour
 		}
 		
 		
-		// count is incremented per row but not read anywhere in this method.
-		int count = 0;
 		JsonData json =  JsonMapper.ToObject(e.data.ToString());
 		// Any missing field or non-numeric mailId aborts the loop; rows added before the failure
 		// stay in the grid and Reposition is skipped.
 		try{
 			foreach( JsonData item  in json["response"] )
 			{
-				count += 1;
-				GameObject go;
-				go = NGUITools.AddChild(mailGrid, mailRow);
+				GameObject go = NGUITools.AddChild(mailGrid, mailRow);
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailTitle = item["title"].ToString();
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailBody = item["body"].ToString();
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailId = Int32.Parse(item["mailId"].ToString());
@@ -223,8 +219,7 @@ public class sceneMsgBoard : MonoBehaviour
 		try{
 			foreach( JsonData item  in json["response"] )
 			{
-				GameObject go;
-				go = NGUITools.AddChild(eventGrid, eventRow);
+				GameObject go = NGUITools.AddChild(eventGrid, eventRow);
 				// noticeId is parsed for the image request before it is stored on the row; a bad
 				// id throws here and skips the rest.
 				StartCoroutine(loadNoticeImg(Int32.Parse(item["noticeId"].ToString()), go.transform.Find("imgEvent").gameObject));
@@ -244,8 +239,7 @@ public class sceneMsgBoard : MonoBehaviour
 		// Each click adds a new detail panel as a child of this board; nothing here removes
 		// earlier ones.
 		GameObject pnlEvent = (GameObject)Resources.Load("pnlEvent", typeof(UnityEngine.GameObject));
-		GameObject eventView;
-		eventView = NGUITools.AddChild(gameObject, pnlEvent);
+		GameObject eventView = NGUITools.AddChild(gameObject, pnlEvent);
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).noticeId = ((msgRow)item.GetComponent(typeof(msgRow))).noticeId;
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).title = ((msgRow)item.GetComponent(typeof(msgRow))).noticeSubject;
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).showUp();
