@@ -165,10 +165,10 @@ public class sceneAvatar : MonoBehaviour
         String[] vocabArray = vocab.Split(","[0]);
         StartCoroutine(poker.GetLang(vocabArray[UnityEngine.Random.Range(0, vocabArray.Length)], "pnlNotify/StaticText"));
 		// Fades the notice panel in over 0.3 seconds, from alpha 0 up to 1.
-		TweenAlpha.Begin(GameObject.Find("pnlNotify"), (float)0.3, (float)1, (float)0);
+		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1f, 0f);
 		// The choice travels as a query-style string in the "data" field, for example
 		// "&username=Ann&avatar=avatar3.jpg".
-		usr.SetField("data",(("&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName"))) + "&avatar=") + avatar);
+		usr.SetField("data","&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&avatar=" + avatar);
 		// The choice is emitted before the scene change, because loading "Profile" next tears down
 		// this screen.
 		socket.Emit("get_profile",usr);

@@ -16,7 +16,7 @@ public class sceneError : MonoBehaviour
     this.poker.Init();
     this.StartCoroutine(this.poker.GetLang("CANCEL", "btnNotifyBack/StaticText"));
     // Start waits until the queued language lookups are applied to the labels.
-    yield return (object) this.StartCoroutine(this.poker.ApplyLang());
+    yield return this.StartCoroutine(this.poker.ApplyLang());
   }
 
   public virtual void Update()

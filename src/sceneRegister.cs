@@ -111,7 +111,7 @@ public class sceneRegister : MonoBehaviour
 		Debug.Log("[SocketIO] guest_registered received: " + e.name + " " + e.data);
 		
 		// A reply that lacks a response field is logged, and the progress notice fades out.
-		if (!(e == null)) {
+		if (e != null) {
 	
 			JsonData obj = LitJson.JsonMapper.ToObject(e.data.ToString());
 			
