@@ -49,19 +49,19 @@ public  class sceneEvent : UnityEngine.MonoBehaviour
 		int queryStart = loadedUrl.IndexOf('?');
 		Debug.Log(queryStart >= 0 ? loadedUrl.Substring(0, queryStart) : loadedUrl);
 		Bounds bgBounds = NGUIMath.CalculateRelativeWidgetBounds(GameObject.Find("UI Root/imgBackground").transform);
-		Bounds shortBounds = NGUIMath.CalculateRelativeWidgetBounds(gameObject.transform.Find("Sprite"));
+		Bounds panelBounds = NGUIMath.CalculateRelativeWidgetBounds(gameObject.transform.Find("Sprite"));
 		Bounds headerBounds = NGUIMath.CalculateRelativeWidgetBounds(gameObject.transform.Find("Header"));
 		// Panel size as a fraction of the background; e.g. a 600-wide panel on a 1000-wide
 		// background gives 0.4, leaving 0.3 of the screen on each side.
-		float widthFraction = shortBounds.size.x / bgBounds.size.x;
-		float heightFraction = shortBounds.size.y / bgBounds.size.y;
+		float widthFraction = panelBounds.size.x / bgBounds.size.x;
+		float heightFraction = panelBounds.size.y / bgBounds.size.y;
 		float headerFraction = headerBounds.size.y / bgBounds.size.y;
 		// Top inset clears half the free vertical space plus half the header, scaled by 1.3 and
 		// converted to screen pixels.
 		float topHeight = ((1 - heightFraction) / 2 + headerFraction / 2)*1.3f*UniWebViewHelper.screenHeight;
 		float webViewSides = (1 - widthFraction) / 2*1.2f*UniWebViewHelper.screenWidth;
-		float webViewHeightFraction = ((1 - heightFraction) / 2)*1.2f*UniWebViewHelper.screenHeight;
-		(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).insets = new UniWebViewEdgeInsets((int)topHeight, (int)webViewSides, (int)webViewHeightFraction, (int)webViewSides);
+		float webViewBottom = ((1 - heightFraction) / 2)*1.2f*UniWebViewHelper.screenHeight;
+		(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).insets = new UniWebViewEdgeInsets((int)topHeight, (int)webViewSides, (int)webViewBottom, (int)webViewSides);
 		(webViewObj.GetComponent(typeof(UniWebView)) as UniWebView).Load();
 	}
 	public void OnLoadComplete(UniWebView webView, bool success, string errorMessage)

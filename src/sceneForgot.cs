@@ -56,13 +56,13 @@ public class sceneForgot : MonoBehaviour
 		// The log line above already dereferences e, so this check never guards it.
 		if (e!=null)
 		{
-			LitJson.JsonData JsonArray =LitJson.JsonMapper.ToObject(e.data.ToString());
+			LitJson.JsonData results =LitJson.JsonMapper.ToObject(e.data.ToString());
 			try
 			{
 				Debug.Log("Login Response Try");
 				// The reply's error code is used as a localization key shown in lblForgot; a reply
 				// without that path is ignored by the empty catch.
-				StartCoroutine(poker.GetLang(JsonArray["response"]["error"].ToString(),"lblForgot"));
+				StartCoroutine(poker.GetLang(results["response"]["error"].ToString(),"lblForgot"));
 			}
 			catch (System.Exception)
 			{

@@ -172,12 +172,12 @@ public class sceneLanguage : MonoBehaviour
 		
 		// Always true just after the SetString above, so the Login branch never runs from here.
 		if (PlayerPrefs.HasKey("playerLanguage")) {
-			string lang2 = PlayerPrefs.GetString("loadVocab");
+			string vocab = PlayerPrefs.GetString("loadVocab");
 			// "loadVocab" holds a comma-separated list of phrases, and one is picked at random for
 			// the notice. If the key is missing, Split returns one empty element and Range(0,1)
 			// always picks it.
-			string[] findRandomLanguage = lang2.Split(","[0]);
-			StartCoroutine(poker.GetLang(findRandomLanguage[Random.Range(0,findRandomLanguage.Length)], "pnlNotify/StaticText"));
+			string[] vocabArray = vocab.Split(","[0]);
+			StartCoroutine(poker.GetLang(vocabArray[Random.Range(0,vocabArray.Length)], "pnlNotify/StaticText"));
 
 			TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1, 0);
 			usr.SetField("data", "&username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName"))+"&language="+lang);

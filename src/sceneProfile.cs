@@ -47,10 +47,10 @@ public class sceneProfile : MonoBehaviour
 		poker.Init();
 		StartCoroutine(poker.GetLang("CANCEL", "btnNotifyBack/StaticText"));
 		string loadVocab = PlayerPrefs.GetString("loadVocab");
-		string[] arr = loadVocab.Split(new char[] {','});
+		string[] vocabArray = loadVocab.Split(new char[] {','});
 		string strText = string.Empty;
-		strText = arr[UnityEngine.Random.Range(0, arr.Length)];
-		((UILabel) GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel))).text = arr[UnityEngine.Random.Range(0, arr.Length)];
+		strText = vocabArray[UnityEngine.Random.Range(0, vocabArray.Length)];
+		((UILabel) GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel))).text = vocabArray[UnityEngine.Random.Range(0, vocabArray.Length)];
 	}
 	
 	public virtual void  Start()

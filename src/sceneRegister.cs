@@ -113,14 +113,14 @@ public class sceneRegister : MonoBehaviour
 		// A reply that lacks a response field is logged, and the progress notice fades out.
 		if (e != null) {
 	
-			JsonData obj = LitJson.JsonMapper.ToObject(e.data.ToString());
+			JsonData results = LitJson.JsonMapper.ToObject(e.data.ToString());
 			
 			try {
 				Debug.Log("Login Response Try");   
 				// The server signals failure with playerName "NA" and puts the message in "error".
-				if (obj["response"]["playerName"].ToString() == "NA") {
+				if (results["response"]["playerName"].ToString() == "NA") {
 					Debug.Log("playerName NA");
-					(GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)) as UILabel).text = obj["response"]["error"].ToString();
+					(GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)) as UILabel).text = results["response"]["error"].ToString();
 					StartCoroutine(dismissNotification());
 
 				} else {
