@@ -15,8 +15,8 @@ public class sceneForgot : MonoBehaviour
 		socket.On("forgoten", forgoten);
 		// The server reads every field, so unused ones are sent as empty strings.
 		usr=new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		usr.AddField("key",PlayerPrefs.GetString("key"));
 		usr.AddField("username",string.Empty);
 		usr.AddField("playerMove",string.Empty);
 		usr.AddField("joinGame",string.Empty);
@@ -56,13 +56,13 @@ public class sceneForgot : MonoBehaviour
 		// The log line above already dereferences e, so this check never guards it.
 		if (e!=null)
 		{
-			LitJson.JsonData JsonArray =LitJson.JsonMapper.ToObject(e.data.ToString());
+			LitJson.JsonData results =LitJson.JsonMapper.ToObject(e.data.ToString());
 			try
 			{
 				Debug.Log("Login Response Try");
 				// The reply's error code is used as a localization key shown in lblForgot; a reply
 				// without that path is ignored by the empty catch.
-				StartCoroutine(poker.GetLang(JsonArray["response"]["error"].ToString(),"lblForgot"));
+				StartCoroutine(poker.GetLang(results["response"]["error"].ToString(),"lblForgot"));
 			}
 			catch (System.Exception)
 			{

@@ -32,15 +32,15 @@ public class sceneMsgBoard : MonoBehaviour
 	public virtual void Start()
 	{	
 		vMailRead = GameObject.Find("vMailRead");
-		UIEventListener.Get(GameObject.Find("vMailRead/btnCloseMSG")).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { btnCloseMSG(); });
-		UIEventListener.Get(GameObject.Find("vMailRead/btnDelete")).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { btnDeleteMail(); });
+		UIEventListener.Get(GameObject.Find("vMailRead/btnCloseMSG")).onClick = delegate(GameObject go) { btnCloseMSG(); };
+		UIEventListener.Get(GameObject.Find("vMailRead/btnDelete")).onClick = delegate(GameObject go) { btnDeleteMail(); };
 		
 		TweenPosition.Begin(vMailRead, 0f, new Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(vMailRead, false);
 		
-		UIEventListener.Get(returnBtn).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { returnBtnClick(); });
-		UIEventListener.Get(btnMail).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { mailBtnClick(); });
-		UIEventListener.Get(btnEvent).onClick = new UIEventListener.VoidDelegate(delegate(GameObject go) { eventBtnClick(); });
+		UIEventListener.Get(returnBtn).onClick = delegate(GameObject go) { returnBtnClick(); };
+		UIEventListener.Get(btnMail).onClick = delegate(GameObject go) { mailBtnClick(); };
+		UIEventListener.Get(btnEvent).onClick = delegate(GameObject go) { eventBtnClick(); };
 		
 	}
 	
@@ -58,9 +58,9 @@ public class sceneMsgBoard : MonoBehaviour
 			// reuse them, so handlers are never registered twice.
 			socket = ((sceneHome)GameObject.Find("UI Root").GetComponent(typeof(sceneHome))).socket;
         // dtbase touch socket events
-			socket.On("gotMail", new Action<SocketIO.SocketIOEvent>(gotMail));
-			socket.On("gotNoticeList", new Action<SocketIO.SocketIOEvent>(gotNoticeList));
-			socket.On("gotMailAction", new Action<SocketIO.SocketIOEvent>(gotMailAction));
+			socket.On("gotMail", gotMail);
+			socket.On("gotNoticeList", gotNoticeList);
+			socket.On("gotMailAction", gotMailAction);
 		}
 		
 		if( !usr )
@@ -68,9 +68,9 @@ public class sceneMsgBoard : MonoBehaviour
 			// Built once and reused for every emit; only the "data" field changes per request, so
 			// each emit must set "data" first.
 			usr = new JSONObject(JSONObject.Type.OBJECT);
-			usr.AddField("uid", PlayerPrefs.GetString("uid").ToString() );
-			usr.AddField("key", PlayerPrefs.GetString("key").ToString() );
-			usr.AddField("username", PlayerPrefs.GetString("playerName").ToString() );
+			usr.AddField("uid", PlayerPrefs.GetString("uid") );
+			usr.AddField("key", PlayerPrefs.GetString("key") );
+			usr.AddField("username", PlayerPrefs.GetString("playerName") );
 			usr.AddField("data", "" );
 			// socket.sid is read once here, so a later reconnect with a new sid is not reflected
 			// in usr.
@@ -100,7 +100,7 @@ public class sceneMsgBoard : MonoBehaviour
 		
 		// Always re-requests the list, even when the mail tab is already active, so clicking the
 		// tab acts as a refresh.
-		usr.SetField("data", "&action=look&playerId=" + PlayerPrefs.GetString("playerId").ToString() );
+		usr.SetField("data", "&action=look&playerId=" + PlayerPrefs.GetString("playerId") );
 		socket.Emit("get_mail", usr);
 	}
 	
@@ -113,7 +113,7 @@ public class sceneMsgBoard : MonoBehaviour
 			NGUITools.SetActive(eventPnl, true);
 			((UISprite)btnEvent.GetComponent(typeof(UISprite))).spriteName = "btnTabOn";
 			((UISprite)btnMail.GetComponent(typeof(UISprite))).spriteName = "btnTabOff";
-			((UIWidget)((UISprite)GameObject.Find("pnlMsgBoard/noResults").GetComponent(typeof(UISprite)))).alpha = 0f;
+			((UISprite)GameObject.Find("pnlMsgBoard/noResults").GetComponent(typeof(UISprite))).alpha = 0f;
 		}
 		
 		// Like the mail tab, this re-requests notices on every click, not only when switching
@@ -124,7 +124,7 @@ public class sceneMsgBoard : MonoBehaviour
 	
 	public virtual void  gotMail( SocketIO.SocketIOEvent e  )
     {
-        Debug.Log(("[SocketIO] gotMail received: " + e.name + " " + e.data));
+        Debug.Log("[SocketIO] gotMail received: " + e.name + " " + e.data);
 		
 		//Clear exist
 		
@@ -134,17 +134,13 @@ public class sceneMsgBoard : MonoBehaviour
 		}
 		
 		
-		// count is incremented per row but not read anywhere in this method.
-		int count = 0;
 		JsonData json =  JsonMapper.ToObject(e.data.ToString());
 		// Any missing field or non-numeric mailId aborts the loop; rows added before the failure
 		// stay in the grid and Reposition is skipped.
 		try{
 			foreach( JsonData item  in json["response"] )
 			{
-				count += 1;
-				GameObject go;
-				go = NGUITools.AddChild(mailGrid, mailRow);
+				GameObject go = NGUITools.AddChild(mailGrid, mailRow);
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailTitle = item["title"].ToString();
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailBody = item["body"].ToString();
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).mailId = Int32.Parse(item["mailId"].ToString());
@@ -208,7 +204,7 @@ public class sceneMsgBoard : MonoBehaviour
 	
 	public virtual void  gotNoticeList( SocketIO.SocketIOEvent e  )
     {
-        Debug.Log(("[SocketIO] gotNoticeList received: " + e.name + " " + e.data));
+        Debug.Log("[SocketIO] gotNoticeList received: " + e.name + " " + e.data);
 		
 		foreach (Transform go in ((UIGrid)eventGrid.GetComponent(typeof(UIGrid))).GetChildList())
 		{
@@ -223,11 +219,10 @@ public class sceneMsgBoard : MonoBehaviour
 		try{
 			foreach( JsonData item  in json["response"] )
 			{
-				GameObject go;
-				go = NGUITools.AddChild(eventGrid, eventRow);
+				GameObject go = NGUITools.AddChild(eventGrid, eventRow);
 				// noticeId is parsed for the image request before it is stored on the row; a bad
 				// id throws here and skips the rest.
-				StartCoroutine(loadNoticeImg(Int32.Parse(item["noticeId"].ToString()), ((GameObject)go.transform.Find("imgEvent").gameObject)));
+				StartCoroutine(loadNoticeImg(Int32.Parse(item["noticeId"].ToString()), go.transform.Find("imgEvent").gameObject));
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).noticeId = Int32.Parse(item["noticeId"].ToString());
 				((msgRow)go.transform.GetComponent(typeof(msgRow))).noticeSubject = item["subject"].ToString();
 
@@ -244,8 +239,7 @@ public class sceneMsgBoard : MonoBehaviour
 		// Each click adds a new detail panel as a child of this board; nothing here removes
 		// earlier ones.
 		GameObject pnlEvent = (GameObject)Resources.Load("pnlEvent", typeof(UnityEngine.GameObject));
-		GameObject eventView;
-		eventView = NGUITools.AddChild(gameObject, pnlEvent);
+		GameObject eventView = NGUITools.AddChild(gameObject, pnlEvent);
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).noticeId = ((msgRow)item.GetComponent(typeof(msgRow))).noticeId;
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).title = ((msgRow)item.GetComponent(typeof(msgRow))).noticeSubject;
 		((sceneEvent)eventView.GetComponent(typeof(sceneEvent))).showUp();
@@ -255,7 +249,7 @@ public class sceneMsgBoard : MonoBehaviour
 	public virtual IEnumerator loadNoticeImg( int noticeId , GameObject frame )
     {
 		// The server is expected to answer with the image as base64 text, not raw bytes.
-		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid").ToString() + "&key=" + PlayerPrefs.GetString("key").ToString() + "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&type=imageUrl";
+		string url = PlayerPrefs.GetString("server") + "notification_download.php?id=" + noticeId + "&uid=" + PlayerPrefs.GetString("uid") + "&key=" + PlayerPrefs.GetString("key") + "&username=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&type=imageUrl";
         WWW www = new WWW(url);
         yield return www;
 		// A failed request or non-base64 body makes FromBase64String throw, ending the coroutine

@@ -42,8 +42,8 @@ public class sceneRegister : MonoBehaviour
 		// Request envelope sent with every emit; fields left empty are still included so the
 		// payload always has the same keys.
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", string.Empty);		
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);
@@ -111,16 +111,16 @@ public class sceneRegister : MonoBehaviour
 		Debug.Log("[SocketIO] guest_registered received: " + e.name + " " + e.data);
 		
 		// A reply that lacks a response field is logged, and the progress notice fades out.
-		if (!(e == null)) {
+		if (e != null) {
 	
-			JsonData obj = LitJson.JsonMapper.ToObject(e.data.ToString());
+			JsonData results = LitJson.JsonMapper.ToObject(e.data.ToString());
 			
 			try {
 				Debug.Log("Login Response Try");   
 				// The server signals failure with playerName "NA" and puts the message in "error".
-				if (obj["response"]["playerName"].ToString() == "NA") {
+				if (results["response"]["playerName"].ToString() == "NA") {
 					Debug.Log("playerName NA");
-					(GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)) as UILabel).text = obj["response"]["error"].ToString();
+					(GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)) as UILabel).text = results["response"]["error"].ToString();
 					StartCoroutine(dismissNotification());
 
 				} else {
