@@ -46,8 +46,8 @@ public class sceneHomeLeague : MonoBehaviour
 		// way, setting the saved slider values there fires these handlers and fills the budget
 		// fields and labels. Without this order, the budgets would stay 0 until the player moves a
 		// slider.
-		EventDelegate.Add(((UIProgressBar)((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider)))).onChange, new EventDelegate.Callback(this.setCashGameAmount));
-		EventDelegate.Add(((UIProgressBar)((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider)))).onChange, new EventDelegate.Callback(this.setSitNGoAmount));
+		EventDelegate.Add(((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashGameAmount));
+		EventDelegate.Add(((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setSitNGoAmount));
 		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips6")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG1());
 		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips5")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG2());
 		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips4")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG3());
@@ -63,12 +63,12 @@ public class sceneHomeLeague : MonoBehaviour
 		this.vCashGame = GameObject.Find("viewCashGame");
 		this.vLeagues = GameObject.Find("viewLeagues");
 		this.vLeague = GameObject.Find("viewLeague");
-		TweenPosition.Begin(GameObject.Find("viewBuyChips"), ((float)(0)), new Vector3(((float)(446)), ((float)(-517)), ((float)(0))));
+		TweenPosition.Begin(GameObject.Find("viewBuyChips"), 0f, new Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(this.vBuyChips, false);
-		TweenPosition.Begin(GameObject.Find("viewLeague"), ((float)(0)), new Vector3(((float)(446)), ((float)(-517)), ((float)(0))));
+		TweenPosition.Begin(GameObject.Find("viewLeague"), 0f, new Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(this.vLeague, false);
-		((UIPanel)((UIPanel)GameObject.Find("pnlSpecial").GetComponent(typeof(UIPanel)))).alpha = ((float)(0));
-		((UIPanel)((UIPanel)GameObject.Find("pnlMiniGames").GetComponent(typeof(UIPanel)))).alpha = ((float)(0));
+		((UIPanel)GameObject.Find("pnlSpecial").GetComponent(typeof(UIPanel))).alpha = 0f;
+		((UIPanel)GameObject.Find("pnlMiniGames").GetComponent(typeof(UIPanel))).alpha = 0f;
 	}
 	
 	/// <summary>
@@ -78,9 +78,9 @@ public class sceneHomeLeague : MonoBehaviour
 	public virtual void  Start (){
 		this.SetBetSettings();
 		PlayerPrefs.SetString("lastlevel", "Home");
-		((UILabel)((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerName");
-		((UILabel)((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerRank");
-		((UILabel)((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel)))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
+		((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
+		((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
+		((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
 		this.StartCoroutine(this.loadAvatar(PlayerPrefs.GetString("playerAvatar")));
 		if (Application.internetReachability == NetworkReachability.NotReachable){
 			Debug.Log("No internet");
@@ -105,18 +105,18 @@ public class sceneHomeLeague : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = new UIEventListener.VoidDelegate(go => this.btnLogout());
 		// The two panels were set to alpha 0 in Awake. These tweens fade them in one after the
 		// other, with delays of 3 and 3.5 seconds and 0.3 seconds each.
-		TweenAlpha tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlSpecial"), 0.3f, ((float)(1)), ((float)(0)));
+		TweenAlpha tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlSpecial"), 0.3f, 1f, 0f);
 		tweenAlpha.delay = 3f;
 		tweenAlpha.duration = 0.3f;
 		tweenAlpha.Play(true);
-		tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlMiniGames"), 0.3f, ((float)(1)), ((float)(0)));
+		tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlMiniGames"), 0.3f, 1f, 0f);
 		tweenAlpha.delay = 3.5f;
 		tweenAlpha.duration = 0.3f;
 		tweenAlpha.Play(true);
 		// The notify panel stays at full alpha with "Please wait..." until other code hides it.
 		// OnResponse does not hide it.
 		this.StartCoroutine(this.poker.GetLang("Please wait...", "pnlNotify/StaticText"));
-		((UIPanel)((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel)))).alpha = ((float)(1));
+		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
 		this.StartCoroutine(this.getUser());
 	}
 	
@@ -140,7 +140,7 @@ public class sceneHomeLeague : MonoBehaviour
 		string url = string.Empty;
 		Debug.Log(RuntimeServices.op_Addition("image => ", imageObject));
 		Texture2D texImg = (Texture2D)Resources.Load("league_flyer");
-		((UITexture)((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture)))).mainTexture = texImg;
+		((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture))).mainTexture = texImg;
 		url = imageUrl;
 		WWW www = new WWW(url);
 		yield return www;
@@ -150,7 +150,7 @@ public class sceneHomeLeague : MonoBehaviour
 		catch (Exception e){
 			Debug.Log("Failed to load image");
 		}
-		((UITexture)((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture)))).mainTexture = tex;
+		((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture))).mainTexture = tex;
 	}
 	
 	/// <summary>
@@ -176,7 +176,7 @@ public class sceneHomeLeague : MonoBehaviour
 			Debug.Log("Failed to load image");
 		}
 		www.Dispose();
-		((UITexture)((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = tex;
+		((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = tex;
 		Texture2D mask = (Texture2D)Resources.Load("avatar_mask");
 		Shader shader = Shader.Find("MaskedTexture");
 		if (shader != null){
@@ -185,14 +185,14 @@ public class sceneHomeLeague : MonoBehaviour
 				material.mainTexture = tex;
 			}
 			else{
-				((UITexture)((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = (Texture2D)Resources.Load("fail_pic");
+				((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic");
 			}
 			// An empty avatar name always shows fail_pic, even if a texture object came back.
 			if (avatar == string.Empty){
-				((UITexture)((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).mainTexture = (Texture2D)Resources.Load("fail_pic");
+				((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = (Texture2D)Resources.Load("fail_pic");
 			}
 			material.SetTexture("_Mask", mask);
-			((UITexture)((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture)))).material = material;
+			((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).material = material;
 		}
 	}
 	
@@ -232,7 +232,7 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual void  buyChips ( string item  ){
 		this.StartCoroutine(this.poker.GetLang("Contacting store..", "pnlNotify/StaticText"));
-		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, ((float)(1)), ((float)(0)));
+		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1f, 0f);
 	}
 	
 	public virtual void  btnProfile (){
@@ -302,7 +302,7 @@ public class sceneHomeLeague : MonoBehaviour
 		if (RuntimeServices.EqualityOperator(gameType, "s")){
 			// The budget float is cut to an int before it goes into the request. For example,
 			// 2500.0 becomes 2500.
-			amount = ((int)(this.budgetCashGameAmount));
+			amount = (int)this.budgetCashGameAmount;
 			if (this.chkCashGameSeats){
 				players = 9;
 			}
@@ -311,7 +311,7 @@ public class sceneHomeLeague : MonoBehaviour
 			}
 		}
 		else{
-			amount = ((int)(this.budgetSitNGoAmount));
+			amount = (int)this.budgetSitNGoAmount;
 			if (this.chkSitNGoSeats){
 				players = 9;
 			}
@@ -323,8 +323,8 @@ public class sceneHomeLeague : MonoBehaviour
 		PlayerPrefs.SetString("JumpedTables", string.Empty);
 		// The integer form of Random.Range excludes its upper bound, so the index stays within
 		// arrLoad.
-		this.StartCoroutine(this.poker.GetLang(arrLoad[((int)(UnityEngine.Random.Range(0, arrLoad.Length)))], "pnlNotify/StaticText"));
-		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, ((float)(1)), ((float)(0)));
+		this.StartCoroutine(this.poker.GetLang(arrLoad[UnityEngine.Random.Range(0, arrLoad.Length)], "pnlNotify/StaticText"));
+		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1f, 0f);
 		// This short wait lets the notify panel show before the request blocks on the network.
 		yield return new WaitForSeconds(0.5f);
 		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("play.php?action=process&type=", gameType), "&budget="), amount), "&players="), players), "&speed="), speed)));
@@ -361,8 +361,8 @@ public class sceneHomeLeague : MonoBehaviour
 			}
 		}
 		else{
-			((UILabel)((UILabel)GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel)))).text = "hmm...";
-			TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.5f, ((float)(0)), ((float)(0)));
+			((UILabel)GameObject.Find("pnlNotify/StaticText").GetComponent(typeof(UILabel))).text = "hmm...";
+			TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.5f, 0f, 0f);
 			Debug.Log("No data");
 		}
 	}
@@ -373,8 +373,8 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator Alert ( string msg  ){
 		this.StartCoroutine(this.poker.GetLang(msg, "pnlNotify/StaticText"));
-		yield return new WaitForSeconds(((float)(3)));
-		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, ((float)(0)), ((float)(0)));
+		yield return new WaitForSeconds(3f);
+		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 0f, 0f);
 		this.btnBuyChips();
 	}
 	
@@ -445,39 +445,39 @@ public class sceneHomeLeague : MonoBehaviour
 					Debug.Log(location.ToString());
 					UnityRuntimeServices.Update(enumerator, location);
 					GameObject go = NGUITools.AddChild(this.uiGrid, this.uiRow);
-					((lobbyRow)((Component)go.transform).GetComponent(typeof(lobbyRow)))
+					((lobbyRow)go.transform.GetComponent(typeof(lobbyRow)))
 					                                           .myLeagueId = UnityBuiltins.parseInt(location["myLeagueId"].ToString());
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().leagueId = UnityBuiltins.parseInt(location["leagueId"].ToString());
+					go.transform.GetComponent<lobbyRow>().leagueId = UnityBuiltins.parseInt(location["leagueId"].ToString());
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().venueId = UnityBuiltins.parseInt(location["venueId"].ToString());
+					go.transform.GetComponent<lobbyRow>().venueId = UnityBuiltins.parseInt(location["venueId"].ToString());
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().title = location["title"].ToString();
+					go.transform.GetComponent<lobbyRow>().title = location["title"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().type = location["type"].ToString();
+					go.transform.GetComponent<lobbyRow>().type = location["type"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().info = location["info"].ToString();
+					go.transform.GetComponent<lobbyRow>().info = location["info"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().fees = location["fees"].ToString();
+					go.transform.GetComponent<lobbyRow>().fees = location["fees"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().popupType = location["popupType"].ToString();
+					go.transform.GetComponent<lobbyRow>().popupType = location["popupType"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().award = location["award"].ToString();
+					go.transform.GetComponent<lobbyRow>().award = location["award"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((Component)go.transform).GetComponent<lobbyRow>().imageUrl = location["imageUrl"].ToString();
+					go.transform.GetComponent<lobbyRow>().imageUrl = location["imageUrl"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((UILabel)((UILabel)go.transform.Find("lblText").GetComponent(typeof(UILabel)))).text = location["title"].ToString();
+					((UILabel)go.transform.Find("lblText").GetComponent(typeof(UILabel))).text = location["title"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((UILabel)((UILabel)go.transform.Find("lblSubText")
-					             .GetComponent(typeof(UILabel))))
+					((UILabel)go.transform.Find("lblSubText")
+					             .GetComponent(typeof(UILabel)))
 						.text = location["type"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((UILabel)((UILabel)go.transform.Find("Label")
-					             .GetComponent(typeof(UILabel))))
+					((UILabel)go.transform.Find("Label")
+					             .GetComponent(typeof(UILabel)))
 						.text = location["simpleFee"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					((UILabel)((UILabel)go.transform.Find("Status")
-					             .GetComponent(typeof(UILabel))))
+					((UILabel)go.transform.Find("Status")
+					             .GetComponent(typeof(UILabel)))
 						.text = location["status"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
 					UIEventListener.Get(go).onClick = new UIEventListener.VoidDelegate(this.viewLeague);
@@ -495,24 +495,24 @@ public class sceneHomeLeague : MonoBehaviour
 	/// state never carries over.
 	/// </summary>
 	public virtual void  viewLeague ( GameObject go  ){
-		this.viewLeagueId = ((Component)go.transform).GetComponent<lobbyRow>().leagueId;
-		((UILabel)((UILabel)((Component)this.vLeague.transform.Find("lblTitle")).GetComponent(typeof(UILabel)))).text = ((Component)go.transform).GetComponent<lobbyRow>().title;
-		((UILabel)((UILabel)((Component)this.vLeague.transform.Find("lblAward")).GetComponent(typeof(UILabel)))).text = ((Component)go.transform).GetComponent<lobbyRow>().award;
-		((UILabel)((UILabel)((Component)this.vLeague.transform.Find("lblInfo")).GetComponent(typeof(UILabel)))).text = ((Component)go.transform).GetComponent<lobbyRow>().info;
-		((UILabel)((UILabel)((Component)this.vLeague.transform.Find("lblFee")).GetComponent(typeof(UILabel)))).text = ((Component)go.transform).GetComponent<lobbyRow>().fees;
-		NGUITools.SetActive(((Component)this.vLeague.transform.Find("btnJoin")).gameObject, false);
-		NGUITools.SetActive(((Component)this.vLeague.transform.Find("btnLeave")).gameObject, false);
-		if (((Component)go.transform).GetComponent<lobbyRow>().myLeagueId == ((Component)go.transform).GetComponent<lobbyRow>().leagueId){
-			NGUITools.SetActive(((Component)this.vLeague.transform.Find("btnLeave")).gameObject, true);
+		this.viewLeagueId = go.transform.GetComponent<lobbyRow>().leagueId;
+		((UILabel)this.vLeague.transform.Find("lblTitle").GetComponent(typeof(UILabel))).text = go.transform.GetComponent<lobbyRow>().title;
+		((UILabel)this.vLeague.transform.Find("lblAward").GetComponent(typeof(UILabel))).text = go.transform.GetComponent<lobbyRow>().award;
+		((UILabel)this.vLeague.transform.Find("lblInfo").GetComponent(typeof(UILabel))).text = go.transform.GetComponent<lobbyRow>().info;
+		((UILabel)this.vLeague.transform.Find("lblFee").GetComponent(typeof(UILabel))).text = go.transform.GetComponent<lobbyRow>().fees;
+		NGUITools.SetActive(this.vLeague.transform.Find("btnJoin").gameObject, false);
+		NGUITools.SetActive(this.vLeague.transform.Find("btnLeave").gameObject, false);
+		if (go.transform.GetComponent<lobbyRow>().myLeagueId == go.transform.GetComponent<lobbyRow>().leagueId){
+			NGUITools.SetActive(this.vLeague.transform.Find("btnLeave").gameObject, true);
 		}
 		else{
-			NGUITools.SetActive(((Component)this.vLeague.transform.Find("btnJoin")).gameObject, true);
+			NGUITools.SetActive(this.vLeague.transform.Find("btnJoin").gameObject, true);
 		}
 		NGUITools.SetActive(this.vLeague, true);
 		NGUITools.SetActive(this.vBuyChips, false);
 		// The league image loads last, after the view is active, so that GameObject.Find can reach
 		// the texture object.
-		this.StartCoroutine(this.loadImage(((Component)go.transform).GetComponent<lobbyRow>().imageUrl, "viewLeague/Panel/imgLeague"));
+		this.StartCoroutine(this.loadImage(go.transform.GetComponent<lobbyRow>().imageUrl, "viewLeague/Panel/imgLeague"));
 	}
 	
 	public virtual void  btnJoin (){
@@ -525,11 +525,11 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator joinLeague (){
 		this.StartCoroutine(this.poker.GetLang("Joining league...", "pnlNotify/StaticText"));
-		((UIPanel)((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel)))).alpha = ((float)(1));
+		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
 		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition("join_league.php?leagueId=", this.viewLeagueId)));
 		this.btnCloseLeague();
 		this.StartCoroutine(this.getLeagueVenues());
-		((UIPanel)((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel)))).alpha = ((float)(0));
+		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 0f;
 	}
 	
 	public virtual void  btnLeave (){
@@ -542,11 +542,11 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator leaveLeague (){
 		this.StartCoroutine(this.poker.GetLang("Leaving league...", "pnlNotify/StaticText"));
-		((UIPanel)((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel)))).alpha = ((float)(1));
+		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
 		yield return this.StartCoroutine(this.poker.api("leave_league.php?"));
 		this.btnCloseLeague();
 		this.StartCoroutine(this.getLeagueVenues());
-		((UIPanel)((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel)))).alpha = ((float)(0));
+		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 0f;
 	}
 	
 	public virtual IEnumerator getUser (){
@@ -573,9 +573,9 @@ public class sceneHomeLeague : MonoBehaviour
 				PlayerPrefs.SetString("playerLevel", Data["response"]["playerLevel"].ToString());
 				PlayerPrefs.SetString("playerLevelPoints", Data["response"]["playerLevelPoints"].ToString());
 				PlayerPrefs.SetString("playerGold", Data["response"]["playerGold"].ToString());
-				((UILabel)((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerName");
-				((UILabel)((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel)))).text = PlayerPrefs.GetString("playerRank");
-				((UILabel)((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel)))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
+				((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
+				((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
+				((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
 				this.StartCoroutine(this.poker.ApplyLang());
 				this.showInfoPanel(this.vLeagues);
 			}
@@ -590,61 +590,61 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual void  SetBetSettings (){
 		if (PlayerPrefs.HasKey("CashGameAmount")){
-			((UIProgressBar)((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider)))).value = PlayerPrefs.GetFloat("CashGameAmount");
+			((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = PlayerPrefs.GetFloat("CashGameAmount");
 		}
 		else{
-			((UIProgressBar)((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider)))).value = 0.8f;
+			((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = 0.8f;
 		}
 		if (PlayerPrefs.HasKey("SitNGoAmount")){
-			((UIProgressBar)((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider)))).value = PlayerPrefs.GetFloat("SitNGoAmount");
+			((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider))).value = PlayerPrefs.GetFloat("SitNGoAmount");
 		}
 		else{
-			((UIProgressBar)((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider)))).value = 0.3f;
+			((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider))).value = 0.3f;
 		}
-		((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn5Players";
+		((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
 		// For the seat keys, a stored 0 means nine players and 1 means five, as written by the
 		// setSeats toggles. With no key, nine players are shown and the flag is set to match.
 		if (PlayerPrefs.HasKey("CashGameSeats")){
 			if (PlayerPrefs.GetInt("CashGameSeats") == 0){
-				((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+				((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 				this.chkCashGameSeats = true;
 			}
 		}
 		else{
-			((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 			this.chkCashGameSeats = true;
 		}
-		((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+		((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		// For the speed keys, a stored 1 means fast and 0 means slow, which is the reverse of the
 		// seat keys.
 		if (PlayerPrefs.HasKey("CashGameSpeed")){
 			if (PlayerPrefs.GetInt("CashGameSpeed") == 0){
-				((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+				((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 			}
 			else{
-				((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedFast";
+				((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedFast";
 				this.chkCashGameSpeed = true;
 			}
 		}
 		Debug.Log(RuntimeServices.op_Addition("Speed ", PlayerPrefs.GetInt("CashGameSpeed")));
-		((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn5Players";
+		((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
 		if (PlayerPrefs.HasKey("SitNGoSeats")){
 			if (PlayerPrefs.GetInt("SitNGoSeats") == 0){
-				((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+				((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 				this.chkSitNGoSeats = true;
 			}
 		}
 		else{
-			((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 			this.chkSitNGoSeats = true;
 		}
-		((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+		((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		if (PlayerPrefs.HasKey("SitNGoSpeed")){
 			if (PlayerPrefs.GetInt("SitNGoSpeed") == 0){
-				((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+				((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 			}
 			else{
-				((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedFast";
+				((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedFast";
 				this.chkSitNGoSpeed = true;
 			}
 		}
@@ -654,7 +654,7 @@ public class sceneHomeLeague : MonoBehaviour
 	/// An empty string gives 0 instead of being parsed.
 	/// </summary>
 	public virtual float strToFloat ( string val  ){
-		return ((float)((val == string.Empty) ? 0 : UnityBuiltins.parseFloat(val)));
+		return (val == string.Empty) ? 0 : UnityBuiltins.parseFloat(val);
 	}
 	
 	public virtual string CurrencyFormat ( float number  ){
@@ -667,21 +667,21 @@ public class sceneHomeLeague : MonoBehaviour
 		// The slider value is squared before it scales the bank, which gives finer steps at the
 		// low end. For example, value 0.5 with playerBankAmount "10000" gives round(0.25 * 10000)
 		// = 2500. An empty bank string gives 0. The raw slider position is stored, not the amount.
-		this.budgetCashGameAmount = Mathf.Round(((UIProgressBar.current.value * UIProgressBar.current.value)) * this.strToFloat(PlayerPrefs.GetString("playerBankAmount")));
+		this.budgetCashGameAmount = Mathf.Round(UIProgressBar.current.value * UIProgressBar.current.value * this.strToFloat(PlayerPrefs.GetString("playerBankAmount")));
 		PlayerPrefs.SetFloat("CashGameAmount", UIProgressBar.current.value);
 		// JumpBudget holds only the cash-game amount, as a plain float string.
 		PlayerPrefs.SetString("JumpBudget", this.budgetCashGameAmount.ToString());
-		((UILabel)((UILabel)GameObject.Find("sldCashGameAmount/Static").GetComponent(typeof(UILabel)))).text = this.CurrencyFormat(this.budgetCashGameAmount);
-		((UILabel)((UILabel)GameObject.Find("StaticCashGame").GetComponent(typeof(UILabel)))).text = this.CurrencyFormat(this.budgetCashGameAmount);
+		((UILabel)GameObject.Find("sldCashGameAmount/Static").GetComponent(typeof(UILabel))).text = this.CurrencyFormat(this.budgetCashGameAmount);
+		((UILabel)GameObject.Find("StaticCashGame").GetComponent(typeof(UILabel))).text = this.CurrencyFormat(this.budgetCashGameAmount);
 	}
 	
 	public virtual void  setSitNGoAmount (){
 		// This uses the same quadratic scaling as the cash game. For example, value 0.3 with a
 		// bank of 10000 gives round(0.09 * 10000) = 900.
-		this.budgetSitNGoAmount = Mathf.Round(((UIProgressBar.current.value * UIProgressBar.current.value)) * this.strToFloat(PlayerPrefs.GetString("playerBankAmount")));
+		this.budgetSitNGoAmount = Mathf.Round(UIProgressBar.current.value * UIProgressBar.current.value * this.strToFloat(PlayerPrefs.GetString("playerBankAmount")));
 		PlayerPrefs.SetFloat("SitNGoAmount", UIProgressBar.current.value);
-		((UILabel)((UILabel)GameObject.Find("sldSitNGoAmount/Static").GetComponent(typeof(UILabel)))).text = this.CurrencyFormat(this.budgetSitNGoAmount);
-		((UILabel)((UILabel)GameObject.Find("StaticSitNGo").GetComponent(typeof(UILabel)))).text = this.CurrencyFormat(this.budgetSitNGoAmount);
+		((UILabel)GameObject.Find("sldSitNGoAmount/Static").GetComponent(typeof(UILabel))).text = this.CurrencyFormat(this.budgetSitNGoAmount);
+		((UILabel)GameObject.Find("StaticSitNGo").GetComponent(typeof(UILabel))).text = this.CurrencyFormat(this.budgetSitNGoAmount);
 	}
 	
 	/// <summary>
@@ -692,12 +692,12 @@ public class sceneHomeLeague : MonoBehaviour
 		if (!this.chkCashGameSeats){
 			PlayerPrefs.SetInt("CashGameSeats", 0);
 			this.chkCashGameSeats = true;
-			((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 		}
 		else{
 			PlayerPrefs.SetInt("CashGameSeats", 1);
 			this.chkCashGameSeats = false;
-			((UISprite)((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite)))).spriteName = "btn5Players";
+			((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
 		}
 	}
 	
@@ -709,12 +709,12 @@ public class sceneHomeLeague : MonoBehaviour
 		if (!this.chkCashGameSpeed){
 			PlayerPrefs.SetInt("CashGameSpeed", 1);
 			this.chkCashGameSpeed = true;
-			((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedFast";
+			((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedFast";
 		}
 		else{
 			PlayerPrefs.SetInt("CashGameSpeed", 0);
 			this.chkCashGameSpeed = false;
-			((UISprite)((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+			((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		}
 		Debug.Log(RuntimeServices.op_Addition("chkCashGameSpeed ", this.chkCashGameSpeed));
 	}
@@ -723,12 +723,12 @@ public class sceneHomeLeague : MonoBehaviour
 		if (!this.chkSitNGoSeats){
 			PlayerPrefs.SetInt("SitNGoSeats", 0);
 			this.chkSitNGoSeats = true;
-			((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn9Players";
+			((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn9Players";
 		}
 		else{
 			PlayerPrefs.SetInt("SitNGoSeats", 1);
 			this.chkSitNGoSeats = false;
-			((UISprite)((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite)))).spriteName = "btn5Players";
+			((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
 		}
 	}
 	
@@ -736,12 +736,12 @@ public class sceneHomeLeague : MonoBehaviour
 		if (!this.chkSitNGoSpeed){
 			PlayerPrefs.SetInt("SitNGoSpeed", 1);
 			this.chkSitNGoSpeed = true;
-			((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedFast";
+			((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedFast";
 		}
 		else{
 			PlayerPrefs.SetInt("SitNGoSpeed", 0);
 			this.chkSitNGoSpeed = false;
-			((UISprite)((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite)))).spriteName = "speedSlow";
+			((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		}
 		Debug.Log(RuntimeServices.op_Addition("Speed ", PlayerPrefs.GetInt("SitNGoSpeed")));
 	}
