@@ -80,7 +80,7 @@ public class sceneHomeLeague : MonoBehaviour
 		PlayerPrefs.SetString("lastlevel", "Home");
 		((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
 		((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
-		((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
+		((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerBank") + " chips";
 		this.StartCoroutine(this.loadAvatar(PlayerPrefs.GetString("playerAvatar")));
 		if (Application.internetReachability == NetworkReachability.NotReachable){
 			Debug.Log("No internet");
@@ -138,7 +138,7 @@ public class sceneHomeLeague : MonoBehaviour
 	public virtual IEnumerator loadImage ( string imageUrl ,   string imageObject  ){
 		Texture2D tex = null;
 		string url = string.Empty;
-		Debug.Log(RuntimeServices.op_Addition("image => ", imageObject));
+		Debug.Log("image => " + imageObject);
 		Texture2D texImg = (Texture2D)Resources.Load("league_flyer");
 		((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture))).mainTexture = texImg;
 		url = imageUrl;
@@ -163,7 +163,7 @@ public class sceneHomeLeague : MonoBehaviour
 		Texture2D tex = null;
 		string url = string.Empty;
 		if (avatar.IndexOf(".jpg") > 0){
-			url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
+			url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
 		}
 		WWW www = new WWW(url);
 		yield return www;
@@ -199,7 +199,7 @@ public class sceneHomeLeague : MonoBehaviour
 	public virtual void  btnSpecial (){
 		// Every value is URL-escaped so that spaces or "&" in a name or device string cannot split
 		// the query.
-		Application.OpenURL(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("https://poker.example/?&pl=", WWW.EscapeURL(PlayerPrefs.GetString("playerName"))), "&ref="), WWW.EscapeURL(SystemInfo.deviceModel)), "&op="), WWW.EscapeURL(SystemInfo.operatingSystem)));
+		Application.OpenURL("https://poker.example/?&pl=" + WWW.EscapeURL(PlayerPrefs.GetString("playerName")) + "&ref=" + WWW.EscapeURL(SystemInfo.deviceModel) + "&op=" + WWW.EscapeURL(SystemInfo.operatingSystem));
 	}
 	
 	public virtual void  btnBuyENG1 (){
@@ -264,7 +264,7 @@ public class sceneHomeLeague : MonoBehaviour
 	}
 	
 	public virtual IEnumerator Logout (){
-		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition("login.php?&usr=", PlayerPrefs.GetString("playerName")), "&action=logout")));
+		yield return this.StartCoroutine(this.poker.api("login.php?&usr=" + PlayerPrefs.GetString("playerName") + "&action=logout"));
 		Application.LoadLevel("Login");
 	}
 	
@@ -327,8 +327,8 @@ public class sceneHomeLeague : MonoBehaviour
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1f, 0f);
 		// This short wait lets the notify panel show before the request blocks on the network.
 		yield return new WaitForSeconds(0.5f);
-		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("play.php?action=process&type=", gameType), "&budget="), amount), "&players="), players), "&speed="), speed)));
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("play.php?action=process&type=", gameType), "&budget="), amount), "&players="), players), "&speed="), speed));
+		yield return this.StartCoroutine(this.poker.api("play.php?action=process&type=" + gameType + "&budget=" + amount + "&players=" + players + "&speed=" + speed));
+		Debug.Log("play.php?action=process&type=" + gameType + "&budget=" + amount + "&players=" + players + "&speed=" + speed);
 		this.OnRequestFinished(this.poker.data);
 	}
 	
@@ -356,7 +356,7 @@ public class sceneHomeLeague : MonoBehaviour
 				}
 			}
 			catch (Exception e){
-				Debug.Log(RuntimeServices.op_Addition("Err ", e.Message));
+				Debug.Log("Err " + e.Message);
 				Debug.Log(response.ToString());
 			}
 		}
@@ -435,7 +435,7 @@ public class sceneHomeLeague : MonoBehaviour
 	/// added before it stay, and Reposition still runs to lay them out.
 	/// </summary>
 	public virtual void  OnResponseVenues ( object response  ){
-		Debug.Log(RuntimeServices.op_Addition("Response: ", response.ToString()));
+		Debug.Log("Response: " + response.ToString());
 		if (RuntimeServices.ToBool(response)){
 			JsonData Data = JsonMapper.ToObject(response.ToString());
 			try{
@@ -526,7 +526,7 @@ public class sceneHomeLeague : MonoBehaviour
 	public virtual IEnumerator joinLeague (){
 		this.StartCoroutine(this.poker.GetLang("Joining league...", "pnlNotify/StaticText"));
 		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
-		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition("join_league.php?leagueId=", this.viewLeagueId)));
+		yield return this.StartCoroutine(this.poker.api("join_league.php?leagueId=" + this.viewLeagueId));
 		this.btnCloseLeague();
 		this.StartCoroutine(this.getLeagueVenues());
 		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 0f;
@@ -550,7 +550,7 @@ public class sceneHomeLeague : MonoBehaviour
 	}
 	
 	public virtual IEnumerator getUser (){
-		yield return this.StartCoroutine(this.poker.api(RuntimeServices.op_Addition("profile.php?username=", PlayerPrefs.GetString("playerName"))));
+		yield return this.StartCoroutine(this.poker.api("profile.php?username=" + PlayerPrefs.GetString("playerName")));
 		this.OnResponse(this.poker.data);
 	}
 	
@@ -575,7 +575,7 @@ public class sceneHomeLeague : MonoBehaviour
 				PlayerPrefs.SetString("playerGold", Data["response"]["playerGold"].ToString());
 				((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
 				((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
-				((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = (RuntimeServices.op_Addition(PlayerPrefs.GetString("playerBank"), " chips"));
+				((UILabel)GameObject.Find("lblBuyChips").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerBank") + " chips";
 				this.StartCoroutine(this.poker.ApplyLang());
 				this.showInfoPanel(this.vLeagues);
 			}
@@ -626,7 +626,7 @@ public class sceneHomeLeague : MonoBehaviour
 				this.chkCashGameSpeed = true;
 			}
 		}
-		Debug.Log(RuntimeServices.op_Addition("Speed ", PlayerPrefs.GetInt("CashGameSpeed")));
+		Debug.Log("Speed " + PlayerPrefs.GetInt("CashGameSpeed"));
 		((UISprite)GameObject.Find("btnSitNGoPlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
 		if (PlayerPrefs.HasKey("SitNGoSeats")){
 			if (PlayerPrefs.GetInt("SitNGoSeats") == 0){
@@ -660,7 +660,7 @@ public class sceneHomeLeague : MonoBehaviour
 	public virtual string CurrencyFormat ( float number  ){
 		// The "n0" format rounds to whole units and adds group separators. For example, 2500
 		// becomes "$2,500" under a culture that uses commas.
-		return RuntimeServices.op_Addition("$", number.ToString("n0"));
+		return "$" + number.ToString("n0");
 	}
 	
 	public virtual void  setCashGameAmount (){
@@ -716,7 +716,7 @@ public class sceneHomeLeague : MonoBehaviour
 			this.chkCashGameSpeed = false;
 			((UISprite)GameObject.Find("btnCashGameSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		}
-		Debug.Log(RuntimeServices.op_Addition("chkCashGameSpeed ", this.chkCashGameSpeed));
+		Debug.Log("chkCashGameSpeed " + this.chkCashGameSpeed);
 	}
 	
 	public virtual void  setSitNGoSeats (){
@@ -743,6 +743,6 @@ public class sceneHomeLeague : MonoBehaviour
 			this.chkSitNGoSpeed = false;
 			((UISprite)GameObject.Find("btnSitNGoSpeed").GetComponent(typeof(UISprite))).spriteName = "speedSlow";
 		}
-		Debug.Log(RuntimeServices.op_Addition("Speed ", PlayerPrefs.GetInt("SitNGoSpeed")));
+		Debug.Log("Speed " + PlayerPrefs.GetInt("SitNGoSpeed"));
 	}
 }
