@@ -46,18 +46,18 @@ public class sceneHomeLeague : MonoBehaviour
 		// way, setting the saved slider values there fires these handlers and fills the budget
 		// fields and labels. Without this order, the budgets would stay 0 until the player moves a
 		// slider.
-		EventDelegate.Add(((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setCashGameAmount));
-		EventDelegate.Add(((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider))).onChange, new EventDelegate.Callback(this.setSitNGoAmount));
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips6")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG1());
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips5")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG2());
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips4")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG3());
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips3")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG4());
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips2")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG5());
-		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips1")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyENG6());
-		UIEventListener.Get(GameObject.Find("Chips/btnCloseBuyChips")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseBuyChips());
-		UIEventListener.Get(GameObject.Find("Panel/btnCloseLeague")).onClick = new UIEventListener.VoidDelegate(go => this.btnCloseLeague());
-		UIEventListener.Get(GameObject.Find("viewLeague/btnJoin")).onClick = new UIEventListener.VoidDelegate(go => this.btnJoin());
-		UIEventListener.Get(GameObject.Find("viewLeague/btnLeave")).onClick = new UIEventListener.VoidDelegate(go => this.btnLeave());
+		EventDelegate.Add(((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).onChange, this.setCashGameAmount);
+		EventDelegate.Add(((UISlider)GameObject.Find("sldSitNGoAmount").GetComponent(typeof(UISlider))).onChange, this.setSitNGoAmount);
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips6")).onClick = go => this.btnBuyENG1();
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips5")).onClick = go => this.btnBuyENG2();
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips4")).onClick = go => this.btnBuyENG3();
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips3")).onClick = go => this.btnBuyENG4();
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips2")).onClick = go => this.btnBuyENG5();
+		UIEventListener.Get(GameObject.Find("Chips/btnBuyChips1")).onClick = go => this.btnBuyENG6();
+		UIEventListener.Get(GameObject.Find("Chips/btnCloseBuyChips")).onClick = go => this.btnCloseBuyChips();
+		UIEventListener.Get(GameObject.Find("Panel/btnCloseLeague")).onClick = go => this.btnCloseLeague();
+		UIEventListener.Get(GameObject.Find("viewLeague/btnJoin")).onClick = go => this.btnJoin();
+		UIEventListener.Get(GameObject.Find("viewLeague/btnLeave")).onClick = go => this.btnLeave();
 		this.vBuyChips = GameObject.Find("viewBuyChips");
 		this.vSitNGo = GameObject.Find("viewSitNGo");
 		this.vCashGame = GameObject.Find("viewCashGame");
@@ -85,24 +85,24 @@ public class sceneHomeLeague : MonoBehaviour
 		if (Application.internetReachability == NetworkReachability.NotReachable){
 			Debug.Log("No internet");
 		}
-		UIEventListener.Get(GameObject.Find("btnCashGamePlay")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashGame());
-		UIEventListener.Get(GameObject.Find("btnSitNGoPlay")).onClick = new UIEventListener.VoidDelegate(go => this.btnSitNGo());
-		UIEventListener.Get(GameObject.Find("btnCashGame")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashGameSettings());
-		UIEventListener.Get(GameObject.Find("btnLeagues")).onClick = new UIEventListener.VoidDelegate(go => this.btnLeagues());
-		UIEventListener.Get(GameObject.Find("btnLeagueSettings")).onClick = new UIEventListener.VoidDelegate(go => this.btnLeagueSettings());
-		UIEventListener.Get(GameObject.Find("btnSitNGo")).onClick = new UIEventListener.VoidDelegate(go => this.btnSitNGoSettings());
-		UIEventListener.Get(GameObject.Find("pnlControls/btnStore")).onClick = new UIEventListener.VoidDelegate(go => this.btnBuyChips());
-		UIEventListener.Get(GameObject.Find("btnHilo")).onClick = new UIEventListener.VoidDelegate(go => this.btnHilo());
-		UIEventListener.Get(GameObject.Find("btnHelp")).onClick = new UIEventListener.VoidDelegate(go => this.btnHelp());
-		UIEventListener.Get(GameObject.Find("btnSitNGoPlayers")).onClick = new UIEventListener.VoidDelegate(go => this.setSitNGoSeats());
-		UIEventListener.Get(GameObject.Find("btnSitNGoSpeed")).onClick = new UIEventListener.VoidDelegate(go => this.setSitNGoSpeed());
-		UIEventListener.Get(GameObject.Find("btnCashGamePlayers")).onClick = new UIEventListener.VoidDelegate(go => this.setCashGameSeats());
-		UIEventListener.Get(GameObject.Find("btnCashGameSpeed")).onClick = new UIEventListener.VoidDelegate(go => this.setCashGameSpeed());
-		UIEventListener.Get(GameObject.Find("btnCashGameSettings")).onClick = new UIEventListener.VoidDelegate(go => this.btnCashGameLobby());
-		UIEventListener.Get(GameObject.Find("btnSitNGoSettings")).onClick = new UIEventListener.VoidDelegate(go => this.btnSitNGoLobby());
-		UIEventListener.Get(GameObject.Find("btnSpecial")).onClick = new UIEventListener.VoidDelegate(go => this.btnSpecial());
-		UIEventListener.Get(GameObject.Find("btnProfile")).onClick = new UIEventListener.VoidDelegate(go => this.btnProfile());
-		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = new UIEventListener.VoidDelegate(go => this.btnLogout());
+		UIEventListener.Get(GameObject.Find("btnCashGamePlay")).onClick = go => this.btnCashGame();
+		UIEventListener.Get(GameObject.Find("btnSitNGoPlay")).onClick = go => this.btnSitNGo();
+		UIEventListener.Get(GameObject.Find("btnCashGame")).onClick = go => this.btnCashGameSettings();
+		UIEventListener.Get(GameObject.Find("btnLeagues")).onClick = go => this.btnLeagues();
+		UIEventListener.Get(GameObject.Find("btnLeagueSettings")).onClick = go => this.btnLeagueSettings();
+		UIEventListener.Get(GameObject.Find("btnSitNGo")).onClick = go => this.btnSitNGoSettings();
+		UIEventListener.Get(GameObject.Find("pnlControls/btnStore")).onClick = go => this.btnBuyChips();
+		UIEventListener.Get(GameObject.Find("btnHilo")).onClick = go => this.btnHilo();
+		UIEventListener.Get(GameObject.Find("btnHelp")).onClick = go => this.btnHelp();
+		UIEventListener.Get(GameObject.Find("btnSitNGoPlayers")).onClick = go => this.setSitNGoSeats();
+		UIEventListener.Get(GameObject.Find("btnSitNGoSpeed")).onClick = go => this.setSitNGoSpeed();
+		UIEventListener.Get(GameObject.Find("btnCashGamePlayers")).onClick = go => this.setCashGameSeats();
+		UIEventListener.Get(GameObject.Find("btnCashGameSpeed")).onClick = go => this.setCashGameSpeed();
+		UIEventListener.Get(GameObject.Find("btnCashGameSettings")).onClick = go => this.btnCashGameLobby();
+		UIEventListener.Get(GameObject.Find("btnSitNGoSettings")).onClick = go => this.btnSitNGoLobby();
+		UIEventListener.Get(GameObject.Find("btnSpecial")).onClick = go => this.btnSpecial();
+		UIEventListener.Get(GameObject.Find("btnProfile")).onClick = go => this.btnProfile();
+		UIEventListener.Get(GameObject.Find("btnLogout")).onClick = go => this.btnLogout();
 		// The two panels were set to alpha 0 in Awake. These tweens fade them in one after the
 		// other, with delays of 3 and 3.5 seconds and 0.3 seconds each.
 		TweenAlpha tweenAlpha = TweenAlpha.Begin(GameObject.Find("pnlSpecial"), 0.3f, 1f, 0f);
@@ -480,7 +480,7 @@ public class sceneHomeLeague : MonoBehaviour
 					             .GetComponent(typeof(UILabel)))
 						.text = location["status"].ToString();
 					UnityRuntimeServices.Update(enumerator, location);
-					UIEventListener.Get(go).onClick = new UIEventListener.VoidDelegate(this.viewLeague);
+					UIEventListener.Get(go).onClick = this.viewLeague;
 				}
 			}
 			catch (Exception ee){
