@@ -419,11 +419,8 @@ public class sceneHomeLeague : MonoBehaviour
 	/// does not duplicate venues.
 	/// </summary>
 	public virtual IEnumerator getLeagueVenues (){
-		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(((UIGrid)this.uiGrid.GetComponent(typeof(UIGrid))).GetChildList());
-		while (enumerator.MoveNext()) {
-			Transform child = (Transform)enumerator.Current;
+		foreach (Transform child in ((UIGrid)this.uiGrid.GetComponent(typeof(UIGrid))).GetChildList()) {
 			NGUITools.Destroy(child.gameObject);
-			UnityRuntimeServices.Update(enumerator, child);
 		}
 		yield return this.StartCoroutine(this.poker.api("venues.php?"));
 		this.OnResponseVenues(this.poker.data);
@@ -439,47 +436,30 @@ public class sceneHomeLeague : MonoBehaviour
 		if (RuntimeServices.ToBool(response)){
 			JsonData Data = JsonMapper.ToObject(response.ToString());
 			try{
-				IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(Data["response"]);
-				while (enumerator.MoveNext()) {
-					JsonData location = (JsonData)enumerator.Current;
+				foreach (JsonData location in Data["response"]) {
 					Debug.Log(location.ToString());
-					UnityRuntimeServices.Update(enumerator, location);
 					GameObject go = NGUITools.AddChild(this.uiGrid, this.uiRow);
 					((lobbyRow)go.transform.GetComponent(typeof(lobbyRow)))
 					                                           .myLeagueId = UnityBuiltins.parseInt(location["myLeagueId"].ToString());
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().leagueId = UnityBuiltins.parseInt(location["leagueId"].ToString());
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().venueId = UnityBuiltins.parseInt(location["venueId"].ToString());
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().title = location["title"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().type = location["type"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().info = location["info"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().fees = location["fees"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().popupType = location["popupType"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().award = location["award"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					go.transform.GetComponent<lobbyRow>().imageUrl = location["imageUrl"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					((UILabel)go.transform.Find("lblText").GetComponent(typeof(UILabel))).text = location["title"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					((UILabel)go.transform.Find("lblSubText")
 					             .GetComponent(typeof(UILabel)))
 						.text = location["type"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					((UILabel)go.transform.Find("Label")
 					             .GetComponent(typeof(UILabel)))
 						.text = location["simpleFee"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					((UILabel)go.transform.Find("Status")
 					             .GetComponent(typeof(UILabel)))
 						.text = location["status"].ToString();
-					UnityRuntimeServices.Update(enumerator, location);
 					UIEventListener.Get(go).onClick = this.viewLeague;
 				}
 			}
