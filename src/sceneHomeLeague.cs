@@ -137,17 +137,15 @@ public class sceneHomeLeague : MonoBehaviour
 	/// </summary>
 	public virtual IEnumerator loadImage ( string imageUrl ,   string imageObject  ){
 		Texture2D tex = null;
-		string url = string.Empty;
 		Debug.Log("image => " + imageObject);
 		Texture2D texImg = (Texture2D)Resources.Load("league_flyer");
 		((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture))).mainTexture = texImg;
-		url = imageUrl;
-		WWW www = new WWW(url);
+		WWW www = new WWW(imageUrl);
 		yield return www;
 		try{
 			tex = www.texture;
 		}
-		catch (Exception e){
+		catch (Exception){
 			Debug.Log("Failed to load image");
 		}
 		((UITexture)GameObject.Find(imageObject).GetComponent(typeof(UITexture))).mainTexture = tex;
@@ -172,7 +170,7 @@ public class sceneHomeLeague : MonoBehaviour
 				tex = www.texture;
 			}
 		}
-		catch (Exception e){
+		catch (Exception){
 			Debug.Log("Failed to load image");
 		}
 		www.Dispose();
@@ -348,7 +346,7 @@ public class sceneHomeLeague : MonoBehaviour
 					PlayerPrefs.SetString("seats", Data["response"]["seats"].ToString());
 					PlayerPrefs.SetString("storeId", Data["response"]["storeId"].ToString());
 					// An empty socketSpeed string is stored as 0 through strToFloat.
-					PlayerPrefs.SetFloat("socketSpeed", this.strToFloat(Data["response"]["socketSpeed"].ToString().ToString()));
+					PlayerPrefs.SetFloat("socketSpeed", this.strToFloat(Data["response"]["socketSpeed"].ToString()));
 					Application.LoadLevel("Poker");
 				}
 				else{
@@ -463,7 +461,7 @@ public class sceneHomeLeague : MonoBehaviour
 					UIEventListener.Get(go).onClick = this.viewLeague;
 				}
 			}
-			catch (Exception ee){
+			catch (Exception){
 			}
 		}
 		((UIGrid)this.uiGrid.GetComponent(typeof(UIGrid))).Reposition();
@@ -559,7 +557,7 @@ public class sceneHomeLeague : MonoBehaviour
 				this.StartCoroutine(this.poker.ApplyLang());
 				this.showInfoPanel(this.vLeagues);
 			}
-			catch (Exception ee){
+			catch (Exception){
 			}
 		}
 	}
