@@ -78,8 +78,8 @@ public class sceneHome : MonoBehaviour {
         SetBetSettings();
         StartCoroutine(Check());
         usr = new JSONObject(JSONObject.Type.OBJECT);
-        usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-        usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+        usr.AddField("uid", PlayerPrefs.GetString("uid"));
+        usr.AddField("key",PlayerPrefs.GetString("key"));
         usr.AddField("username",PlayerPrefs.GetString("playerName"));
         usr.AddField("playerMove",string.Empty);
         usr.AddField("joinGame",string.Empty);
@@ -529,13 +529,13 @@ public class sceneHome : MonoBehaviour {
         
         usr.SetField("data","&username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
         socket.Emit("get_profile", usr);
-        usr.SetField("data","&playerId="+PlayerPrefs.GetString("playerId").ToString());
+        usr.SetField("data","&playerId="+PlayerPrefs.GetString("playerId"));
         socket.Emit("get_notification", usr);
     }
 
     public virtual void refresh_unread_mail_num ()
     {
-        usr.SetField("data","&action=unreadNum&playerId="+PlayerPrefs.GetString("playerId").ToString());
+        usr.SetField("data","&action=unreadNum&playerId="+PlayerPrefs.GetString("playerId"));
         socket.Emit("get_mail", usr);
     }
 
@@ -575,9 +575,9 @@ public class sceneHome : MonoBehaviour {
      public virtual void SetBetSettings ()
     {
         if(PlayerPrefs.HasKey("CashGameAmount"))
-            ((UIProgressBar)((UISlider)(GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))))).value = PlayerPrefs.GetFloat("CashGameAmount");
+            ((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = PlayerPrefs.GetFloat("CashGameAmount");
         else
-            ((UIProgressBar)((UISlider)(GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))))).value = 0.8f;
+            ((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = 0.8f;
         
         ((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
         if(PlayerPrefs.HasKey("CashGameSeats"))
@@ -716,12 +716,12 @@ public class sceneHome : MonoBehaviour {
                 if(item["Num"].ToString() == string.Empty)
                 {
                    ((UILabel)GameObject.Find("pnlControls/btnNotices/Label").GetComponent(typeof(UILabel))).text = string.Empty;
-                   ((UIWidget)((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite)))).alpha = 0;
+                   ((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite))).alpha = 0;
                 }
                 else
                 {
                     ((UILabel)GameObject.Find("pnlControls/btnNotices/Label").GetComponent(typeof(UILabel))).text = item["Num"].ToString();
-                    ((UIWidget)((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite)))).alpha = 1;
+                    ((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite))).alpha = 1;
                 }
             }
             catch (System.Exception) { }
