@@ -406,7 +406,7 @@ public class sceneHome : MonoBehaviour {
     public virtual IEnumerator PlayNow (object gameType)//s == CashGame, t == tournament
     {
         string  vocab = PlayerPrefs.GetString("loadVocab");
-        string [] phrase =vocab.Split(new char[]{","[0]});
+        string [] phrase =vocab.Split(new char[]{','});
         double  budgetAmount = 0;
         int  players = 5;
         int  speed = 25;
@@ -753,7 +753,7 @@ public class sceneHome : MonoBehaviour {
     {
         if(PlayerPrefs.GetString("Notices") == string.Empty) return;
 
-        NoticeItem = new Array((IEnumerable)PlayerPrefs.GetString("Notices").Split(new char[]{"|"[0]}));
+        NoticeItem = new Array((IEnumerable)PlayerPrefs.GetString("Notices").Split(new char[]{'|'}));
         showNotices();
         PlayerPrefs.SetString("Notices",string.Empty);
         PlayerPrefs.SetInt("NoticeNum",0);
@@ -763,7 +763,7 @@ public class sceneHome : MonoBehaviour {
     {
         
         if(NoticeItem == null || NoticeItem.length == 0) return;
-        string [] item = NoticeItem[0].ToString().Split(new char[]{"^"[0]});
+        string [] item = NoticeItem[0].ToString().Split(new char[]{'^'});
         GameObject og = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
         og.name = "pnlEvent"+item[0];
         GameObject newEvent = NGUITools.AddChild(GameObject.Find("UI Root"), og);
