@@ -410,7 +410,7 @@ public class sceneHome : MonoBehaviour {
         double  budgetAmount = 0;
         int  players = 5;
         int  speed = 25;
-        if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(gameType, "s"))
+        if(Equals(gameType, "s"))
         {
             budgetAmount = budgetCashGameAmount;
             if(chkCashGameSeats) players = 9;

@@ -297,7 +297,7 @@ public class sceneHomeLeague : MonoBehaviour
 		int amount = 0;
 		int players = 5;
 		int speed = 10;
-		if (RuntimeServices.EqualityOperator(gameType, "s")){
+		if (Equals(gameType, "s")){
 			// The budget float is cut to an int before it goes into the request. For example,
 			// 2500.0 becomes 2500.
 			amount = (int)this.budgetCashGameAmount;
