@@ -262,12 +262,12 @@ public class sceneHome : MonoBehaviour {
         string  pName = PlayerPrefs.GetString("playerName");
         string  cNumber = ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value;
         string  cName = ((UIInput)vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value;
-        int  num = cNumber.Length;
-        Debug.Log("khanbank dansnii urt == "+num);
+        int  len = cNumber.Length;
+        Debug.Log("khanbank dansnii urt == "+len);
         float  pBankamount = poker.strToFloat(PlayerPrefs.GetString("playerBankAmount"));
         Debug.Log("player bank amount == "+pBankamount);
         
-        if(num == 10 && pBankamount > cashAmount && cashAmount > 0)
+        if(len == 10 && pBankamount > cashAmount && cashAmount > 0)
             StartCoroutine(getPosition(cNumber,cName,pName,cashAmount));
     }
 
@@ -277,10 +277,10 @@ public class sceneHome : MonoBehaviour {
         NGUITools.SetActive(vCashOut,false);
         string  userName = pName as string;
         Debug.Log("pName  ====== >>>>>> "+pName);
-        int  num = UnityEngine.Random.Range(11,99);
+        int  nonce = UnityEngine.Random.Range(11,99);
         Debug.Log("************************************* --------------- *************************************");
-        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+WWW.EscapeURL(userName)+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num+"&bank="+1+"&bc="+cNumber+"&name="+WWW.EscapeURL(cName as string));
-        Debug.Log("md5 value ============= >>>>>>>>>>> "+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num);
+        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+WWW.EscapeURL(userName)+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+nonce+"CASHOUT_SALT_PLACEHOLDER")+nonce+"&bank="+1+"&bc="+cNumber+"&name="+WWW.EscapeURL(cName as string));
+        Debug.Log("md5 value ============= >>>>>>>>>>> "+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+nonce+"CASHOUT_SALT_PLACEHOLDER")+nonce);
         Debug.Log("www ======= >>>>>>>"+www);
         yield return www;
 
@@ -764,9 +764,9 @@ public class sceneHome : MonoBehaviour {
         
         if(NoticeItem == null || NoticeItem.length == 0) return;
         string [] item = NoticeItem[0].ToString().Split(new char[]{'^'});
-        GameObject og = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
-        og.name = "pnlEvent"+item[0];
-        GameObject newEvent = NGUITools.AddChild(GameObject.Find("UI Root"), og);
+        GameObject pnlEvent = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
+        pnlEvent.name = "pnlEvent"+item[0];
+        GameObject newEvent = NGUITools.AddChild(GameObject.Find("UI Root"), pnlEvent);
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).noticeId = UnityBuiltins.parseInt(item[0]);
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).title = item[1];
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).showUp();
