@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Text;
 using LitJson;
 using Boo.Lang.Runtime;
 using UnityScript.Lang;
-using Boo.Lang;
 
 [System.Serializable]
 public class sceneHomeLeague : MonoBehaviour
