@@ -78,8 +78,8 @@ public class sceneHome : MonoBehaviour {
         SetBetSettings();
         StartCoroutine(Check());
         usr = new JSONObject(JSONObject.Type.OBJECT);
-        usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-        usr.AddField("key",PlayerPrefs.GetString("key").ToString());
+        usr.AddField("uid", PlayerPrefs.GetString("uid"));
+        usr.AddField("key",PlayerPrefs.GetString("key"));
         usr.AddField("username",PlayerPrefs.GetString("playerName"));
         usr.AddField("playerMove",string.Empty);
         usr.AddField("joinGame",string.Empty);
@@ -262,12 +262,12 @@ public class sceneHome : MonoBehaviour {
         string  pName = PlayerPrefs.GetString("playerName");
         string  cNumber = ((UIInput) vCashOut.transform.Find("cashout_number").GetComponent(typeof(UIInput))).value;
         string  cName = ((UIInput)vCashOut.transform.Find("cashout_name").GetComponent(typeof(UIInput))).value;
-        int  num = cNumber.Length;
-        Debug.Log("khanbank dansnii urt == "+num);
+        int  len = cNumber.Length;
+        Debug.Log("khanbank dansnii urt == "+len);
         float  pBankamount = poker.strToFloat(PlayerPrefs.GetString("playerBankAmount"));
         Debug.Log("player bank amount == "+pBankamount);
         
-        if(num == 10 && pBankamount > cashAmount && cashAmount > 0)
+        if(len == 10 && pBankamount > cashAmount && cashAmount > 0)
             StartCoroutine(getPosition(cNumber,cName,pName,cashAmount));
     }
 
@@ -277,10 +277,10 @@ public class sceneHome : MonoBehaviour {
         NGUITools.SetActive(vCashOut,false);
         string  userName = pName as string;
         Debug.Log("pName  ====== >>>>>> "+pName);
-        int  num = UnityEngine.Random.Range(11,99);
+        int  nonce = UnityEngine.Random.Range(11,99);
         Debug.Log("************************************* --------------- *************************************");
-        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+WWW.EscapeURL(userName)+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num+"&bank="+1+"&bc="+cNumber+"&name="+WWW.EscapeURL(cName as string));
-        Debug.Log("md5 value ============= >>>>>>>>>>> "+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+num+"CASHOUT_SALT_PLACEHOLDER")+num);
+        WWW www = new WWW("https://api.cardroom.example/v1/cash/?"+"&username="+WWW.EscapeURL(userName)+"&amount="+cashAmount+"&k="+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+nonce+"CASHOUT_SALT_PLACEHOLDER")+nonce+"&bank="+1+"&bc="+cNumber+"&name="+WWW.EscapeURL(cName as string));
+        Debug.Log("md5 value ============= >>>>>>>>>>> "+md5functions.Md5Sum(userName.Substring(0,3)+cashAmount+nonce+"CASHOUT_SALT_PLACEHOLDER")+nonce);
         Debug.Log("www ======= >>>>>>>"+www);
         yield return www;
 
@@ -406,11 +406,11 @@ public class sceneHome : MonoBehaviour {
     public virtual IEnumerator PlayNow (object gameType)//s == CashGame, t == tournament
     {
         string  vocab = PlayerPrefs.GetString("loadVocab");
-        string [] phrase =vocab.Split(new char[]{","[0]});
+        string [] phrase =vocab.Split(new char[]{','});
         double  budgetAmount = 0;
         int  players = 5;
         int  speed = 25;
-        if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(gameType, "s"))
+        if(Equals(gameType, "s"))
         {
             budgetAmount = budgetCashGameAmount;
             if(chkCashGameSeats) players = 9;
@@ -529,13 +529,13 @@ public class sceneHome : MonoBehaviour {
         
         usr.SetField("data","&username="+WWW.EscapeURL(PlayerPrefs.GetString("playerName")));
         socket.Emit("get_profile", usr);
-        usr.SetField("data","&playerId="+PlayerPrefs.GetString("playerId").ToString());
+        usr.SetField("data","&playerId="+PlayerPrefs.GetString("playerId"));
         socket.Emit("get_notification", usr);
     }
 
     public virtual void refresh_unread_mail_num ()
     {
-        usr.SetField("data","&action=unreadNum&playerId="+PlayerPrefs.GetString("playerId").ToString());
+        usr.SetField("data","&action=unreadNum&playerId="+PlayerPrefs.GetString("playerId"));
         socket.Emit("get_mail", usr);
     }
 
@@ -575,9 +575,9 @@ public class sceneHome : MonoBehaviour {
      public virtual void SetBetSettings ()
     {
         if(PlayerPrefs.HasKey("CashGameAmount"))
-            ((UIProgressBar)((UISlider)(GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))))).value = PlayerPrefs.GetFloat("CashGameAmount");
+            ((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = PlayerPrefs.GetFloat("CashGameAmount");
         else
-            ((UIProgressBar)((UISlider)(GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))))).value = 0.8f;
+            ((UISlider)GameObject.Find("sldCashGameAmount").GetComponent(typeof(UISlider))).value = 0.8f;
         
         ((UISprite)GameObject.Find("btnCashGamePlayers").GetComponent(typeof(UISprite))).spriteName = "btn5Players";
         if(PlayerPrefs.HasKey("CashGameSeats"))
@@ -716,12 +716,12 @@ public class sceneHome : MonoBehaviour {
                 if(item["Num"].ToString() == string.Empty)
                 {
                    ((UILabel)GameObject.Find("pnlControls/btnNotices/Label").GetComponent(typeof(UILabel))).text = string.Empty;
-                   ((UIWidget)((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite)))).alpha = 0;
+                   ((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite))).alpha = 0;
                 }
                 else
                 {
                     ((UILabel)GameObject.Find("pnlControls/btnNotices/Label").GetComponent(typeof(UILabel))).text = item["Num"].ToString();
-                    ((UIWidget)((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite)))).alpha = 1;
+                    ((UISprite)GameObject.Find("pnlControls/btnNotices/Sprite").GetComponent(typeof(UISprite))).alpha = 1;
                 }
             }
             catch (System.Exception) { }
@@ -753,7 +753,7 @@ public class sceneHome : MonoBehaviour {
     {
         if(PlayerPrefs.GetString("Notices") == string.Empty) return;
 
-        NoticeItem = new Array((IEnumerable)PlayerPrefs.GetString("Notices").Split(new char[]{"|"[0]}));
+        NoticeItem = new Array((IEnumerable)PlayerPrefs.GetString("Notices").Split(new char[]{'|'}));
         showNotices();
         PlayerPrefs.SetString("Notices",string.Empty);
         PlayerPrefs.SetInt("NoticeNum",0);
@@ -763,10 +763,10 @@ public class sceneHome : MonoBehaviour {
     {
         
         if(NoticeItem == null || NoticeItem.length == 0) return;
-        string [] item = NoticeItem[0].ToString().Split(new char[]{"^"[0]});
-        GameObject og = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
-        og.name = "pnlEvent"+item[0];
-        GameObject newEvent = NGUITools.AddChild(GameObject.Find("UI Root"), og);
+        string [] item = NoticeItem[0].ToString().Split(new char[]{'^'});
+        GameObject pnlEvent = Resources.Load("pnlEvent",typeof(GameObject)) as GameObject;
+        pnlEvent.name = "pnlEvent"+item[0];
+        GameObject newEvent = NGUITools.AddChild(GameObject.Find("UI Root"), pnlEvent);
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).noticeId = UnityBuiltins.parseInt(item[0]);
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).title = item[1];
         ((sceneEvent)newEvent.GetComponent(typeof(sceneEvent))).showUp();
