@@ -89,7 +89,7 @@ public class sceneLobby : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("btnProfile")).onClick = go => btnProfile();
 		((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
 		((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
-		Debug.Log(RuntimeServices.op_Addition("Player Avatar => ", PlayerPrefs.GetString("playerAvatar")));
+		Debug.Log("Player Avatar => " + PlayerPrefs.GetString("playerAvatar"));
 
 		// A duration of 0 snaps the buy-chips view to its hidden position at once, before it is
 		// deactivated.
@@ -117,8 +117,8 @@ public class sceneLobby : MonoBehaviour
 		Texture2D tex = null;
 		string url = string.Empty;
 		if ((avatar.IndexOf(".jpg") > 0))
-		url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
-		Debug.Log(RuntimeServices.op_Addition("Loading => ", url));
+		url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
+		Debug.Log("Loading => " + url);
 		WWW www = new  WWW(url);
 		yield return www;
 		// After a failed download tex stays null, and the fallback picture is used below.
@@ -325,7 +325,7 @@ public class sceneLobby : MonoBehaviour
 		// Only the code "m" switches to polling. Any other code sends a single get_lobby request.
 		if (!(RuntimeServices.EqualityOperator(table, "m")))
 		{
-			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("&table=", table), "&groups="), groups));
+			usr.SetField("data", "&table=" + table + "&groups=" + groups);
 			socket.Emit("get_lobby", usr);
 		} else {
 			CancelInvoke();
@@ -342,7 +342,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  tournamentTimer ()
 	{
-		usr.SetField("data", RuntimeServices.op_Addition("&action=Info&dealerId=", PlayerPrefs.GetString("playerDealerId")));
+		usr.SetField("data", "&action=Info&dealerId=" + PlayerPrefs.GetString("playerDealerId"));
 		socket.Emit("get_tournament", usr);
 	}
 
@@ -359,7 +359,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  gotLobby (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotLobby received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotLobby received: " + e.name + " " + e.data);
 		GameObject grid = sceneFlag != 0 ? sitNGoGrid : holdemGrid;
 		foreach (Transform go in ((UITable)grid.GetComponent(typeof(UITable))).GetChildList())
 		{
@@ -396,7 +396,7 @@ public class sceneLobby : MonoBehaviour
 					go = NGUITools.AddChild(grid, row2);
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).gameId = parseInt(gameItem["gameID"].ToString());
 					((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tablename"].ToString();
-					((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(gameItem["seatsTaken"].ToString(), "/"), gameItem["seats"].ToString());
+					((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["seatsTaken"].ToString() + "/" + gameItem["seats"].ToString();
 					((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["sb"].ToString();
 					((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["bb"].ToString();
 					((UILabel)go.transform.Find("Stakes").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString();
@@ -442,7 +442,7 @@ public class sceneLobby : MonoBehaviour
 		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
 		// The data string has the form "&table=<code>&groups=<flag>&tablelow=<n>&tablelimit=<n>".
 		// The bounds are read from the clicked row.
-		usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("&table=", tabletype), "&groups="), groups), "&tablelow="), ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelow), "&tablelimit="), ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelimit));
+		usr.SetField("data", "&table=" + tabletype + "&groups=" + groups + "&tablelow=" + ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelow + "&tablelimit=" + ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelimit);
 		socket.Emit("get_lobby", usr);
 	}
 
@@ -459,7 +459,7 @@ public class sceneLobby : MonoBehaviour
 	public virtual void btnPlayNow (object gameId)
 	{
 		// For example, gameId 42 gives "&action=process&gameId=42".
-		usr.SetField("data", RuntimeServices.op_Addition("&action=process&gameId=", gameId));
+		usr.SetField("data", "&action=process&gameId=" + gameId);
 		socket.Emit("get_play", usr);
 	}
 
@@ -470,7 +470,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void gotPlay (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotPlay received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotPlay received: " + e.name + " " + e.data);
 		if ((e != null))
 		{
 			LitJson.JsonData response = LitJson.JsonMapper.ToObject(e.data.ToString());
@@ -492,7 +492,7 @@ public class sceneLobby : MonoBehaviour
 				} else StartCoroutine(Alert(response["response"]["message"].ToString()));
 			}
 			catch (Exception err) {
-				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
+				Debug.Log("Err " + err.Message);
 				Debug.Log(response["response"].ToString());
 			}
 		} else {
@@ -529,18 +529,18 @@ public class sceneLobby : MonoBehaviour
 	{
 		usr.SetField("socketId", socket.sid);
 		socket.Emit("get_sync", usr);
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Open received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Open received: " + e.name + " " + e.data);
 	}
 
 	public virtual void TestError (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Error received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
 		Debug.Log(e);
 	}
 
 	public virtual void TestClose (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Close received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Close received: " + e.name + " " + e.data);
 	}
 
 	/// <summary>
@@ -566,7 +566,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void gotAllTnmInfo (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotAllTnmInfo received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotAllTnmInfo received: " + e.name + " " + e.data);
 		foreach (Transform go in ((UITable)tnmGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -608,7 +608,7 @@ public class sceneLobby : MonoBehaviour
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).startsIn = gameItem["strStartsIn"].ToString();
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).playMoney = parseInt(gameItem["playMoney"].ToString());
 				((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tnmName"].ToString();
-				((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(gameItem["registeredPlayers"].ToString(), "/"), gameItem["maxPlayers"].ToString());
+				((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["registeredPlayers"].ToString() + "/" + gameItem["maxPlayers"].ToString();
 				((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[0];
 				((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[1];
 				((UILabel)go.transform.Find("Buyin").GetComponent(typeof(UILabel))).text = gameItem["buyIn"].ToString();
@@ -619,7 +619,7 @@ public class sceneLobby : MonoBehaviour
 				// Any status other than A, F, R or P keeps the template's default text.
 				if ((status == "A")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "ANNOUNCED"; else if ((status == "F")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "FINISHED"; else if ((status == "R")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "OPEN"; else if ((status == "P")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "RUNNING";
 				UIEventListener.Get(go).onClick = tournamentInfo;
-				Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("tournamentId => ", tournamentId), " => "), gameItem["tnmId"].ToString()));
+				Debug.Log("tournamentId => " + tournamentId + " => " + gameItem["tnmId"].ToString());
 				// The match succeeds only once. The id is reset in memory and in prefs, so the
 				// next 10-second refresh does not reopen the view.
 				if (((tournamentId == parseInt(gameItem["tnmId"].ToString())) && (tournamentId > 0)))
@@ -630,7 +630,7 @@ public class sceneLobby : MonoBehaviour
 					tournamentInfo(go);
 				} else if ((bool)activeItem && (((lobbyRow)(activeItem.GetComponent(typeof(lobbyRow)))).tournamentId == parseInt(gameItem["tnmId"].ToString())))
 				{
-					Debug.Log(RuntimeServices.op_Addition("updateTournamentInfo => ", gameItem["tnmId"].ToString()));
+					Debug.Log("updateTournamentInfo => " + gameItem["tnmId"].ToString());
 					updateTournamentInfo(go);
 				}
 			}
@@ -734,7 +734,7 @@ public class sceneLobby : MonoBehaviour
 			{
 				continue;
 			}
-			numbs = RuntimeServices.op_Addition(numbs, text[i]);
+			numbs = numbs + text[i];
 		}
 		if ((numbs != string.Empty)) return parseInt(numbs);
 		return 0;
