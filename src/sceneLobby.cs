@@ -47,7 +47,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  Start ()
 	{
-		socket = (GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent);
+		socket = GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
 		socket.On("open", TestOpen);
 		socket.On("error", TestError);
 		socket.On("close", TestClose);
@@ -60,7 +60,7 @@ public class sceneLobby : MonoBehaviour
 		// Holds a tournament id kept from an earlier scene. When the tournament list arrives and
 		// contains a row with this id, that row's details open automatically. A value of 0 or
 		// below never matches.
-		tournamentId = parseInt(PlayerPrefs.GetString("tournamentId").ToString());
+		tournamentId = parseInt(PlayerPrefs.GetString("tournamentId"));
 		PlayerPrefs.SetString("season", "0");
 		vMSG = GameObject.Find("viewMSG");
 		PlayerPrefs.SetString("lastlevel", "Lobby");
@@ -68,8 +68,8 @@ public class sceneLobby : MonoBehaviour
 		// reconnect, are rewritten per request. Callers must set "data" immediately before each
 		// Emit.
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", PlayerPrefs.GetString("playerName"));
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);
@@ -93,7 +93,7 @@ public class sceneLobby : MonoBehaviour
 
 		// A duration of 0 snaps the buy-chips view to its hidden position at once, before it is
 		// deactivated.
-		TweenPosition.Begin(vBuyChips, 0f, new  Vector3(446f, (-517f), 0f));
+		TweenPosition.Begin(vBuyChips, 0f, new  Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(vBuyChips, false);
 		NGUITools.SetActive(vTournament, false);
 		poker = new Poker();
@@ -104,7 +104,7 @@ public class sceneLobby : MonoBehaviour
 
 		// sceneFlag is 0 for Hold'em, 1 for Sit&Go and 2 for tournaments. Starting at -1 lets the
 		// btnHoldem guard pass even though isReady is already set.
-		sceneFlag = (-1);
+		sceneFlag = -1;
 		btnHoldem();
 	}
 
@@ -332,7 +332,7 @@ public class sceneLobby : MonoBehaviour
 			// The first call is immediate and later calls follow every 10 s until CancelInvoke
 			// runs. Calling CancelInvoke first prevents a second parallel poll if the tab is
 			// reopened.
-			InvokeRepeating("tournamentTimer", ((float)0), 10f);
+			InvokeRepeating("tournamentTimer", 0f, 10f);
 		}
 	}
 
@@ -517,7 +517,7 @@ public class sceneLobby : MonoBehaviour
 	public virtual IEnumerator Alert (string msg)
 	{
 		StartCoroutine(poker.GetLang(msg, "pnlNotify/StaticText"));
-		yield return new  WaitForSeconds(((float)3));
+		yield return new  WaitForSeconds(3f);
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 0f, 0f);
 	}
 
@@ -609,8 +609,8 @@ public class sceneLobby : MonoBehaviour
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).playMoney = parseInt(gameItem["playMoney"].ToString());
 				((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tnmName"].ToString();
 				((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["registeredPlayers"].ToString() + "/" + gameItem["maxPlayers"].ToString();
-				((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[0];
-				((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[1];
+				((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split('/')[0];
+				((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split('/')[1];
 				((UILabel)go.transform.Find("Buyin").GetComponent(typeof(UILabel))).text = gameItem["buyIn"].ToString();
 				((UILabel)go.transform.Find("startsDate").GetComponent(typeof(UILabel))).text = gameItem["timeLabel"].ToString();
 				((UILabel)go.transform.Find("startsIn").GetComponent(typeof(UILabel))).text = gameItem["strStartsIn"].ToString();
@@ -628,7 +628,7 @@ public class sceneLobby : MonoBehaviour
 					tournamentId = 0;
 					PlayerPrefs.SetString("tournamentId", "0");
 					tournamentInfo(go);
-				} else if ((bool)activeItem && (((lobbyRow)(activeItem.GetComponent(typeof(lobbyRow)))).tournamentId == parseInt(gameItem["tnmId"].ToString())))
+				} else if (activeItem && (((lobbyRow)(activeItem.GetComponent(typeof(lobbyRow)))).tournamentId == parseInt(gameItem["tnmId"].ToString())))
 				{
 					Debug.Log("updateTournamentInfo => " + gameItem["tnmId"].ToString());
 					updateTournamentInfo(go);
