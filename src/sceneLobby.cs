@@ -377,14 +377,14 @@ public class sceneLobby : MonoBehaviour
 		try {
 			foreach (LitJson.JsonData gameItem in response["response"])
 			{
-				GameObject row2 = null;
+				GameObject rowTemplate = null;
 				GameObject go = null;
 				// Group rows carry the table bounds that btnOpenGroup sends back to the server.
 				// Table rows carry the gameId used by btnPlay.
 				if (groups)
 				{
-					row2 = GameObject.Find("pnlLobby/btnGroupRow");
-					go = NGUITools.AddChild(grid, row2);
+					rowTemplate = GameObject.Find("pnlLobby/btnGroupRow");
+					go = NGUITools.AddChild(grid, rowTemplate);
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).title = gameItem["name"].ToString();
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tablelow = parseInt(gameItem["tablelow"].ToString());
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tablelimit = parseInt(gameItem["tablelimit"].ToString());
@@ -392,8 +392,8 @@ public class sceneLobby : MonoBehaviour
 					((UILabel)go.transform.Find("Stakes").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString();
 					UIEventListener.Get(go).onClick = btnOpenGroup;
 				} else {
-					row2 = sceneFlag != 0 ? GameObject.Find("pnlLobby/btnSitNGoRow") : GameObject.Find("pnlLobby/btnHoldemRow");
-					go = NGUITools.AddChild(grid, row2);
+					rowTemplate = sceneFlag != 0 ? GameObject.Find("pnlLobby/btnSitNGoRow") : GameObject.Find("pnlLobby/btnHoldemRow");
+					go = NGUITools.AddChild(grid, rowTemplate);
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).gameId = parseInt(gameItem["gameID"].ToString());
 					((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tablename"].ToString();
 					((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["seatsTaken"].ToString() + "/" + gameItem["seats"].ToString();
@@ -728,15 +728,15 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual int removeLetters (string text)
 	{
-		string numbs = string.Empty;
+		string digits = string.Empty;
 		for (int i = 0; i < text.Length; i++) {
 			if (((text[i] < '0') || (text[i] > '9')))
 			{
 				continue;
 			}
-			numbs = numbs + text[i];
+			digits = digits + text[i];
 		}
-		if ((numbs != string.Empty)) return parseInt(numbs);
+		if ((digits != string.Empty)) return parseInt(digits);
 		return 0;
 	}
 
