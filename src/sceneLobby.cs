@@ -116,7 +116,7 @@ public class sceneLobby : MonoBehaviour
 	{
 		Texture2D tex = null;
 		string url = string.Empty;
-		if ((avatar.IndexOf(".jpg") > 0))
+		if (avatar.IndexOf(".jpg") > 0)
 		url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
 		Debug.Log("Loading => " + url);
 		WWW www = new  WWW(url);
@@ -136,15 +136,15 @@ public class sceneLobby : MonoBehaviour
 		Shader shader = Shader.Find("MaskedTexture");
 		// Without the MaskedTexture shader no material is built, and the avatar keeps whatever
 		// texture was assigned above.
-		if ((shader != null))
+		if (shader != null)
 		{
 			Material material = new  Material(shader);
-			if ((tex != null))
+			if (tex != null)
 			material.mainTexture = tex; else {
 				Debug.Log("Texture is null");
 				((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			}
-			if ((avatar == string.Empty))
+			if (avatar == string.Empty)
 			((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			material.SetTexture("_Mask", mask);
 			((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).material = material;
@@ -192,7 +192,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnSitNGo ()
 	{
-		if (((sceneFlag == 1) && !(isReady))) return;
+		if ((sceneFlag == 1) && !isReady) return;
 		// The grids of the other tabs are emptied so that stale rows cannot be clicked later. This
 		// tab's own grid is cleared when its reply arrives in gotLobby.
 		foreach (Transform go in ((UITable)holdemGrid.GetComponent(typeof(UITable))).GetChildList())
@@ -238,7 +238,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnHoldem ()
 	{
-		if (((sceneFlag == 0) && !(isReady))) return;
+		if ((sceneFlag == 0) && !isReady) return;
 		foreach (Transform go in ((UITable)sitNGoGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -280,7 +280,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnTournament ()
 	{
-		if (((sceneFlag == 2) && !(isReady))) return;
+		if ((sceneFlag == 2) && !isReady) return;
 		foreach (Transform go in ((UITable)holdemGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -471,13 +471,13 @@ public class sceneLobby : MonoBehaviour
 	public virtual void gotPlay (SocketIOEvent e)
 	{
 		Debug.Log("[SocketIO] gotPlay received: " + e.name + " " + e.data);
-		if ((e != null))
+		if (e != null)
 		{
 			LitJson.JsonData response = LitJson.JsonMapper.ToObject(e.data.ToString());
 			try {
 				// If a field is missing, the exception is only logged, and the wait notice stays
 				// visible.
-				if ((response["response"]["gameID"].ToString() != string.Empty))
+				if (response["response"]["gameID"].ToString() != string.Empty)
 				{
 					PlayerPrefs.SetString("gameID", response["response"]["gameID"].ToString());
 					PlayerPrefs.SetString("tabletype", response["response"]["tabletype"].ToString());
@@ -507,7 +507,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual float strToFloat (string val)
 	{
-		if ((val != string.Empty)) return parseFloat(val);
+		if (val != string.Empty) return parseFloat(val);
 		return 0;
 	}
 
@@ -576,7 +576,7 @@ public class sceneLobby : MonoBehaviour
 			foreach (LitJson.JsonData gameItem in response["response"])
 			{
 				// Tournaments with status "C" are never listed.
-				if ((gameItem["status"].ToString() == "C"))
+				if (gameItem["status"].ToString() == "C")
 				continue;
 				GameObject go = NGUITools.AddChild(tnmGrid, uiTnmRow);
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tournamentId = parseInt(gameItem["tnmId"].ToString());
@@ -614,15 +614,15 @@ public class sceneLobby : MonoBehaviour
 				((UILabel)go.transform.Find("Buyin").GetComponent(typeof(UILabel))).text = gameItem["buyIn"].ToString();
 				((UILabel)go.transform.Find("startsDate").GetComponent(typeof(UILabel))).text = gameItem["timeLabel"].ToString();
 				((UILabel)go.transform.Find("startsIn").GetComponent(typeof(UILabel))).text = gameItem["strStartsIn"].ToString();
-				if ((gameItem["myGameId"].ToString() == string.Empty)) ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = string.Empty; else ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = "Registered";
+				if (gameItem["myGameId"].ToString() == string.Empty) ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = string.Empty; else ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = "Registered";
 				string status = gameItem["status"].ToString();
 				// Any status other than A, F, R or P keeps the template's default text.
-				if ((status == "A")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "ANNOUNCED"; else if ((status == "F")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "FINISHED"; else if ((status == "R")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "OPEN"; else if ((status == "P")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "RUNNING";
+				if (status == "A") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "ANNOUNCED"; else if (status == "F") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "FINISHED"; else if (status == "R") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "OPEN"; else if (status == "P") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "RUNNING";
 				UIEventListener.Get(go).onClick = tournamentInfo;
 				Debug.Log("tournamentId => " + tournamentId + " => " + gameItem["tnmId"].ToString());
 				// The match succeeds only once. The id is reset in memory and in prefs, so the
 				// next 10-second refresh does not reopen the view.
-				if (((tournamentId == parseInt(gameItem["tnmId"].ToString())) && (tournamentId > 0)))
+				if ((tournamentId == parseInt(gameItem["tnmId"].ToString())) && (tournamentId > 0))
 				{
 					Debug.Log("FOUND");
 					tournamentId = 0;
@@ -730,13 +730,13 @@ public class sceneLobby : MonoBehaviour
 	{
 		string digits = string.Empty;
 		for (int i = 0; i < text.Length; i++) {
-			if (((text[i] < '0') || (text[i] > '9')))
+			if ((text[i] < '0') || (text[i] > '9'))
 			{
 				continue;
 			}
 			digits = digits + text[i];
 		}
-		if ((digits != string.Empty)) return parseInt(digits);
+		if (digits != string.Empty) return parseInt(digits);
 		return 0;
 	}
 
