@@ -73,34 +73,34 @@ public class sceneTournament : MonoBehaviour
     public virtual void updateInfo()
     {
         Debug.Log("UPDATE TOURNAMENT => startsInMinute " + startsInMinutes);
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/name")).GetComponent(typeof(UILabel))).text = tournamentName;
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/prizePool")).GetComponent(typeof(UILabel))).text = CurrencyFormat(parseFloat(prizePool.ToString()));
+        ((UILabel)gameObject.transform.Find("gameDetail/name").GetComponent(typeof(UILabel))).text = tournamentName;
+        ((UILabel)gameObject.transform.Find("gameDetail/prizePool").GetComponent(typeof(UILabel))).text = CurrencyFormat(parseFloat(prizePool.ToString()));
 
         // A maxPlayers value of 0 means there is no cap.
         if (maxPlayers == 0)
-            ((UILabel)((Component)gameObject.transform.Find("gameDetail/entries")).GetComponent(typeof(UILabel))).text = registeredPlayers + " of Unlimited";
+            ((UILabel)gameObject.transform.Find("gameDetail/entries").GetComponent(typeof(UILabel))).text = registeredPlayers + " of Unlimited";
         else
-            ((UILabel)((Component)gameObject.transform.Find("gameDetail/entries")).GetComponent(typeof(UILabel))).text = registeredPlayers + " of " + maxPlayers;
+            ((UILabel)gameObject.transform.Find("gameDetail/entries").GetComponent(typeof(UILabel))).text = registeredPlayers + " of " + maxPlayers;
 
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/buyin")).GetComponent(typeof(UILabel))).text = "(" + CurrencyFormat(buyIn) + " + " + CurrencyFormat(entryFee) + ")";
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/startChips")).GetComponent(typeof(UILabel))).text = CurrencyFormat(parseFloat(startingChips.ToString()));
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/blindLevel")).GetComponent(typeof(UILabel))).text = blindLevel.ToString();
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/blindStakes")).GetComponent(typeof(UILabel))).text = stakes;
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/startDate")).GetComponent(typeof(UILabel))).text = startDate;
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/startsIn")).GetComponent(typeof(UILabel))).text = startsIn;
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/lateRegister")).GetComponent(typeof(UILabel))).text = lateEntry == 0 ? "Unavailable" : "In " + lateEntryExpireMins + " mins";
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/rebuy")).GetComponent(typeof(UILabel))).text = rebuys == 0 ? "Unavailable" : "$" + rebuyPrice + " = $" + rebuyChips;
-        ((UILabel)((Component)gameObject.transform.Find("gameDetail/addon")).GetComponent(typeof(UILabel))).text = addOn == 0 ? "Unavailable" : "$" + addOnPrice + " = $" + addOnChips;
+        ((UILabel)gameObject.transform.Find("gameDetail/buyin").GetComponent(typeof(UILabel))).text = "(" + CurrencyFormat(buyIn) + " + " + CurrencyFormat(entryFee) + ")";
+        ((UILabel)gameObject.transform.Find("gameDetail/startChips").GetComponent(typeof(UILabel))).text = CurrencyFormat(parseFloat(startingChips.ToString()));
+        ((UILabel)gameObject.transform.Find("gameDetail/blindLevel").GetComponent(typeof(UILabel))).text = blindLevel.ToString();
+        ((UILabel)gameObject.transform.Find("gameDetail/blindStakes").GetComponent(typeof(UILabel))).text = stakes;
+        ((UILabel)gameObject.transform.Find("gameDetail/startDate").GetComponent(typeof(UILabel))).text = startDate;
+        ((UILabel)gameObject.transform.Find("gameDetail/startsIn").GetComponent(typeof(UILabel))).text = startsIn;
+        ((UILabel)gameObject.transform.Find("gameDetail/lateRegister").GetComponent(typeof(UILabel))).text = lateEntry == 0 ? "Unavailable" : "In " + lateEntryExpireMins + " mins";
+        ((UILabel)gameObject.transform.Find("gameDetail/rebuy").GetComponent(typeof(UILabel))).text = rebuys == 0 ? "Unavailable" : "$" + rebuyPrice + " = $" + rebuyChips;
+        ((UILabel)gameObject.transform.Find("gameDetail/addon").GetComponent(typeof(UILabel))).text = addOn == 0 ? "Unavailable" : "$" + addOnPrice + " = $" + addOnChips;
 
         if (playMoney == 1)
-            ((UIToggle)((Component)gameObject.transform.Find("gameDetail/chkPlayMoney")).GetComponent(typeof(UIToggle))).value = true;
+            ((UIToggle)gameObject.transform.Find("gameDetail/chkPlayMoney").GetComponent(typeof(UIToggle))).value = true;
         else
-            ((UIToggle)((Component)gameObject.transform.Find("gameDetail/chkPlayMoney")).GetComponent(typeof(UIToggle))).value = false;
+            ((UIToggle)gameObject.transform.Find("gameDetail/chkPlayMoney").GetComponent(typeof(UIToggle))).value = false;
 
         if (status == "R")
         {
-            ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-            ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = string.IsNullOrEmpty(myGameId) ? "Register" : "Unregister";
+            ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+            ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = string.IsNullOrEmpty(myGameId) ? "Register" : "Unregister";
         }
         else if (status == "P")
         {
@@ -109,42 +109,42 @@ public class sceneTournament : MonoBehaviour
             // get late "Register".
             if (!string.IsNullOrEmpty(myGameId) && parseInt(myGameId) > 0 && myStatus != "F")
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Play";
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Play";
             }
             else if (!string.IsNullOrEmpty(myGameId) && parseInt(myGameId) < 0)
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Waiting";
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Waiting";
             }
             else if (myGameId == string.Empty && lateEntry != 0 && lateEntryStatus != 0)
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Register";
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Register";
             }
             else if (!string.IsNullOrEmpty(myGameId) && parseInt(myGameId) > 0 && myStatus == "F" && rebuys != 0 && rebuysStatus != 0)
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Rebuy";
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Rebuy";
             }
             else
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 0;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = string.Empty;
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 0;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = string.Empty;
             }
         }
         else
         {
-            ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 0;
-            ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = string.Empty;
+            ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 0;
+            ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = string.Empty;
         }
 
         // In a game that is playing or finished, the same tab lists results instead of
         // registrations.
         if (status == "P" || status == "F")
-            ((UILabel)((Component)gameObject.transform.Find("btnEntries/Label")).GetComponent(typeof(UILabel))).text = "Results";
+            ((UILabel)gameObject.transform.Find("btnEntries/Label").GetComponent(typeof(UILabel))).text = "Results";
         else
-            ((UILabel)((Component)gameObject.transform.Find("btnEntries/Label")).GetComponent(typeof(UILabel))).text = "Entries";
+            ((UILabel)gameObject.transform.Find("btnEntries/Label").GetComponent(typeof(UILabel))).text = "Entries";
     }
 
     public virtual void showUp()
@@ -354,7 +354,7 @@ public class sceneTournament : MonoBehaviour
         // The button's label text decides the request, so it must match the strings set by
         // updateInfo and the got* handlers. "Waiting" and an empty label, the hidden state, send
         // nothing.
-        string action = ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text;
+        string action = ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text;
 
         if (action == "Register")
         {
@@ -416,13 +416,13 @@ public class sceneTournament : MonoBehaviour
                 // not updated by this reply.
                 if (status == "R")
                 {
-                    ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                    ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Unregister";
+                    ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                    ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Unregister";
                 }
                 else if (status == "P")
                 {
-                    ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                    ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Waiting";
+                    ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                    ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Waiting";
                 }
 
                 notificationData = new JSONObject(JSONObject.Type.OBJECT);
@@ -458,13 +458,13 @@ public class sceneTournament : MonoBehaviour
             {
                 if (status == "R")
                 {
-                    ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                    ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Register";
+                    ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                    ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Register";
                 }
                 else
                 {
-                    ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 0;
-                    ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = string.Empty;
+                    ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 0;
+                    ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = string.Empty;
                 }
             }
 
@@ -488,8 +488,8 @@ public class sceneTournament : MonoBehaviour
             // not under "response".
             if (data["title"].ToString() == "Rebuy Successful")
             {
-                ((UIWidget)((UISprite)((Component)gameObject.transform.Find("btnActions")).GetComponent(typeof(UISprite)))).alpha = 1;
-                ((UILabel)((Component)gameObject.transform.Find("btnActions/Label")).GetComponent(typeof(UILabel))).text = "Waiting";
+                ((UISprite)gameObject.transform.Find("btnActions").GetComponent(typeof(UISprite))).alpha = 1;
+                ((UILabel)gameObject.transform.Find("btnActions/Label").GetComponent(typeof(UILabel))).text = "Waiting";
             }
 
             showMSG(data["msg"].ToString());
