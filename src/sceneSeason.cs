@@ -56,9 +56,9 @@ public class sceneSeason : MonoBehaviour {
 		PlayerPrefs.SetString("lastlevel","Season");
 
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key",PlayerPrefs.GetString("key").ToString());
-		usr.AddField("username",PlayerPrefs.GetString("playerName").ToString());
+		usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		usr.AddField("key",PlayerPrefs.GetString("key"));
+		usr.AddField("username",PlayerPrefs.GetString("playerName"));
 		usr.AddField("data",string.Empty);	
 		// socket.sid is copied once here. If the socket gets a new id later, this object still
 		// carries the old one.
@@ -91,7 +91,7 @@ public class sceneSeason : MonoBehaviour {
 		PlayerPrefs.SetString("season","1");
 		//Show Name and Avatar
 		((UILabel)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/lblName").GetComponent(typeof(UILabel))).text=PlayerPrefs.GetString("playerName");
-		StartCoroutine(loadAvatar(GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/imgPlayerAvatar"),PlayerPrefs.GetString("playerAvatar").ToString()));
+		StartCoroutine(loadAvatar(GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/imgPlayerAvatar"),PlayerPrefs.GetString("playerAvatar")));
 
 		usr.SetField("data","&action=playerInfo&dealerId="+PlayerPrefs.GetString("playerDealerId")+"&playerId="+PlayerPrefs.GetString("playerId"));
 		socket.Emit("get_season", usr);
@@ -187,7 +187,7 @@ public class sceneSeason : MonoBehaviour {
 	}
 
 	public void seasonRuleBtnClick(){
-		this.showMSG("Seasons run for a period of time. The highest ranking players at the end of a Season win the Season Reward. A new Season will start within 4 hours of a Season finishing. The more Season games you win in, the more Season points you earn.");
+		showMSG("Seasons run for a period of time. The highest ranking players at the end of a Season win the Season Reward. A new Season will start within 4 hours of a Season finishing. The more Season games you win in, the more Season points you earn.");
 	}
 
 	public void rankBtnClick(){
@@ -238,7 +238,7 @@ public class sceneSeason : MonoBehaviour {
 	public void gotSeasonPlayer(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotSeasonPlayer received: " + e.name + " " + e.data);
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -274,7 +274,7 @@ public class sceneSeason : MonoBehaviour {
 			NGUITools.Destroy(itemObj.gameObject);
 		}
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -283,7 +283,7 @@ public class sceneSeason : MonoBehaviour {
 				// to stay in the scene and have imgRank, lblRank, lblLevel, prgBar and
 				// playerProfile children. A missing child throws into the catch below, which stops
 				// filling rows but leaves those already added.
-				GameObject btn=NGUITools.AddChild(topTable, (GameObject)GameObject.Find("seasonRow").gameObject);
+				GameObject btn=NGUITools.AddChild(topTable, GameObject.Find("seasonRow"));
 				btn.transform.localScale=new Vector3(0.95f,0.95f);
 
 				//Change BG
@@ -308,7 +308,7 @@ public class sceneSeason : MonoBehaviour {
 				else{
 					((UISprite)btn.transform.GetComponent(typeof(UISprite))).spriteName="league_normal";
 					((UISprite)btn.transform.Find("imgRank").GetComponent(typeof(UISprite))).alpha=0;
-					((UILabel)btn.transform.Find("lblRank").GetComponent(typeof(UILabel))).text=poker.ranking(int.Parse((i+1).ToString()));
+					((UILabel)btn.transform.Find("lblRank").GetComponent(typeof(UILabel))).text=poker.ranking(i+1);
 				}
 				
 				//Get Avatar
@@ -337,7 +337,7 @@ public class sceneSeason : MonoBehaviour {
 	public void gotSeasonInfo(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotSeasonInfo received: " + e.name + " " + e.data);
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -389,7 +389,7 @@ public class sceneSeason : MonoBehaviour {
 	}
 
 	public void btnInfo(){
-		this.showMSG("Season games are a Heads-Up format where you challange another player to win season points. If you rank in a season you will be notified of any winnings when the season has finished. Seasons run all year round so be sure to take part to have a chance to win the rewards.");
+		showMSG("Season games are a Heads-Up format where you challange another player to win season points. If you rank in a season you will be notified of any winnings when the season has finished. Seasons run all year round so be sure to take part to have a chance to win the rewards.");
 	}
 
 	public void showMSG(string msg){
