@@ -193,9 +193,8 @@ public class sceneSeason : MonoBehaviour {
 	public void rankBtnClick(){
 		// Rows are cleared at once on every tap of the tab, so the table is empty until
 		// gotSeasonList answers the request sent below.
-		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
+		foreach (Transform itemObj in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
-			Transform itemObj = i as Transform;
 			// The avatar's material and downloaded texture go with their row.
 			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
 			Destroy(avatar.material);
@@ -264,9 +263,8 @@ public class sceneSeason : MonoBehaviour {
 		
 		// Old rows are cleared before parsing, so an unparsable or empty response leaves the table
 		// empty rather than showing the previous list.
-		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
+		foreach (Transform itemObj in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
-			Transform itemObj = i as Transform;
 			// The avatar's material and downloaded texture go with their row.
 			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
 			Destroy(avatar.material);
