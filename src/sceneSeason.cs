@@ -246,9 +246,9 @@ public class sceneSeason : MonoBehaviour {
             // at level 1. For 250 points the label reads "Season Lvl. 3" and the bar is at 250 %
             // 100 / 100 = 0.5. The division is done in float after the integer remainder, so the
             // bar steps in hundredths.
-            float sps=(int.Parse(itemData["response"]["points"].ToString())%100);
-            sps=sps/100;
-			((UISlider)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/prgBar").GetComponent(typeof(UISlider))).value=sps;
+            float levelProgress=(int.Parse(itemData["response"]["points"].ToString())%100);
+            levelProgress=levelProgress/100;
+			((UISlider)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/prgBar").GetComponent(typeof(UISlider))).value=levelProgress;
 		} // This catch block will handle any errors that may arise
 		catch (Exception) {
 			// just log that an error occured this time, but execution will continue
@@ -317,9 +317,9 @@ public class sceneSeason : MonoBehaviour {
                 // Same level and progress rule as the player's own profile: level = 1 + points /
                 // 100 (integer division), bar = (points % 100) / 100, so 199 points gives level 2
                 // with the bar at 0.99.
-                float sps=(int.Parse(itemData["response"][i]["seasonPoints"].ToString())%100);
-                sps=sps/100;
-                ((UISlider)btn.transform.Find("prgBar").GetComponent(typeof(UISlider))).value=sps;
+                float levelProgress=(int.Parse(itemData["response"][i]["seasonPoints"].ToString())%100);
+                levelProgress=levelProgress/100;
+                ((UISlider)btn.transform.Find("prgBar").GetComponent(typeof(UISlider))).value=levelProgress;
 			}
 			
 			((UIGrid)topTable.GetComponent(typeof(UIGrid))).Reposition();
