@@ -59,7 +59,7 @@ public class seasonMatch : MonoBehaviour
         if (!(timer <= 20) && !timeEnds)
         {
             timeEnds = true;
-            this.closeBtnClick();
+            closeBtnClick();
         }
     }
 
