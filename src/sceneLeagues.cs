@@ -203,8 +203,7 @@ public class sceneLeagues : MonoBehaviour
 		if (val == string.Empty) {
 			return 0;
 		} else {
-			float dec = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
-			return dec;
+			return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 	
