@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityScript.Lang;
-using Boo.Lang.Runtime;
 using static UnityScript.Lang.UnityBuiltins;
 
 using SocketIO;
@@ -309,10 +308,10 @@ public class sceneLobby : MonoBehaviour
 	/// <summary>
 	/// Clears isReady until a reply arrives. Only gotLobby and gotAllTnmInfo set it back to true.
 	/// </summary>
-	public virtual void  loadLobby (object table, object grouped)
+	public virtual void  loadLobby (string table, bool grouped)
 	{
 		isReady = false;
-		if (RuntimeServices.ToBool(grouped))
+		if (grouped)
 		{
 			selectedGroupName = string.Empty;
 			groups = true;
@@ -321,9 +320,9 @@ public class sceneLobby : MonoBehaviour
 		}
 		// tabletype is stored so that btnOpenGroup can repeat the same table code in its follow-up
 		// request.
-		tabletype = ((string)RuntimeServices.Coerce(table, typeof(string)));
+		tabletype = table;
 		// Only the code "m" switches to polling. Any other code sends a single get_lobby request.
-		if (!(RuntimeServices.EqualityOperator(table, "m")))
+		if (table != "m")
 		{
 			usr.SetField("data", "&table=" + table + "&groups=" + groups);
 			socket.Emit("get_lobby", usr);
