@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityScript.Lang;
-using Boo.Lang.Runtime;
 using static UnityScript.Lang.UnityBuiltins;
 
 using SocketIO;
@@ -47,7 +46,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  Start ()
 	{
-		socket = (GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent);
+		socket = GameObject.Find("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
 		socket.On("open", TestOpen);
 		socket.On("error", TestError);
 		socket.On("close", TestClose);
@@ -60,7 +59,7 @@ public class sceneLobby : MonoBehaviour
 		// Holds a tournament id kept from an earlier scene. When the tournament list arrives and
 		// contains a row with this id, that row's details open automatically. A value of 0 or
 		// below never matches.
-		tournamentId = parseInt(PlayerPrefs.GetString("tournamentId").ToString());
+		tournamentId = parseInt(PlayerPrefs.GetString("tournamentId"));
 		PlayerPrefs.SetString("season", "0");
 		vMSG = GameObject.Find("viewMSG");
 		PlayerPrefs.SetString("lastlevel", "Lobby");
@@ -68,8 +67,8 @@ public class sceneLobby : MonoBehaviour
 		// reconnect, are rewritten per request. Callers must set "data" immediately before each
 		// Emit.
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", PlayerPrefs.GetString("playerName"));
 		usr.AddField("playerMove", string.Empty);
 		usr.AddField("joinGame", string.Empty);
@@ -89,11 +88,11 @@ public class sceneLobby : MonoBehaviour
 		UIEventListener.Get(GameObject.Find("btnProfile")).onClick = go => btnProfile();
 		((UILabel)GameObject.Find("StaticPlayerName").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerName");
 		((UILabel)GameObject.Find("lblPlayerRank").GetComponent(typeof(UILabel))).text = PlayerPrefs.GetString("playerRank");
-		Debug.Log(RuntimeServices.op_Addition("Player Avatar => ", PlayerPrefs.GetString("playerAvatar")));
+		Debug.Log("Player Avatar => " + PlayerPrefs.GetString("playerAvatar"));
 
 		// A duration of 0 snaps the buy-chips view to its hidden position at once, before it is
 		// deactivated.
-		TweenPosition.Begin(vBuyChips, 0f, new  Vector3(446f, (-517f), 0f));
+		TweenPosition.Begin(vBuyChips, 0f, new  Vector3(446f, -517f, 0f));
 		NGUITools.SetActive(vBuyChips, false);
 		NGUITools.SetActive(vTournament, false);
 		poker = new Poker();
@@ -104,7 +103,7 @@ public class sceneLobby : MonoBehaviour
 
 		// sceneFlag is 0 for Hold'em, 1 for Sit&Go and 2 for tournaments. Starting at -1 lets the
 		// btnHoldem guard pass even though isReady is already set.
-		sceneFlag = (-1);
+		sceneFlag = -1;
 		btnHoldem();
 	}
 
@@ -116,9 +115,9 @@ public class sceneLobby : MonoBehaviour
 	{
 		Texture2D tex = null;
 		string url = string.Empty;
-		if ((avatar.IndexOf(".jpg") > 0))
-		url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "avatars/"), avatar);
-		Debug.Log(RuntimeServices.op_Addition("Loading => ", url));
+		if (avatar.IndexOf(".jpg") > 0)
+		url = PlayerPrefs.GetString("server") + "avatars/" + avatar;
+		Debug.Log("Loading => " + url);
 		WWW www = new  WWW(url);
 		yield return www;
 		// After a failed download tex stays null, and the fallback picture is used below.
@@ -136,15 +135,15 @@ public class sceneLobby : MonoBehaviour
 		Shader shader = Shader.Find("MaskedTexture");
 		// Without the MaskedTexture shader no material is built, and the avatar keeps whatever
 		// texture was assigned above.
-		if ((shader != null))
+		if (shader != null)
 		{
 			Material material = new  Material(shader);
-			if ((tex != null))
+			if (tex != null)
 			material.mainTexture = tex; else {
 				Debug.Log("Texture is null");
 				((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			}
-			if ((avatar == string.Empty))
+			if (avatar == string.Empty)
 			((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).mainTexture = Resources.Load<Texture2D>("fail_pic");
 			material.SetTexture("_Mask", mask);
 			((UITexture)GameObject.Find("imgPlayerAvatar").GetComponent(typeof(UITexture))).material = material;
@@ -192,7 +191,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnSitNGo ()
 	{
-		if (((sceneFlag == 1) && !(isReady))) return;
+		if ((sceneFlag == 1) && !isReady) return;
 		// The grids of the other tabs are emptied so that stale rows cannot be clicked later. This
 		// tab's own grid is cleared when its reply arrives in gotLobby.
 		foreach (Transform go in ((UITable)holdemGrid.GetComponent(typeof(UITable))).GetChildList())
@@ -238,7 +237,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnHoldem ()
 	{
-		if (((sceneFlag == 0) && !(isReady))) return;
+		if ((sceneFlag == 0) && !isReady) return;
 		foreach (Transform go in ((UITable)sitNGoGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -280,7 +279,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  btnTournament ()
 	{
-		if (((sceneFlag == 2) && !(isReady))) return;
+		if ((sceneFlag == 2) && !isReady) return;
 		foreach (Transform go in ((UITable)holdemGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -309,10 +308,10 @@ public class sceneLobby : MonoBehaviour
 	/// <summary>
 	/// Clears isReady until a reply arrives. Only gotLobby and gotAllTnmInfo set it back to true.
 	/// </summary>
-	public virtual void  loadLobby (object table, object grouped)
+	public virtual void  loadLobby (string table, bool grouped)
 	{
 		isReady = false;
-		if (RuntimeServices.ToBool(grouped))
+		if (grouped)
 		{
 			selectedGroupName = string.Empty;
 			groups = true;
@@ -321,18 +320,18 @@ public class sceneLobby : MonoBehaviour
 		}
 		// tabletype is stored so that btnOpenGroup can repeat the same table code in its follow-up
 		// request.
-		tabletype = ((string)RuntimeServices.Coerce(table, typeof(string)));
+		tabletype = table;
 		// Only the code "m" switches to polling. Any other code sends a single get_lobby request.
-		if (!(RuntimeServices.EqualityOperator(table, "m")))
+		if (table != "m")
 		{
-			usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("&table=", table), "&groups="), groups));
+			usr.SetField("data", "&table=" + table + "&groups=" + groups);
 			socket.Emit("get_lobby", usr);
 		} else {
 			CancelInvoke();
 			// The first call is immediate and later calls follow every 10 s until CancelInvoke
 			// runs. Calling CancelInvoke first prevents a second parallel poll if the tab is
 			// reopened.
-			InvokeRepeating("tournamentTimer", ((float)0), 10f);
+			InvokeRepeating("tournamentTimer", 0f, 10f);
 		}
 	}
 
@@ -342,7 +341,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  tournamentTimer ()
 	{
-		usr.SetField("data", RuntimeServices.op_Addition("&action=Info&dealerId=", PlayerPrefs.GetString("playerDealerId")));
+		usr.SetField("data", "&action=Info&dealerId=" + PlayerPrefs.GetString("playerDealerId"));
 		socket.Emit("get_tournament", usr);
 	}
 
@@ -359,7 +358,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void  gotLobby (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotLobby received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotLobby received: " + e.name + " " + e.data);
 		GameObject grid = sceneFlag != 0 ? sitNGoGrid : holdemGrid;
 		foreach (Transform go in ((UITable)grid.GetComponent(typeof(UITable))).GetChildList())
 		{
@@ -377,14 +376,14 @@ public class sceneLobby : MonoBehaviour
 		try {
 			foreach (LitJson.JsonData gameItem in response["response"])
 			{
-				GameObject row2 = null;
+				GameObject rowTemplate = null;
 				GameObject go = null;
 				// Group rows carry the table bounds that btnOpenGroup sends back to the server.
 				// Table rows carry the gameId used by btnPlay.
 				if (groups)
 				{
-					row2 = GameObject.Find("pnlLobby/btnGroupRow");
-					go = NGUITools.AddChild(grid, row2);
+					rowTemplate = GameObject.Find("pnlLobby/btnGroupRow");
+					go = NGUITools.AddChild(grid, rowTemplate);
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).title = gameItem["name"].ToString();
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tablelow = parseInt(gameItem["tablelow"].ToString());
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tablelimit = parseInt(gameItem["tablelimit"].ToString());
@@ -392,11 +391,11 @@ public class sceneLobby : MonoBehaviour
 					((UILabel)go.transform.Find("Stakes").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString();
 					UIEventListener.Get(go).onClick = btnOpenGroup;
 				} else {
-					row2 = sceneFlag != 0 ? GameObject.Find("pnlLobby/btnSitNGoRow") : GameObject.Find("pnlLobby/btnHoldemRow");
-					go = NGUITools.AddChild(grid, row2);
+					rowTemplate = sceneFlag != 0 ? GameObject.Find("pnlLobby/btnSitNGoRow") : GameObject.Find("pnlLobby/btnHoldemRow");
+					go = NGUITools.AddChild(grid, rowTemplate);
 					((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).gameId = parseInt(gameItem["gameID"].ToString());
 					((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tablename"].ToString();
-					((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(gameItem["seatsTaken"].ToString(), "/"), gameItem["seats"].ToString());
+					((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["seatsTaken"].ToString() + "/" + gameItem["seats"].ToString();
 					((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["sb"].ToString();
 					((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["bb"].ToString();
 					((UILabel)go.transform.Find("Stakes").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString();
@@ -442,7 +441,7 @@ public class sceneLobby : MonoBehaviour
 		((UIPanel)GameObject.Find("pnlNotify").GetComponent(typeof(UIPanel))).alpha = 1f;
 		// The data string has the form "&table=<code>&groups=<flag>&tablelow=<n>&tablelimit=<n>".
 		// The bounds are read from the clicked row.
-		usr.SetField("data", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("&table=", tabletype), "&groups="), groups), "&tablelow="), ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelow), "&tablelimit="), ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelimit));
+		usr.SetField("data", "&table=" + tabletype + "&groups=" + groups + "&tablelow=" + ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelow + "&tablelimit=" + ((lobbyRow)(go.GetComponent(typeof(lobbyRow)))).tablelimit);
 		socket.Emit("get_lobby", usr);
 	}
 
@@ -459,7 +458,7 @@ public class sceneLobby : MonoBehaviour
 	public virtual void btnPlayNow (object gameId)
 	{
 		// For example, gameId 42 gives "&action=process&gameId=42".
-		usr.SetField("data", RuntimeServices.op_Addition("&action=process&gameId=", gameId));
+		usr.SetField("data", "&action=process&gameId=" + gameId);
 		socket.Emit("get_play", usr);
 	}
 
@@ -470,14 +469,14 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void gotPlay (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotPlay received: ", e.name), " "), e.data));
-		if ((e != null))
+		Debug.Log("[SocketIO] gotPlay received: " + e.name + " " + e.data);
+		if (e != null)
 		{
 			LitJson.JsonData response = LitJson.JsonMapper.ToObject(e.data.ToString());
 			try {
 				// If a field is missing, the exception is only logged, and the wait notice stays
 				// visible.
-				if ((response["response"]["gameID"].ToString() != string.Empty))
+				if (response["response"]["gameID"].ToString() != string.Empty)
 				{
 					PlayerPrefs.SetString("gameID", response["response"]["gameID"].ToString());
 					PlayerPrefs.SetString("tabletype", response["response"]["tabletype"].ToString());
@@ -492,7 +491,7 @@ public class sceneLobby : MonoBehaviour
 				} else StartCoroutine(Alert(response["response"]["message"].ToString()));
 			}
 			catch (Exception err) {
-				Debug.Log(RuntimeServices.op_Addition("Err ", err.Message));
+				Debug.Log("Err " + err.Message);
 				Debug.Log(response["response"].ToString());
 			}
 		} else {
@@ -507,7 +506,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual float strToFloat (string val)
 	{
-		if ((val != string.Empty)) return parseFloat(val);
+		if (val != string.Empty) return parseFloat(val);
 		return 0;
 	}
 
@@ -517,7 +516,7 @@ public class sceneLobby : MonoBehaviour
 	public virtual IEnumerator Alert (string msg)
 	{
 		StartCoroutine(poker.GetLang(msg, "pnlNotify/StaticText"));
-		yield return new  WaitForSeconds(((float)3));
+		yield return new  WaitForSeconds(3f);
 		TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 0f, 0f);
 	}
 
@@ -529,18 +528,18 @@ public class sceneLobby : MonoBehaviour
 	{
 		usr.SetField("socketId", socket.sid);
 		socket.Emit("get_sync", usr);
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Open received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Open received: " + e.name + " " + e.data);
 	}
 
 	public virtual void TestError (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Error received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Error received: " + e.name + " " + e.data);
 		Debug.Log(e);
 	}
 
 	public virtual void TestClose (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] Close received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] Close received: " + e.name + " " + e.data);
 	}
 
 	/// <summary>
@@ -566,7 +565,7 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual void gotAllTnmInfo (SocketIOEvent e)
 	{
-		Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("[SocketIO] gotAllTnmInfo received: ", e.name), " "), e.data));
+		Debug.Log("[SocketIO] gotAllTnmInfo received: " + e.name + " " + e.data);
 		foreach (Transform go in ((UITable)tnmGrid.GetComponent(typeof(UITable))).GetChildList())
 		{
 			NGUITools.Destroy(go.gameObject);
@@ -576,7 +575,7 @@ public class sceneLobby : MonoBehaviour
 			foreach (LitJson.JsonData gameItem in response["response"])
 			{
 				// Tournaments with status "C" are never listed.
-				if ((gameItem["status"].ToString() == "C"))
+				if (gameItem["status"].ToString() == "C")
 				continue;
 				GameObject go = NGUITools.AddChild(tnmGrid, uiTnmRow);
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).tournamentId = parseInt(gameItem["tnmId"].ToString());
@@ -608,29 +607,29 @@ public class sceneLobby : MonoBehaviour
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).startsIn = gameItem["strStartsIn"].ToString();
 				((lobbyRow)(go.transform.GetComponent(typeof(lobbyRow)))).playMoney = parseInt(gameItem["playMoney"].ToString());
 				((UILabel)go.transform.Find("Table").GetComponent(typeof(UILabel))).text = gameItem["tnmName"].ToString();
-				((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(gameItem["registeredPlayers"].ToString(), "/"), gameItem["maxPlayers"].ToString());
-				((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[0];
-				((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split(new char[]{char.Parse("/")})[1];
+				((UILabel)go.transform.Find("Seats").GetComponent(typeof(UILabel))).text = gameItem["registeredPlayers"].ToString() + "/" + gameItem["maxPlayers"].ToString();
+				((UILabel)go.transform.Find("SB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split('/')[0];
+				((UILabel)go.transform.Find("BB").GetComponent(typeof(UILabel))).text = gameItem["stakes"].ToString().Split('/')[1];
 				((UILabel)go.transform.Find("Buyin").GetComponent(typeof(UILabel))).text = gameItem["buyIn"].ToString();
 				((UILabel)go.transform.Find("startsDate").GetComponent(typeof(UILabel))).text = gameItem["timeLabel"].ToString();
 				((UILabel)go.transform.Find("startsIn").GetComponent(typeof(UILabel))).text = gameItem["strStartsIn"].ToString();
-				if ((gameItem["myGameId"].ToString() == string.Empty)) ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = string.Empty; else ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = "Registered";
+				if (gameItem["myGameId"].ToString() == string.Empty) ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = string.Empty; else ((UILabel)go.transform.Find("registered").GetComponent(typeof(UILabel))).text = "Registered";
 				string status = gameItem["status"].ToString();
 				// Any status other than A, F, R or P keeps the template's default text.
-				if ((status == "A")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "ANNOUNCED"; else if ((status == "F")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "FINISHED"; else if ((status == "R")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "OPEN"; else if ((status == "P")) ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "RUNNING";
+				if (status == "A") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "ANNOUNCED"; else if (status == "F") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "FINISHED"; else if (status == "R") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "OPEN"; else if (status == "P") ((UILabel)go.transform.Find("Status").GetComponent(typeof(UILabel))).text = "RUNNING";
 				UIEventListener.Get(go).onClick = tournamentInfo;
-				Debug.Log(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("tournamentId => ", tournamentId), " => "), gameItem["tnmId"].ToString()));
+				Debug.Log("tournamentId => " + tournamentId + " => " + gameItem["tnmId"].ToString());
 				// The match succeeds only once. The id is reset in memory and in prefs, so the
 				// next 10-second refresh does not reopen the view.
-				if (((tournamentId == parseInt(gameItem["tnmId"].ToString())) && (tournamentId > 0)))
+				if ((tournamentId == parseInt(gameItem["tnmId"].ToString())) && (tournamentId > 0))
 				{
 					Debug.Log("FOUND");
 					tournamentId = 0;
 					PlayerPrefs.SetString("tournamentId", "0");
 					tournamentInfo(go);
-				} else if ((bool)activeItem && (((lobbyRow)(activeItem.GetComponent(typeof(lobbyRow)))).tournamentId == parseInt(gameItem["tnmId"].ToString())))
+				} else if (activeItem && (((lobbyRow)(activeItem.GetComponent(typeof(lobbyRow)))).tournamentId == parseInt(gameItem["tnmId"].ToString())))
 				{
-					Debug.Log(RuntimeServices.op_Addition("updateTournamentInfo => ", gameItem["tnmId"].ToString()));
+					Debug.Log("updateTournamentInfo => " + gameItem["tnmId"].ToString());
 					updateTournamentInfo(go);
 				}
 			}
@@ -728,15 +727,15 @@ public class sceneLobby : MonoBehaviour
 	/// </summary>
 	public virtual int removeLetters (string text)
 	{
-		string numbs = string.Empty;
+		string digits = string.Empty;
 		for (int i = 0; i < text.Length; i++) {
-			if (((text[i] < '0') || (text[i] > '9')))
+			if ((text[i] < '0') || (text[i] > '9'))
 			{
 				continue;
 			}
-			numbs = RuntimeServices.op_Addition(numbs, text[i]);
+			digits = digits + text[i];
 		}
-		if ((numbs != string.Empty)) return parseInt(numbs);
+		if (digits != string.Empty) return parseInt(digits);
 		return 0;
 	}
 

@@ -56,9 +56,9 @@ public class sceneSeason : MonoBehaviour {
 		PlayerPrefs.SetString("lastlevel","Season");
 
 		usr = new JSONObject(JSONObject.Type.OBJECT);
-		usr.AddField("uid",PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key",PlayerPrefs.GetString("key").ToString());
-		usr.AddField("username",PlayerPrefs.GetString("playerName").ToString());
+		usr.AddField("uid",PlayerPrefs.GetString("uid"));
+		usr.AddField("key",PlayerPrefs.GetString("key"));
+		usr.AddField("username",PlayerPrefs.GetString("playerName"));
 		usr.AddField("data",string.Empty);	
 		// socket.sid is copied once here. If the socket gets a new id later, this object still
 		// carries the old one.
@@ -91,7 +91,7 @@ public class sceneSeason : MonoBehaviour {
 		PlayerPrefs.SetString("season","1");
 		//Show Name and Avatar
 		((UILabel)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/lblName").GetComponent(typeof(UILabel))).text=PlayerPrefs.GetString("playerName");
-		StartCoroutine(loadAvatar(GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/imgPlayerAvatar"),PlayerPrefs.GetString("playerAvatar").ToString()));
+		StartCoroutine(loadAvatar(GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/playerProfile/imgPlayerAvatar"),PlayerPrefs.GetString("playerAvatar")));
 
 		usr.SetField("data","&action=playerInfo&dealerId="+PlayerPrefs.GetString("playerDealerId")+"&playerId="+PlayerPrefs.GetString("playerId"));
 		socket.Emit("get_season", usr);
@@ -187,15 +187,14 @@ public class sceneSeason : MonoBehaviour {
 	}
 
 	public void seasonRuleBtnClick(){
-		this.showMSG("Seasons run for a period of time. The highest ranking players at the end of a Season win the Season Reward. A new Season will start within 4 hours of a Season finishing. The more Season games you win in, the more Season points you earn.");
+		showMSG("Seasons run for a period of time. The highest ranking players at the end of a Season win the Season Reward. A new Season will start within 4 hours of a Season finishing. The more Season games you win in, the more Season points you earn.");
 	}
 
 	public void rankBtnClick(){
 		// Rows are cleared at once on every tap of the tab, so the table is empty until
 		// gotSeasonList answers the request sent below.
-		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
+		foreach (Transform itemObj in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
-			Transform itemObj = i as Transform;
 			// The avatar's material and downloaded texture go with their row.
 			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
 			Destroy(avatar.material);
@@ -238,7 +237,7 @@ public class sceneSeason : MonoBehaviour {
 	public void gotSeasonPlayer(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotSeasonPlayer received: " + e.name + " " + e.data);
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -247,9 +246,9 @@ public class sceneSeason : MonoBehaviour {
             // at level 1. For 250 points the label reads "Season Lvl. 3" and the bar is at 250 %
             // 100 / 100 = 0.5. The division is done in float after the integer remainder, so the
             // bar steps in hundredths.
-            float sps=(int.Parse(itemData["response"]["points"].ToString())%100);
-            sps=sps/100;
-			((UISlider)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/prgBar").GetComponent(typeof(UISlider))).value=sps;
+            float levelProgress=(int.Parse(itemData["response"]["points"].ToString())%100);
+            levelProgress=levelProgress/100;
+			((UISlider)GameObject.Find("UI Root/pnlSeasonLobby/selfProfile/prgBar").GetComponent(typeof(UISlider))).value=levelProgress;
 		} // This catch block will handle any errors that may arise
 		catch (Exception) {
 			// just log that an error occured this time, but execution will continue
@@ -264,9 +263,8 @@ public class sceneSeason : MonoBehaviour {
 		
 		// Old rows are cleared before parsing, so an unparsable or empty response leaves the table
 		// empty rather than showing the previous list.
-		foreach (Transform i in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
+		foreach (Transform itemObj in ((UIGrid)topTable.GetComponent(typeof(UIGrid))).GetChildList())
 		{
-			Transform itemObj = i as Transform;
 			// The avatar's material and downloaded texture go with their row.
 			UITexture avatar=(UITexture)itemObj.Find("playerProfile/imgPlayerAvatar").GetComponent(typeof(UITexture));
 			Destroy(avatar.material);
@@ -274,7 +272,7 @@ public class sceneSeason : MonoBehaviour {
 			NGUITools.Destroy(itemObj.gameObject);
 		}
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -283,7 +281,7 @@ public class sceneSeason : MonoBehaviour {
 				// to stay in the scene and have imgRank, lblRank, lblLevel, prgBar and
 				// playerProfile children. A missing child throws into the catch below, which stops
 				// filling rows but leaves those already added.
-				GameObject btn=NGUITools.AddChild(topTable, (GameObject)GameObject.Find("seasonRow").gameObject);
+				GameObject btn=NGUITools.AddChild(topTable, GameObject.Find("seasonRow"));
 				btn.transform.localScale=new Vector3(0.95f,0.95f);
 
 				//Change BG
@@ -308,7 +306,7 @@ public class sceneSeason : MonoBehaviour {
 				else{
 					((UISprite)btn.transform.GetComponent(typeof(UISprite))).spriteName="league_normal";
 					((UISprite)btn.transform.Find("imgRank").GetComponent(typeof(UISprite))).alpha=0;
-					((UILabel)btn.transform.Find("lblRank").GetComponent(typeof(UILabel))).text=poker.ranking(int.Parse((i+1).ToString()));
+					((UILabel)btn.transform.Find("lblRank").GetComponent(typeof(UILabel))).text=poker.ranking(i+1);
 				}
 				
 				//Get Avatar
@@ -319,9 +317,9 @@ public class sceneSeason : MonoBehaviour {
                 // Same level and progress rule as the player's own profile: level = 1 + points /
                 // 100 (integer division), bar = (points % 100) / 100, so 199 points gives level 2
                 // with the bar at 0.99.
-                float sps=(int.Parse(itemData["response"][i]["seasonPoints"].ToString())%100);
-                sps=sps/100;
-                ((UISlider)btn.transform.Find("prgBar").GetComponent(typeof(UISlider))).value=sps;
+                float levelProgress=(int.Parse(itemData["response"][i]["seasonPoints"].ToString())%100);
+                levelProgress=levelProgress/100;
+                ((UISlider)btn.transform.Find("prgBar").GetComponent(typeof(UISlider))).value=levelProgress;
 			}
 			
 			((UIGrid)topTable.GetComponent(typeof(UIGrid))).Reposition();
@@ -337,7 +335,7 @@ public class sceneSeason : MonoBehaviour {
 	public void gotSeasonInfo(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotSeasonInfo received: " + e.name + " " + e.data);
 
-		JsonData itemData = JsonMapper.ToObject((e.data.ToString()));
+		JsonData itemData = JsonMapper.ToObject(e.data.ToString());
 
 		try
 		{
@@ -389,7 +387,7 @@ public class sceneSeason : MonoBehaviour {
 	}
 
 	public void btnInfo(){
-		this.showMSG("Season games are a Heads-Up format where you challange another player to win season points. If you rank in a season you will be notified of any winnings when the season has finished. Seasons run all year round so be sure to take part to have a chance to win the rewards.");
+		showMSG("Season games are a Heads-Up format where you challange another player to win season points. If you rank in a season you will be notified of any winnings when the season has finished. Seasons run all year round so be sure to take part to have a chance to win the rewards.");
 	}
 
 	public void showMSG(string msg){
