@@ -129,8 +129,8 @@ public partial class scenePoker : MonoBehaviour {
 		// Session payload sent with socket messages; the empty fields are placeholders filled in
 		// per message, and the login key is copied from PlayerPrefs into it.
 		usr = new JSONObject (JSONObject.Type.OBJECT);
-		usr.AddField("uid", PlayerPrefs.GetString("uid").ToString());
-		usr.AddField("key", PlayerPrefs.GetString("key").ToString());
+		usr.AddField("uid", PlayerPrefs.GetString("uid"));
+		usr.AddField("key", PlayerPrefs.GetString("key"));
 		usr.AddField("username", PlayerPrefs.GetString("playerName"));
 		usr.AddField("playerMove", "");
 		usr.AddField("joinGame", "");
@@ -388,15 +388,13 @@ public partial class scenePoker : MonoBehaviour {
 			playerPanel[i].transform.Find("SplitEffectHalo").GetComponent<ParticleSystem>().Stop();
 			
 			// Move a little for animation
-			float x = playerPanel[i].GetComponent<UIPanel>().transform.position.x + 0.2f ;
-			Vector3 tempObj = playerPanel[i].GetComponent<UIPanel>().transform.position ;
-			tempObj.x = x ; 
-			playerPanel[i].GetComponent<UIPanel>().transform.position = tempObj ;
+			Vector3 position = playerPanel[i].GetComponent<UIPanel>().transform.position ;
+			position.x += 0.2f ;
+			playerPanel[i].GetComponent<UIPanel>().transform.position = position ;
 			
-			float y = playerPanel[i].GetComponent<UIPanel>().transform.position.y - 0.1f ;
-			Vector3 tempObj1 = playerPanel[i].GetComponent<UIPanel>().transform.position ;
-			tempObj1.y = y ; 
-			playerPanel[i].GetComponent<UIPanel>().transform.position = tempObj1 ;
+			position = playerPanel[i].GetComponent<UIPanel>().transform.position ;
+			position.y -= 0.1f ;
+			playerPanel[i].GetComponent<UIPanel>().transform.position = position ;
 			
 			// Hide the dealer button
 			playerPanel[i].transform.Find("imgDealer").GetComponent<UISprite>().alpha = 0 ;
@@ -473,8 +471,8 @@ public partial class scenePoker : MonoBehaviour {
 		string playerActionPanel = UITweener.current.name ;
 		// Recovers the seat index from the finishing tween's object name, so this relies on the
 		// "pnlAction" + index naming set in Awake; renaming those panels breaks the lookup.
-		int playerActive = (int) UnityBuiltins.parseInt(playerActionPanel.Replace("pnlAction","")) ;
-		ResetAction(playerActive);
+		int seat = UnityBuiltins.parseInt(playerActionPanel.Replace("pnlAction","")) ;
+		ResetAction(seat);
 	}
 
 }
