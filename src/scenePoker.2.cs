@@ -71,9 +71,9 @@ using SocketIO;
 		Debug.Log("[SocketIO] gotJoinGame received: " + e.name + " " + e.data);
 		try
 		{
-			var xml = LitJson.JsonMapper.ToObject(e.data.ToString());
-			if(xml["response"]["error"].ToString() != ""){
-				showMSG(xml["response"]["error"].ToString());
+			var json = LitJson.JsonMapper.ToObject(e.data.ToString());
+			if(json["response"]["error"].ToString() != ""){
+				showMSG(json["response"]["error"].ToString());
 			}
 	  } catch (System.Exception) {
 
@@ -498,11 +498,11 @@ using SocketIO;
     }
 
     public void updateRank(object response) {
-  		var xml = LitJson.JsonMapper.ToObject(response.ToString());
-    	float al_rank = float.Parse(xml["value"].ToString(), CultureInfo.InvariantCulture);
+  		var json = LitJson.JsonMapper.ToObject(response.ToString());
+    	float rank = float.Parse(json["value"].ToString(), CultureInfo.InvariantCulture);
     	// The rank value is scaled against 20000 into a fill fraction and capped just below full,
     	// for example 5000 gives 0.25 and 25000 gives 0.99.
-    	float scaleRank = al_rank / 20000;
+    	float scaleRank = rank / 20000;
     	if (scaleRank >= 1) {
             scaleRank = 0.99f;
         }
@@ -512,23 +512,23 @@ using SocketIO;
 		// Seat positions are 1-based while pnlPlayer panels are 0-based, hence myPos-1.
 		TweenAlpha.Begin(GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank"), 0.5f, 1, 0);
         GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/HandMeter").GetComponent<UISprite>().fillAmount = scaleRank;
-        GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/Rank").GetComponent<UILabel>().text=xml["name"].ToString();
+        GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/Rank").GetComponent<UILabel>().text=json["name"].ToString();
     }
 
     public void syncServerResponse(object response) {
     	if ( response != null ) {
-          	var xml = LitJson.JsonMapper.ToObject(response.ToString());
+          	var json = LitJson.JsonMapper.ToObject(response.ToString());
 			try
 			{
-			  if(xml["sitout"].ToString() == "sitout"){
-		                StartCoroutine(poker.GetLang(xml["message"].ToString(),"pnlNotify/StaticText"));
+			  if(json["sitout"].ToString() == "sitout"){
+		                StartCoroutine(poker.GetLang(json["message"].ToString(),"pnlNotify/StaticText"));
 		                TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1, 0);
 			  }
 
 			  if (activePlayerPanel==""){
-		          GameObject.Find("lblDebug").GetComponent<UILabel>().text ="No active " + xml["xtplayer"].ToString();
+		          GameObject.Find("lblDebug").GetComponent<UILabel>().text ="No active " + json["xtplayer"].ToString();
 			  } else {
-			 	int stime = strToInt(xml["xttime"].ToString());
+			 	int stime = strToInt(json["xttime"].ToString());
 			    // A turn timer starts only when the reported time is between 1 and 45 s.
 			    if (stime <= 45 && stime > 0) {
 				  StartCoroutine(startTimer("0"));
