@@ -8,13 +8,12 @@ using SocketIO;
 
 	public partial class scenePoker : MonoBehaviour
 	{
-   public void ResetAction(object i)
+   public void ResetAction(int i)
    {
-      playerAction[Convert.ToInt32(i)].name.ToString();
-      GameObject.Find(playerAction[Convert.ToInt32(i)].name + "/imgAction").GetComponent<UISprite>().spriteName = "";
-      GameObject.Find(playerAction[Convert.ToInt32(i)].name + "/widget/lblAmount").GetComponent<UILabel>().text = "";
+      GameObject.Find(playerAction[i].name + "/imgAction").GetComponent<UISprite>().spriteName = "";
+      GameObject.Find(playerAction[i].name + "/widget/lblAmount").GetComponent<UILabel>().text = "";
       // A 0.01 s tween moves the chip marker back to its seat's action spot almost at once.
-      TweenPosition.Begin(GameObject.Find(playerAction[Convert.ToInt32(i)].name), 0.01f, new Vector3(GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actionx, GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actiony, 0));
+      TweenPosition.Begin(GameObject.Find(playerAction[i].name), 0.01f, new Vector3(GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actionx, GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actiony, 0));
    }
    public void PayoutAction(int i)
    {
@@ -64,8 +63,7 @@ using SocketIO;
    		if(e.data == null){
    			return;
 	  	}
-	  	var Response = e.data;
-   		updateRank(Response);
+   		updateRank(e.data);
    }
    public void gotJoinGame(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotJoinGame received: " + e.name + " " + e.data);
@@ -394,9 +392,7 @@ using SocketIO;
 
     }
     public void sendAction(string action, float amount){
-        bool clean = true;
-
-        hideControls(clean);
+        hideControls(true);
         resetWaitControls();
         // The panel index is myPos-1 because seats are 1-based; the check skips players who are
         // not seated.
