@@ -107,12 +107,11 @@ public partial class scenePoker : MonoBehaviour
 					// when seated state and layout disagree, not on every update.
 					if (shiftedMark && myPos == -1){
 						for (i = 0; i < 9; i++) {
-							var nz = 72;
-							var ny = this.playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
-							ny.x = nz;
-							this.playerPanel[i].transform.localPosition = ny;
+							var position = playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
+							position.x = 72;
+							playerPanel[i].transform.localPosition = position;
 							
-							this.playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
+							playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
 							
 							(GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController)) as tableObjPosController).shiftBack();
 						}
@@ -123,49 +122,43 @@ public partial class scenePoker : MonoBehaviour
 					}
 					else if (!shiftedMark && myPos > -1){
 						for (i = 0; i < 9; i++) {
-							var nx = 72;
-							var nw = this.playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
-							nw.x = nx;
-							this.playerPanel[i].transform.localPosition = nw;
+							var position = playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
+							position.x = 72;
+							playerPanel[i].transform.localPosition = position;
 							
-							this.playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
+							playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
 
 							(GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController)) as tableObjPosController).shift();
 						}
 						
-						var nv = 110;
-						var nu = this.playerPanel[myPos - 1].GetComponent(typeof(UIPanel)).transform.localPosition;
-						nu.x = nv;
-						this.playerPanel[myPos - 1].transform.localPosition = nu;
+						var seatPos = playerPanel[myPos - 1].GetComponent(typeof(UIPanel)).transform.localPosition;
+						seatPos.x = 110;
+						playerPanel[myPos - 1].transform.localPosition = seatPos;
 						
-						this.playerPanel[myPos - 1].transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
-						(this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						playerPanel[myPos - 1].transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
 						// Offsets from here on are local positions within the enlarged seat panel.
-						var nt = 46;
-						var ns = (this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						ns.y = nt;
-						(this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = ns;
-						var nr = -73;
-						var nq = (this.playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition;
-						nq.y = nr;
-						(this.playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition = nq;
-						(this.playerPanel[myPos - 1].transform.Find("WinnerEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("SideEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("SplitEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
-						(this.playerPanel[myPos - 1].transform.Find("fire").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
+						var winnerPos = (playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						winnerPos.y = 46;
+						(playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = winnerPos;
+						var bankPos = (playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition;
+						bankPos.y = -73;
+						(playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition = bankPos;
+						(playerPanel[myPos - 1].transform.Find("WinnerEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("SideEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("SplitEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
+						(playerPanel[myPos - 1].transform.Find("fire").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
 						
-						var np = -41;
-						var no = (this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						no.y = np;
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = no;
-						var nn = -41;
-						var nm = (this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						nm.y = nn;
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = nm;
+						var cardAPos = (playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						cardAPos.y = -41;
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = cardAPos;
+						var cardBPos = (playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						cardBPos.y = -41;
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = cardBPos;
 						
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
 						
 						shiftedMark = true;
 					}
@@ -206,7 +199,7 @@ public partial class scenePoker : MonoBehaviour
 					// This block runs once per new gameID. The buy-in dialog opens automatically
 					// only for a spectator when a seat is free (fewer named seats than "seats")
 					// and the table has a positive buy-in limit.
-					if (gameID != this.lastGameID) {
+					if (gameID != lastGameID) {
 						usr.SetField("gameID", gameID);
 						
 						resetWaitControls();
@@ -500,13 +493,13 @@ public partial class scenePoker : MonoBehaviour
 									if ( (GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text != r[playerName].ToString() || (GameObject.Find(playerAction[i1].name + "/imgAction").GetComponent(typeof(UISprite)) as UISprite).spriteName != "act" + action) {
 										(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = r[playerName].ToString().ToUpper();
 									
-										this.ShowAction(i1);
+										ShowAction(i1);
 									}
 								}
 								else if ((GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text !=  action.ToUpper() && action != "") {
 									(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = action.ToUpper();
 									
-									this.ShowAction(i1);
+									ShowAction(i1);
 									
 									// The folded flag makes the fold animation run once per hand.
 									// It is cleared again when hand is below 3.
