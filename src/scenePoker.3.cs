@@ -48,58 +48,58 @@ public partial class scenePoker : MonoBehaviour
 						// is watching and not seated.
 						if (UnityBuiltins.parseInt(r["p" + (myPos - 1) + "status"].ToString()) > 0){
 							sitoutStatus = true;
-							((UIWidget)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold")).GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 							
-							((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
-							((UILabel)(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel)).text = "I'm Back";
-							((UILabel)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status")).GetComponent(typeof(UILabel)) as UILabel)).text = "Sit Out";
+							(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
+							(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel).text = "I'm Back";
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "Sit Out";
 						}
 						else {
-							((UIWidget)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold")).GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 							
-							((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
-							((UILabel)(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel)).text = "Sit Out";
-							((UILabel)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status")).GetComponent(typeof(UILabel)) as UILabel)).text = "";
+							(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
+							(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel).text = "Sit Out";
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							sitoutStatus = false;
 						}
 						
 						if (hand < 4)
-						((playerPanel[myPos - 1].transform.Find("pnlCards")).GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
+						(playerPanel[myPos - 1].transform.Find("pnlCards").GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 						
-						((UIButton)(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton)).isEnabled = true;
+						(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton).isEnabled = true;
 					}
 					else{
-						((UIButton)(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton)).isEnabled = false;
-						((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+						(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton).isEnabled = false;
+						(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						sitoutStatus = false;
 					}
 					
 					if (r.Keys.Contains("addon") && UnityBuiltins.parseInt(r["addon"].ToString()) > 0 && myPos > -1)
-					((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
+					(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 					
 					// tableType is read here before it is refreshed from "tableColour" further
 					// down, so this test sees the value left by the previous update.
 					if (tableType == "tables" && myPos > -1)
-					if ( ((Action)(GameObject.Find(playerAction[myPos - 1].name).GetComponent(typeof(Action)) as Action)).folded == true &&
+					if ( (GameObject.Find(playerAction[myPos - 1].name).GetComponent(typeof(Action)) as Action).folded == true &&
 					    (mypot < maxBuyIn))
-					((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1; else {
-						((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+					(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 1; else {
+						(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						NGUITools.SetActive(vAddon, false);
 						// The shared buy-in dialog is closed only while it is titled "ADD ON", so
 						// an open "BUY IN" dialog stays up.
-						if (((UILabel)((vBuyIn.transform.Find("lblTitle")).GetComponent(typeof(UILabel)) as UILabel)).text == "ADD ON") NGUITools.SetActive(vBuyIn, false);
+						if ((vBuyIn.transform.Find("lblTitle").GetComponent(typeof(UILabel)) as UILabel).text == "ADD ON") NGUITools.SetActive(vBuyIn, false);
 					}
 					else {
-						((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+						(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						NGUITools.SetActive(vAddon, false);
 					}
 					
 					// Board slots still showing the face-down sprite are hidden together with
 					// their win highlight; slots with a dealt card keep their alpha.
 					for (i = 1; i < 6; i++)
-					if (((UISprite)(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite)).spriteName == "facedown") {
-						((UIWidget)(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
-						((UIWidget)(GameObject.Find("pnlTable/imgCard" + i + "/win").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+					if ((GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite).spriteName == "facedown") {
+						(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
+						(GameObject.Find("pnlTable/imgCard" + i + "/win").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 					}
 					
 					
@@ -341,7 +341,7 @@ public partial class scenePoker : MonoBehaviour
 						// Only imgCard1 is tested. If it is face down, none of the five board
 						// cards fade.
 						for (i = 1; i < 6; i++)
-						if (((UISprite)(GameObject.Find("pnlTable/imgCard1").GetComponent(typeof(UISprite)) as UISprite)).spriteName != "facedown")
+						if ((GameObject.Find("pnlTable/imgCard1").GetComponent(typeof(UISprite)) as UISprite).spriteName != "facedown")
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard" + i), 1.0F, 0.0F, 0);
 						
 						TweenAlpha.Begin(GameObject.Find("pnlTable/pnlWinner"), 1.0F, 0.0F, 0);
@@ -453,7 +453,7 @@ public partial class scenePoker : MonoBehaviour
 							
 							// A gift disappears once the stored game number reaches its expiry
 							// game number.
-							if ( ((giftProperty)((playerPanel[i1].transform.Find("lastGift")).GetComponent(typeof(giftProperty)))).giftExpireGameNo <= UnityBuiltins.parseInt(PlayerPrefs.GetString("gameNo")) ) {
+							if ( ((giftProperty)playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(giftProperty))).giftExpireGameNo <= UnityBuiltins.parseInt(PlayerPrefs.GetString("gameNo")) ) {
 								
 								(playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(UITexture)) as UITexture).mainTexture = null;
 								(playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(UITexture)) as UITexture).material = null;
