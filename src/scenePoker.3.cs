@@ -319,19 +319,19 @@ public partial class scenePoker : MonoBehaviour
 					
 					(GameObject.Find("lblNotify").GetComponent(typeof(UILabel)) as UILabel).text = r["notify"].ToString();
 					
-					var jsonOutput = r["dealertxt"].ToString();
+					var dealerText = r["dealertxt"].ToString();
 					// Text that does not begin with "[" loses its brackets and has commas turned
 					// into spaces. For example, "a,[b]" becomes "a b". Text beginning with "[" is
 					// shown unchanged.
-					if (jsonOutput.IndexOf("[") != 0) {
-						jsonOutput = jsonOutput.Replace("[", "");
-						jsonOutput = jsonOutput.Replace("]", "");
-						jsonOutput = jsonOutput.Replace(",", " ");
+					if (dealerText.IndexOf("[") != 0) {
+						dealerText = dealerText.Replace("[", "");
+						dealerText = dealerText.Replace("]", "");
+						dealerText = dealerText.Replace(",", " ");
 					}
 					
 					// An empty status leaves the previous status text on screen.
-					if (jsonOutput != "")
-					(GameObject.Find("lblStatus").GetComponent(typeof(UILabel)) as UILabel).text = jsonOutput;
+					if (dealerText != "")
+					(GameObject.Find("lblStatus").GetComponent(typeof(UILabel)) as UILabel).text = dealerText;
 					
 					TextToSpeech(r["dealertxt"].ToString());
 					
@@ -366,7 +366,7 @@ public partial class scenePoker : MonoBehaviour
 					
 					for (int i1 = 0; i1 < 9; i1++){
 						
-						var playerName = "names" + i1;
+						var key = "names" + i1;
 						
 						var cardA = r[ "cards" + i1 + "a" ].ToString();
 						var cardB = r[ "cards" + i1 + "b" ].ToString();
@@ -402,35 +402,35 @@ public partial class scenePoker : MonoBehaviour
 							if (myPos - 1 != i1) TweenAlpha.Begin(GameObject.Find("pnlPlayer" + i1 + "/HandRank"), 0.3f, 0.0F, 0);
 						}
 						
-						playerName = "names" + i1;
+						key = "names" + i1;
 						
-						if (r[playerName].ToString() == "") {
+						if (r[key].ToString() == "") {
 							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = "Loading";
 							(playerPanel[i1].GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 							
 							ClearPlayer(i1);
 						}
-						else if ( (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == "Loading" || (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text != r[playerName].ToString() ) {
+						else if ( (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == "Loading" || (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text != r[key].ToString() ) {
 							dealtCards = 0;
 							
 							ClearPlayer(i1);
 							
 							(playerPanel[i1].GetComponent(typeof(UIPanel)) as UIPanel).alpha = 1;
-							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = r[playerName].ToString();
+							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = r[key].ToString();
 							
-							if (activePlayerName == r[playerName].ToString())
+							if (activePlayerName == r[key].ToString())
 								activePlayerPanel = playerPanel[i1].name;
 							
-							assignTableGiftForNewPlayer(i1, r[playerName].ToString());
+							assignTableGiftForNewPlayer(i1, r[key].ToString());
 							
-							playerName = "pots" + i1;
-							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[playerName].ToString()));
+							key = "pots" + i1;
+							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[key].ToString()));
 							
-							playerName = "avat" + i1;
+							key = "avat" + i1;
 							
-							playerName = "p" + i1 + "country";
+							key = "p" + i1 + "country";
 							
-							(playerPanel[i1].transform.Find("pnlFrame/imgFlag").GetComponent(typeof(UISprite)) as UISprite).spriteName = r[playerName].ToString().ToLower();
+							(playerPanel[i1].transform.Find("pnlFrame/imgFlag").GetComponent(typeof(UISprite)) as UISprite).spriteName = r[key].ToString().ToLower();
 							
 							(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						}
@@ -445,9 +445,9 @@ public partial class scenePoker : MonoBehaviour
 							// updates.
 							if (dealtCards <= 1 && hand >= 3 && hand <= 13) {
 						
-								playerName = "p" + i1 + "bet";
+								key = "p" + i1 + "bet";
 								
-								if (r[playerName].ToString().IndexOf("F") == -1)
+								if (r[key].ToString().IndexOf("F") == -1)
 									DealCards(i1);
 							}
 							
@@ -459,20 +459,20 @@ public partial class scenePoker : MonoBehaviour
 								(playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(UITexture)) as UITexture).material = null;
 							}
 							
-							playerName = "pots" + i1;
+							key = "pots" + i1;
 							
-							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[playerName].ToString()));
+							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[key].ToString()));
 							
-							playerName = "level" + i1;
+							key = "level" + i1;
 							
-							(playerPanel[i1].transform.Find("pnlFrame/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text = "Lvl. " + (1 + UnityBuiltins.parseInt(r[playerName].ToString()) / 100);
+							(playerPanel[i1].transform.Find("pnlFrame/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text = "Lvl. " + (1 + UnityBuiltins.parseInt(r[key].ToString()) / 100);
 											
 							// Action badges stop updating once winners are shown. displayedWinners
 							// is not reset in this method.
 							if (!displayedWinners && hand >= 3) {
-								playerName = "p" + i1 + "action";
+								key = "p" + i1 + "action";
 								
-								action = r[playerName].ToString();
+								action = r[key].ToString();
 								
 								// A "J" in the bet field overrides the action with "joined".
 								if (r["p" + i1 + "bet"].ToString().IndexOf("J") > -1) action = "joined";
@@ -488,10 +488,10 @@ public partial class scenePoker : MonoBehaviour
 								// Betting actions show the amount from "lbet". They animate again
 								// only when the amount or the badge sprite has changed.
 								if (action == "sb" || action == "bb" || action == "call" || action == "bet" || action == "raise") {
-									playerName = "p" + i1 + "lbet";
+									key = "p" + i1 + "lbet";
 									
-									if ( (GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text != r[playerName].ToString() || (GameObject.Find(playerAction[i1].name + "/imgAction").GetComponent(typeof(UISprite)) as UISprite).spriteName != "act" + action) {
-										(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = r[playerName].ToString().ToUpper();
+									if ( (GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text != r[key].ToString() || (GameObject.Find(playerAction[i1].name + "/imgAction").GetComponent(typeof(UISprite)) as UISprite).spriteName != "act" + action) {
+										(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = r[key].ToString().ToUpper();
 									
 										ShowAction(i1);
 									}
@@ -520,7 +520,7 @@ public partial class scenePoker : MonoBehaviour
 									AnimateAction(GameObject.Find(playerAction[i1].name), 0.5f, new Vector3(-35.0f,163.0f,0.0f));
 							}
 								
-							playerName = "p" + i1 + "streak";
+							key = "p" + i1 + "streak";
 							
 							if (hand == 14 || hand < 3) {
 								(playerPanel[i1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).Stop();
@@ -528,23 +528,23 @@ public partial class scenePoker : MonoBehaviour
 								(GameObject.Find(playerDealCard2[i1].name).GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 							}
 						
-							playerName = "p" + i1+ "status";
+							key = "p" + i1+ "status";
 							
 							// Another seat's positive status shows "Sitting Out". The user's own
 							// seat is handled near the top of the method.
-							if (UnityBuiltins.parseInt(r[playerName].ToString()) > 0 && i1 != myPos - 1) {
+							if (UnityBuiltins.parseInt(r[key].ToString()) > 0 && i1 != myPos - 1) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "Sitting Out";
 							}
 							
 							// Folded or joined seats that are not sitting out get the overlay
 							// without any text.
-							if (r["p" + i1+ "bet" ].ToString().IndexOf("F") != -1 || r["p" + i1 + "bet"].ToString().IndexOf("J") != -1) if (UnityBuiltins.parseInt(r[playerName].ToString()) == 0) {
+							if (r["p" + i1+ "bet" ].ToString().IndexOf("F") != -1 || r["p" + i1 + "bet"].ToString().IndexOf("J") != -1) if (UnityBuiltins.parseInt(r[key].ToString()) == 0) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							}
 							
-							if (r["p" + i1+ "bet"].ToString().IndexOf("F") == -1 && r["p" + i1 + "bet"].ToString().IndexOf("J") == -1 && UnityBuiltins.parseInt(r[playerName].ToString()) == 0) {
+							if (r["p" + i1+ "bet"].ToString().IndexOf("F") == -1 && r["p" + i1 + "bet"].ToString().IndexOf("J") == -1 && UnityBuiltins.parseInt(r[key].ToString()) == 0) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							}
@@ -617,21 +617,19 @@ public partial class scenePoker : MonoBehaviour
 						// "blankBet". It slides up over 2 seconds and fades in after 1.7 seconds.
 						if ((GameObject.Find("pnlTable/lblRake").GetComponent(typeof(UILabel)) as UILabel).text != r["rake"].ToString() && r["blankBet"].ToString() != r["rake"].ToString()) {
 							
-							TweenPosition ti;
-							ti = TweenPosition.Begin(GameObject.Find("pnlTable/lblRake"), 0.5f, new Vector3(0,0,0));
-							ti.delay = 0.00f;
-							ti.duration = 2.0f;
-							ti.from = new Vector3(24.0f, 162.0f, 0.0f);
-							ti.to = new Vector3(24.0f, 220.00f, 0.0f);
-							ti.Play(true);
+							TweenPosition rakeMove = TweenPosition.Begin(GameObject.Find("pnlTable/lblRake"), 0.5f, new Vector3(0,0,0));
+							rakeMove.delay = 0.00f;
+							rakeMove.duration = 2.0f;
+							rakeMove.from = new Vector3(24.0f, 162.0f, 0.0f);
+							rakeMove.to = new Vector3(24.0f, 220.00f, 0.0f);
+							rakeMove.Play(true);
 							
 							(GameObject.Find("pnlTable/lblRake").GetComponent(typeof(UILabel)) as UILabel).text = r["rake"].ToString();
 
-							TweenAlpha tu;
-							tu = TweenAlpha.Begin(GameObject.Find("pnlTable/lblRake"), 0.3f, 1.0F, 0);
-							tu.delay = 1.7f;
-							tu.duration = 0.3f;
-							tu.Play(true);
+							TweenAlpha rakeFade = TweenAlpha.Begin(GameObject.Find("pnlTable/lblRake"), 0.3f, 1.0F, 0);
+							rakeFade.delay = 1.7f;
+							rakeFade.duration = 0.3f;
+							rakeFade.Play(true);
 						}
 						
 						foreach (string splitVal in winners)
@@ -665,8 +663,7 @@ public partial class scenePoker : MonoBehaviour
 			// Example payload: 'a','b','c','d','e', with ,'f' and ,'g' appended for turn and
 			// river.
 			if (myPos != -1 && hand > 3 && r["cards" + (myPos - 1) + "a"].ToString() != "" && cleanCard(r["tablecards0"].ToString()) != "") {
-				string rt;
-				rt = "'" + cleanCard(
+				string rankCards = "'" + cleanCard(
 				r[ "cards" + (myPos - 1) + "a" ].ToString()
 				) + "','" + cleanCard(
 				r[ "cards" + (myPos - 1) + "b" ].ToString()
@@ -677,13 +674,13 @@ public partial class scenePoker : MonoBehaviour
 				) + "','" + cleanCard(
 				r["tablecards2"].ToString()
 				) + "'";
-				if (cleanCard( r["tablecards3"].ToString() ) != "") rt += ",'" + cleanCard(
+				if (cleanCard( r["tablecards3"].ToString() ) != "") rankCards += ",'" + cleanCard(
 				r["tablecards3"].ToString()
 				) + "'";
-				if (cleanCard( r["tablecards4"].ToString() ) != "") rt += ",'" + cleanCard(
+				if (cleanCard( r["tablecards4"].ToString() ) != "") rankCards += ",'" + cleanCard(
 				r["tablecards4"].ToString()
 				) + "'";
-				usr.SetField("data", rt);
+				usr.SetField("data", rankCards);
 				socket.Emit("get_rank", usr);
 				
 			}
