@@ -54,20 +54,20 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 	/// </summary>
 	public virtual void ClearPlayer(int i) { 
 		stopTimer(playerPanel[i]);
-		((UnityEngine.ParticleSystem) playerPanel[i].transform.Find("WinnerEffectHalo").GetComponent<UnityEngine.ParticleSystem>()).Stop();
-		((UnityEngine.ParticleSystem) playerPanel[i].transform.Find("SideEffectHalo").GetComponent<UnityEngine.ParticleSystem>()).Stop();
-		((UnityEngine.ParticleSystem) playerPanel[i].transform.Find("SplitEffectHalo").GetComponent<UnityEngine.ParticleSystem>()).Stop();
-		((UnityEngine.ParticleSystem) playerPanel[i].transform.Find("AllInEffectHalo").GetComponent<UnityEngine.ParticleSystem>()).Stop();
-		((UnityEngine.ParticleSystem) playerPanel[i].transform.Find("fire").GetComponent<UnityEngine.ParticleSystem>()).Stop();
+		playerPanel[i].transform.Find("WinnerEffectHalo").GetComponent<UnityEngine.ParticleSystem>().Stop();
+		playerPanel[i].transform.Find("SideEffectHalo").GetComponent<UnityEngine.ParticleSystem>().Stop();
+		playerPanel[i].transform.Find("SplitEffectHalo").GetComponent<UnityEngine.ParticleSystem>().Stop();
+		playerPanel[i].transform.Find("AllInEffectHalo").GetComponent<UnityEngine.ParticleSystem>().Stop();
+		playerPanel[i].transform.Find("fire").GetComponent<UnityEngine.ParticleSystem>().Stop();
 		((UIPanel) UnityEngine.GameObject.Find(playerAction[i].name).GetComponent(typeof(UIPanel))).alpha = 0;
 		((UIPanel) UnityEngine.GameObject.Find(playerDealCard1[i].name).GetComponent(typeof(UIPanel))).alpha = 0;
 		((UIPanel) UnityEngine.GameObject.Find(playerDealCard2[i].name).GetComponent(typeof(UIPanel))).alpha = 0;
-		((UIWidget) ((UISprite) ((UnityEngine.Component) playerPanel[i].transform.Find("pnlFrame/imgFold")).GetComponent(typeof(UISprite)))).alpha = 0;
-		((UIWidget) ((UISprite) ((UnityEngine.Component) playerPanel[i].transform.Find("timer")).GetComponent(typeof(UISprite)))).alpha = 0;
-		((giftProperty) ((UnityEngine.Component) playerPanel[i].transform.Find("lastGift")).GetComponent(typeof(giftProperty))).id = "0";
-		((giftProperty) ((UnityEngine.Component) playerPanel[i].transform.Find("lastGift")).GetComponent(typeof(giftProperty))).giftExpireGameNo = 0;
-		((UITexture) ((UnityEngine.Component) playerPanel[i].transform.Find("lastGift")).GetComponent(typeof(UITexture))).mainTexture = null;
-		((UITexture) ((UnityEngine.Component) playerPanel[i].transform.Find("lastGift")).GetComponent(typeof(UITexture))).material = null;
+		((UISprite) playerPanel[i].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite))).alpha = 0;
+		((UISprite) playerPanel[i].transform.Find("timer").GetComponent(typeof(UISprite))).alpha = 0;
+		((giftProperty) playerPanel[i].transform.Find("lastGift").GetComponent(typeof(giftProperty))).id = "0";
+		((giftProperty) playerPanel[i].transform.Find("lastGift").GetComponent(typeof(giftProperty))).giftExpireGameNo = 0;
+		((UITexture) playerPanel[i].transform.Find("lastGift").GetComponent(typeof(UITexture))).mainTexture = null;
+		((UITexture) playerPanel[i].transform.Find("lastGift").GetComponent(typeof(UITexture))).material = null;
 	}
 
 	public virtual void showCards(int p) {
@@ -167,8 +167,7 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 	/// </summary>
 	public virtual void ShowAction(object i) {
 		Action action = (Action) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name).GetComponent(typeof(Action));
-		bool tmpSet = true;
-		if(action.folded == tmpSet) return;		
+		if(action.folded) return;		
 		((UIPanel) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name).GetComponent(typeof(UIPanel))).alpha = 0;
 		// The label is hidden before it moves, then shown with its width at 0. After a 0.3 s delay
 		// the width grows to 100 over 0.3 s, so the action text appears to slide open.
@@ -200,7 +199,7 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 	/// level-up flag.
 	/// </summary>
 	public virtual void FinishPoints() {
-		TweenAlpha.Begin(UnityEngine.GameObject.Find(((UITweener) UITweener.current).name), 0.3f, 1, 0);
+		TweenAlpha.Begin(UnityEngine.GameObject.Find(UITweener.current.name), 0.3f, 1, 0);
 		if(levelUp == true) {
 			TweenAlpha.Begin(UnityEngine.GameObject.Find("pnlLevelUp"), 0.3f, 1, 0);
 			serialNumber = "buychips"; 
@@ -294,18 +293,18 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 		if(clickPos > -1 && !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, clickPos) && ((UILabel) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text != "Loading") {
     		((UIButton) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
     		UnityEngine.Debug.Log("******************** btnProfile ******************** playerPanel[clickPos].name " + playerPanel[clickPos].name + " btnProfile is enabled false");
-    		((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
+    		((UISprite) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
     	}
     	btnGiftPanelReturn();
     	if(((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == "Loading") {
 			if(myPos == -1) {
-				((UILabel) ((UnityEngine.Component) vBuyIn.transform.Find("lblTitle")).GetComponent(typeof(UILabel))).text = "BUY IN";
+				((UILabel) vBuyIn.transform.Find("lblTitle").GetComponent(typeof(UILabel))).text = "BUY IN";
 				UnityEngine.Debug.Log("********** btnBuyIn **********");
 				btnBuyIn(pos);
 			}
     	} else {
-    		((UIWidget) ((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel)))).alpha = 1;
-    		((UIWidget) ((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel)))).alpha = 1;
+    		((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).alpha = 1;
+    		((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel))).alpha = 1;
     		// The player's own name stores an empty playerProfile; any other name stores that name
     		// for the profile screen.
     		if(((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == UnityEngine.PlayerPrefs.GetString("playerName")) UnityEngine.PlayerPrefs.SetString("playerProfile", string.Empty);
@@ -314,21 +313,21 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
     		// it is shown again.
     		if(((UIWidget) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha == 1) {
     			UnityEngine.Debug.Log("******************** btnProfile ******************** btnProfile is enabled true and imgAvatar alpha = 0");
-    			((UIWidget) ((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture)))).alpha = 0;
+    			((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 0;
     			// pos is compared with myPos - 1 because myPos is one higher than the seat index.
     			if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, myPos - 1)) {
-    				((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
+    				((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
     				((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
 				} else if(myPos > -1) {
 					UnityEngine.Debug.Log("**************** I'm ****************");
-					((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
-    				((UIButton) ((UnityEngine.Component) playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].transform.Find("btnProfile")).GetComponent(typeof(UIButton))).isEnabled = true;
+					((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
+    				((UIButton) playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].transform.Find("btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
     			}
 			} else {
     			UnityEngine.Debug.Log("******************** btnProfile ******************** btnProfile is enabled false and imgAvatar alpha = 1");
-				((UIWidget) ((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture)))).alpha = 1;
+				((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 1;
     			((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
-    			((UIWidget) ((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite)))).alpha = 0;
+    			((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
     		}
     		// clickPos is updated only for occupied seats. Clicking an empty seat leaves the
     		// previous selection in place.
