@@ -272,7 +272,7 @@ using SocketIO;
         NGUITools.SetActive(vBuyIn, false);
    }
 
-   public void btnBuyIn(object i)
+   public void btnBuyIn(int i)
    {
         // The buy-in dialog does not open once a tournament has started.
         if (tournamentStarted==1) return;
@@ -294,7 +294,7 @@ using SocketIO;
         }
 
         // The clicked seat index is kept for btnBuyInOK, which sends it as a 1-based seat.
-        clickPos = Convert.ToInt32(i);
+        clickPos = i;
         NGUITools.SetActive(vBuyIn, true);
    }
 

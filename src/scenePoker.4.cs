@@ -162,19 +162,18 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 	}
 
 	/// <summary>
-	/// i arrives boxed and is unboxed as an int seat index. A seat whose action is marked folded is
-	/// left unchanged.
+	/// A seat whose action is marked folded is left unchanged.
 	/// </summary>
-	public virtual void ShowAction(object i) {
-		Action action = (Action) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name).GetComponent(typeof(Action));
+	public virtual void ShowAction(int i) {
+		Action action = (Action) UnityEngine.GameObject.Find(playerAction[i].name).GetComponent(typeof(Action));
 		if(action.folded) return;		
-		((UIPanel) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name).GetComponent(typeof(UIPanel))).alpha = 0;
+		((UIPanel) UnityEngine.GameObject.Find(playerAction[i].name).GetComponent(typeof(UIPanel))).alpha = 0;
 		// The label is hidden before it moves, then shown with its width at 0. After a 0.3 s delay
 		// the width grows to 100 over 0.3 s, so the action text appears to slide open.
-		TweenPosition.Begin(UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name), 0.01f, new UnityEngine.Vector3(((tableObjPosController) UnityEngine.GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController))).actionx, ((tableObjPosController) UnityEngine.GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController))).actiony, 0));				
-		((UIWidget) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name + "/widget").GetComponent(typeof(UIWidget))).width = 0;
-		((UIPanel) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name).GetComponent(typeof(UIPanel))).alpha = 1;
-		var tweenWidth = TweenWidth.Begin((UIWidget) UnityEngine.GameObject.Find(playerAction[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(i)].name + "/widget").GetComponent(typeof(UIWidget)), 0.3f, 100);
+		TweenPosition.Begin(UnityEngine.GameObject.Find(playerAction[i].name), 0.01f, new UnityEngine.Vector3(((tableObjPosController) UnityEngine.GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController))).actionx, ((tableObjPosController) UnityEngine.GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController))).actiony, 0));				
+		((UIWidget) UnityEngine.GameObject.Find(playerAction[i].name + "/widget").GetComponent(typeof(UIWidget))).width = 0;
+		((UIPanel) UnityEngine.GameObject.Find(playerAction[i].name).GetComponent(typeof(UIPanel))).alpha = 1;
+		var tweenWidth = TweenWidth.Begin((UIWidget) UnityEngine.GameObject.Find(playerAction[i].name + "/widget").GetComponent(typeof(UIWidget)), 0.3f, 100);
 		tweenWidth.delay = 0.3f;
 		tweenWidth.Play(true);
 	}
@@ -287,51 +286,51 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
     /// A seat whose name label reads "Loading" is treated as empty. Clicking it offers a buy-in
     /// only while the local player is unseated.
     /// </summary>
-    public virtual void btnSit(object pos) {
+    public virtual void btnSit(int pos) {
 		// When a different occupied seat was clicked earlier, that seat's profile button is
 		// disabled and its mute icon is hidden.
-		if(clickPos > -1 && !Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, clickPos) && ((UILabel) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text != "Loading") {
+		if(clickPos > -1 && pos != clickPos && ((UILabel) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text != "Loading") {
     		((UIButton) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
     		UnityEngine.Debug.Log("******************** btnProfile ******************** playerPanel[clickPos].name " + playerPanel[clickPos].name + " btnProfile is enabled false");
     		((UISprite) UnityEngine.GameObject.Find(playerPanel[clickPos].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
     	}
     	btnGiftPanelReturn();
-    	if(((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == "Loading") {
+    	if(((UILabel) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == "Loading") {
 			if(myPos == -1) {
 				((UILabel) vBuyIn.transform.Find("lblTitle").GetComponent(typeof(UILabel))).text = "BUY IN";
 				UnityEngine.Debug.Log("********** btnBuyIn **********");
 				btnBuyIn(pos);
 			}
     	} else {
-    		((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).alpha = 1;
-    		((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel))).alpha = 1;
+    		((UILabel) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).alpha = 1;
+    		((UILabel) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel))).alpha = 1;
     		// The player's own name stores an empty playerProfile; any other name stores that name
     		// for the profile screen.
-    		if(((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == UnityEngine.PlayerPrefs.GetString("playerName")) UnityEngine.PlayerPrefs.SetString("playerProfile", string.Empty);
-    		else UnityEngine.PlayerPrefs.SetString("playerProfile", ((UILabel) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text);
+    		if(((UILabel) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text == UnityEngine.PlayerPrefs.GetString("playerName")) UnityEngine.PlayerPrefs.SetString("playerProfile", string.Empty);
+    		else UnityEngine.PlayerPrefs.SetString("playerProfile", ((UILabel) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text);
     		// The avatar alpha acts as a toggle. If the avatar is visible it is hidden; otherwise
     		// it is shown again.
-    		if(((UIWidget) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha == 1) {
+    		if(((UIWidget) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha == 1) {
     			UnityEngine.Debug.Log("******************** btnProfile ******************** btnProfile is enabled true and imgAvatar alpha = 0");
-    			((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 0;
+    			((UITexture) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 0;
     			// pos is compared with myPos - 1 because myPos is one higher than the seat index.
-    			if(Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, myPos - 1)) {
-    				((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
-    				((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
+    			if(pos == myPos - 1) {
+    				((UISprite) UnityEngine.GameObject.Find(playerPanel[pos].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
+    				((UIButton) UnityEngine.GameObject.Find(playerPanel[pos].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
 				} else if(myPos > -1) {
 					UnityEngine.Debug.Log("**************** I'm ****************");
-					((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
-    				((UIButton) playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].transform.Find("btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
+					((UISprite) UnityEngine.GameObject.Find(playerPanel[pos].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
+    				((UIButton) playerPanel[pos].transform.Find("btnProfile").GetComponent(typeof(UIButton))).isEnabled = true;
     			}
 			} else {
     			UnityEngine.Debug.Log("******************** btnProfile ******************** btnProfile is enabled false and imgAvatar alpha = 1");
-				((UITexture) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 1;
-    			((UIButton) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
-    			((UISprite) UnityEngine.GameObject.Find(playerPanel[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos)].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
+				((UITexture) UnityEngine.GameObject.Find(playerPanel[pos].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).alpha = 1;
+    			((UIButton) UnityEngine.GameObject.Find(playerPanel[pos].name + "/btnProfile").GetComponent(typeof(UIButton))).isEnabled = false;
+    			((UISprite) UnityEngine.GameObject.Find(playerPanel[pos].name + "/btnMute").GetComponent(typeof(UISprite))).alpha = 0;
     		}
     		// clickPos is updated only for occupied seats. Clicking an empty seat leaves the
     		// previous selection in place.
-    		clickPos = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(pos);
+    		clickPos = pos;
     	}
 	}
 
@@ -356,9 +355,9 @@ public partial class scenePoker : UnityEngine.MonoBehaviour {
 		else ((UISprite) go.GetComponent(typeof(UISprite))).spriteName = ((UISprite) go.GetComponent(typeof(UISprite))).spriteName.Replace("_off", "_on");
 	}
 
-	public virtual void btnSitPlayEffect(object pos) {
+	public virtual void btnSitPlayEffect(int pos) {
 		// A position of -1 plays the press effect on seat 4's button.
-		string panelName = Boo.Lang.Runtime.RuntimeServices.EqualityOperator(pos, -1) ? "btnSit4" : "btnSit" + pos;
+		string panelName = pos == -1 ? "btnSit4" : "btnSit" + pos;
 		UnityEngine.GameObject.Find(panelName + "/ButtonPress").GetComponent<UnityEngine.ParticleSystem>().Play(true);
 	}
 
