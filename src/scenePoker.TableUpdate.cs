@@ -48,58 +48,58 @@ public partial class scenePoker : MonoBehaviour
 						// is watching and not seated.
 						if (UnityBuiltins.parseInt(r["p" + (myPos - 1) + "status"].ToString()) > 0){
 							sitoutStatus = true;
-							((UIWidget)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold")).GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 							
-							((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
-							((UILabel)(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel)).text = "I'm Back";
-							((UILabel)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status")).GetComponent(typeof(UILabel)) as UILabel)).text = "Sit Out";
+							(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
+							(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel).text = "I'm Back";
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "Sit Out";
 						}
 						else {
-							((UIWidget)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold")).GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 							
-							((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
-							((UILabel)(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel)).text = "Sit Out";
-							((UILabel)((playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status")).GetComponent(typeof(UILabel)) as UILabel)).text = "";
+							(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
+							(GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel)) as UILabel).text = "Sit Out";
+							(playerPanel[myPos - 1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							sitoutStatus = false;
 						}
 						
 						if (hand < 4)
-						((playerPanel[myPos - 1].transform.Find("pnlCards")).GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
+						(playerPanel[myPos - 1].transform.Find("pnlCards").GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 						
-						((UIButton)(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton)).isEnabled = true;
+						(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton).isEnabled = true;
 					}
 					else{
-						((UIButton)(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton)).isEnabled = false;
-						((UIWidget)(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+						(GameObject.Find("btnChat").GetComponent(typeof(UIButton)) as UIButton).isEnabled = false;
+						(GameObject.Find("pnlTable/btnSitout").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						sitoutStatus = false;
 					}
 					
 					if (r.Keys.Contains("addon") && UnityBuiltins.parseInt(r["addon"].ToString()) > 0 && myPos > -1)
-					((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1;
+					(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 					
 					// tableType is read here before it is refreshed from "tableColour" further
 					// down, so this test sees the value left by the previous update.
 					if (tableType == "tables" && myPos > -1)
-					if ( ((Action)(GameObject.Find(playerAction[myPos - 1].name).GetComponent(typeof(Action)) as Action)).folded == true &&
+					if ( (GameObject.Find(playerAction[myPos - 1].name).GetComponent(typeof(Action)) as Action).folded == true &&
 					    (mypot < maxBuyIn))
-					((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 1; else {
-						((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+					(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 1; else {
+						(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						NGUITools.SetActive(vAddon, false);
 						// The shared buy-in dialog is closed only while it is titled "ADD ON", so
 						// an open "BUY IN" dialog stays up.
-						if (((UILabel)((vBuyIn.transform.Find("lblTitle")).GetComponent(typeof(UILabel)) as UILabel)).text == "ADD ON") NGUITools.SetActive(vBuyIn, false);
+						if ((vBuyIn.transform.Find("lblTitle").GetComponent(typeof(UILabel)) as UILabel).text == "ADD ON") NGUITools.SetActive(vBuyIn, false);
 					}
 					else {
-						((UIWidget)(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+						(GameObject.Find("pnlTable/btnAddon").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						NGUITools.SetActive(vAddon, false);
 					}
 					
 					// Board slots still showing the face-down sprite are hidden together with
 					// their win highlight; slots with a dealt card keep their alpha.
 					for (i = 1; i < 6; i++)
-					if (((UISprite)(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite)).spriteName == "facedown") {
-						((UIWidget)(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
-						((UIWidget)(GameObject.Find("pnlTable/imgCard" + i + "/win").GetComponent(typeof(UISprite)) as UISprite)).alpha = 0;
+					if ((GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite).spriteName == "facedown") {
+						(GameObject.Find("pnlTable/imgCard" + i).GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
+						(GameObject.Find("pnlTable/imgCard" + i + "/win").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 					}
 					
 					
@@ -107,12 +107,11 @@ public partial class scenePoker : MonoBehaviour
 					// when seated state and layout disagree, not on every update.
 					if (shiftedMark && myPos == -1){
 						for (i = 0; i < 9; i++) {
-							var nz = 72;
-							var ny = this.playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
-							ny.x = nz;
-							this.playerPanel[i].transform.localPosition = ny;
+							var position = playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
+							position.x = 72;
+							playerPanel[i].transform.localPosition = position;
 							
-							this.playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
+							playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
 							
 							(GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController)) as tableObjPosController).shiftBack();
 						}
@@ -123,49 +122,43 @@ public partial class scenePoker : MonoBehaviour
 					}
 					else if (!shiftedMark && myPos > -1){
 						for (i = 0; i < 9; i++) {
-							var nx = 72;
-							var nw = this.playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
-							nw.x = nx;
-							this.playerPanel[i].transform.localPosition = nw;
+							var position = playerPanel[i].GetComponent(typeof(UIPanel)).transform.localPosition;
+							position.x = 72;
+							playerPanel[i].transform.localPosition = position;
 							
-							this.playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
+							playerPanel[i].transform.localScale = new Vector3(0.90f, 0.90f, 0.90f);
 
 							(GameObject.Find("btnSit" + i).GetComponent(typeof(tableObjPosController)) as tableObjPosController).shift();
 						}
 						
-						var nv = 110;
-						var nu = this.playerPanel[myPos - 1].GetComponent(typeof(UIPanel)).transform.localPosition;
-						nu.x = nv;
-						this.playerPanel[myPos - 1].transform.localPosition = nu;
+						var seatPos = playerPanel[myPos - 1].GetComponent(typeof(UIPanel)).transform.localPosition;
+						seatPos.x = 110;
+						playerPanel[myPos - 1].transform.localPosition = seatPos;
 						
-						this.playerPanel[myPos - 1].transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
-						(this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						playerPanel[myPos - 1].transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
 						// Offsets from here on are local positions within the enlarged seat panel.
-						var nt = 46;
-						var ns = (this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						ns.y = nt;
-						(this.playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = ns;
-						var nr = -73;
-						var nq = (this.playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition;
-						nq.y = nr;
-						(this.playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition = nq;
-						(this.playerPanel[myPos - 1].transform.Find("WinnerEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("SideEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("SplitEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
-						(this.playerPanel[myPos - 1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
-						(this.playerPanel[myPos - 1].transform.Find("fire").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
+						var winnerPos = (playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						winnerPos.y = 46;
+						(playerPanel[myPos - 1].transform.Find("imgWinner").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = winnerPos;
+						var bankPos = (playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition;
+						bankPos.y = -73;
+						(playerPanel[myPos - 1].transform.Find("lblBank").GetComponent(typeof(UILabel)) as UILabel).transform.localPosition = bankPos;
+						(playerPanel[myPos - 1].transform.Find("WinnerEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("SideEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("SplitEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 0.8f;
+						(playerPanel[myPos - 1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
+						(playerPanel[myPos - 1].transform.Find("fire").GetComponent(typeof(ParticleSystem)) as ParticleSystem).startSize = 1.0f;
 						
-						var np = -41;
-						var no = (this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						no.y = np;
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = no;
-						var nn = -41;
-						var nm = (this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
-						nm.y = nn;
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = nm;
+						var cardAPos = (playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						cardAPos.y = -41;
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = cardAPos;
+						var cardBPos = (playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition;
+						cardBPos.y = -41;
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localPosition = cardBPos;
 						
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
-						(this.playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+						(playerPanel[myPos - 1].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite)) as UISprite).transform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
 						
 						shiftedMark = true;
 					}
@@ -206,7 +199,7 @@ public partial class scenePoker : MonoBehaviour
 					// This block runs once per new gameID. The buy-in dialog opens automatically
 					// only for a spectator when a seat is free (fewer named seats than "seats")
 					// and the table has a positive buy-in limit.
-					if (gameID != this.lastGameID) {
+					if (gameID != lastGameID) {
 						usr.SetField("gameID", gameID);
 						
 						resetWaitControls();
@@ -326,19 +319,19 @@ public partial class scenePoker : MonoBehaviour
 					
 					(GameObject.Find("lblNotify").GetComponent(typeof(UILabel)) as UILabel).text = r["notify"].ToString();
 					
-					var jsonOutput = r["dealertxt"].ToString();
+					var dealerText = r["dealertxt"].ToString();
 					// Text that does not begin with "[" loses its brackets and has commas turned
 					// into spaces. For example, "a,[b]" becomes "a b". Text beginning with "[" is
 					// shown unchanged.
-					if (jsonOutput.IndexOf("[") != 0) {
-						jsonOutput = jsonOutput.Replace("[", "");
-						jsonOutput = jsonOutput.Replace("]", "");
-						jsonOutput = jsonOutput.Replace(",", " ");
+					if (dealerText.IndexOf("[") != 0) {
+						dealerText = dealerText.Replace("[", "");
+						dealerText = dealerText.Replace("]", "");
+						dealerText = dealerText.Replace(",", " ");
 					}
 					
 					// An empty status leaves the previous status text on screen.
-					if (jsonOutput != "")
-					(GameObject.Find("lblStatus").GetComponent(typeof(UILabel)) as UILabel).text = jsonOutput;
+					if (dealerText != "")
+					(GameObject.Find("lblStatus").GetComponent(typeof(UILabel)) as UILabel).text = dealerText;
 					
 					TextToSpeech(r["dealertxt"].ToString());
 					
@@ -348,7 +341,7 @@ public partial class scenePoker : MonoBehaviour
 						// Only imgCard1 is tested. If it is face down, none of the five board
 						// cards fade.
 						for (i = 1; i < 6; i++)
-						if (((UISprite)(GameObject.Find("pnlTable/imgCard1").GetComponent(typeof(UISprite)) as UISprite)).spriteName != "facedown")
+						if ((GameObject.Find("pnlTable/imgCard1").GetComponent(typeof(UISprite)) as UISprite).spriteName != "facedown")
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard" + i), 1.0F, 0.0F, 0);
 						
 						TweenAlpha.Begin(GameObject.Find("pnlTable/pnlWinner"), 1.0F, 0.0F, 0);
@@ -373,7 +366,7 @@ public partial class scenePoker : MonoBehaviour
 					
 					for (int i1 = 0; i1 < 9; i1++){
 						
-						var playerName = "names" + i1;
+						var key = "names" + i1;
 						
 						var cardA = r[ "cards" + i1 + "a" ].ToString();
 						var cardB = r[ "cards" + i1 + "b" ].ToString();
@@ -409,35 +402,35 @@ public partial class scenePoker : MonoBehaviour
 							if (myPos - 1 != i1) TweenAlpha.Begin(GameObject.Find("pnlPlayer" + i1 + "/HandRank"), 0.3f, 0.0F, 0);
 						}
 						
-						playerName = "names" + i1;
+						key = "names" + i1;
 						
-						if (r[playerName].ToString() == "") {
+						if (r[key].ToString() == "") {
 							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = "Loading";
 							(playerPanel[i1].GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 							
 							ClearPlayer(i1);
 						}
-						else if ( (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == "Loading" || (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text != r[playerName].ToString() ) {
+						else if ( (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == "Loading" || (playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text != r[key].ToString() ) {
 							dealtCards = 0;
 							
 							ClearPlayer(i1);
 							
 							(playerPanel[i1].GetComponent(typeof(UIPanel)) as UIPanel).alpha = 1;
-							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = r[playerName].ToString();
+							(playerPanel[i1].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text = r[key].ToString();
 							
-							if (activePlayerName == r[playerName].ToString())
+							if (activePlayerName == r[key].ToString())
 								activePlayerPanel = playerPanel[i1].name;
 							
-							assignTableGiftForNewPlayer(i1, r[playerName].ToString());
+							assignTableGiftForNewPlayer(i1, r[key].ToString());
 							
-							playerName = "pots" + i1;
-							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[playerName].ToString()));
+							key = "pots" + i1;
+							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[key].ToString()));
 							
-							playerName = "avat" + i1;
+							key = "avat" + i1;
 							
-							playerName = "p" + i1 + "country";
+							key = "p" + i1 + "country";
 							
-							(playerPanel[i1].transform.Find("pnlFrame/imgFlag").GetComponent(typeof(UISprite)) as UISprite).spriteName = r[playerName].ToString().ToLower();
+							(playerPanel[i1].transform.Find("pnlFrame/imgFlag").GetComponent(typeof(UISprite)) as UISprite).spriteName = r[key].ToString().ToLower();
 							
 							(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 						}
@@ -452,34 +445,34 @@ public partial class scenePoker : MonoBehaviour
 							// updates.
 							if (dealtCards <= 1 && hand >= 3 && hand <= 13) {
 						
-								playerName = "p" + i1 + "bet";
+								key = "p" + i1 + "bet";
 								
-								if (r[playerName].ToString().IndexOf("F") == -1)
+								if (r[key].ToString().IndexOf("F") == -1)
 									DealCards(i1);
 							}
 							
 							// A gift disappears once the stored game number reaches its expiry
 							// game number.
-							if ( ((giftProperty)((playerPanel[i1].transform.Find("lastGift")).GetComponent(typeof(giftProperty)))).giftExpireGameNo <= UnityBuiltins.parseInt(PlayerPrefs.GetString("gameNo")) ) {
+							if ( ((giftProperty)playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(giftProperty))).giftExpireGameNo <= UnityBuiltins.parseInt(PlayerPrefs.GetString("gameNo")) ) {
 								
 								(playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(UITexture)) as UITexture).mainTexture = null;
 								(playerPanel[i1].transform.Find("lastGift").GetComponent(typeof(UITexture)) as UITexture).material = null;
 							}
 							
-							playerName = "pots" + i1;
+							key = "pots" + i1;
 							
-							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[playerName].ToString()));
+							(playerPanel[i1].GetComponent(typeof(bank)) as bank).setBank(strToFloat(r[key].ToString()));
 							
-							playerName = "level" + i1;
+							key = "level" + i1;
 							
-							(playerPanel[i1].transform.Find("pnlFrame/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text = "Lvl. " + (1 + UnityBuiltins.parseInt(r[playerName].ToString()) / 100);
+							(playerPanel[i1].transform.Find("pnlFrame/lblLevel").GetComponent(typeof(UILabel)) as UILabel).text = "Lvl. " + (1 + UnityBuiltins.parseInt(r[key].ToString()) / 100);
 											
 							// Action badges stop updating once winners are shown. displayedWinners
 							// is not reset in this method.
 							if (!displayedWinners && hand >= 3) {
-								playerName = "p" + i1 + "action";
+								key = "p" + i1 + "action";
 								
-								action = r[playerName].ToString();
+								action = r[key].ToString();
 								
 								// A "J" in the bet field overrides the action with "joined".
 								if (r["p" + i1 + "bet"].ToString().IndexOf("J") > -1) action = "joined";
@@ -495,18 +488,18 @@ public partial class scenePoker : MonoBehaviour
 								// Betting actions show the amount from "lbet". They animate again
 								// only when the amount or the badge sprite has changed.
 								if (action == "sb" || action == "bb" || action == "call" || action == "bet" || action == "raise") {
-									playerName = "p" + i1 + "lbet";
+									key = "p" + i1 + "lbet";
 									
-									if ( (GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text != r[playerName].ToString() || (GameObject.Find(playerAction[i1].name + "/imgAction").GetComponent(typeof(UISprite)) as UISprite).spriteName != "act" + action) {
-										(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = r[playerName].ToString().ToUpper();
+									if ( (GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text != r[key].ToString() || (GameObject.Find(playerAction[i1].name + "/imgAction").GetComponent(typeof(UISprite)) as UISprite).spriteName != "act" + action) {
+										(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = r[key].ToString().ToUpper();
 									
-										this.ShowAction(i1);
+										ShowAction(i1);
 									}
 								}
 								else if ((GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text !=  action.ToUpper() && action != "") {
 									(GameObject.Find(playerAction[i1].name + "/widget/lblAmount").GetComponent(typeof(UILabel)) as UILabel).text = action.ToUpper();
 									
-									this.ShowAction(i1);
+									ShowAction(i1);
 									
 									// The folded flag makes the fold animation run once per hand.
 									// It is cleared again when hand is below 3.
@@ -527,7 +520,7 @@ public partial class scenePoker : MonoBehaviour
 									AnimateAction(GameObject.Find(playerAction[i1].name), 0.5f, new Vector3(-35.0f,163.0f,0.0f));
 							}
 								
-							playerName = "p" + i1 + "streak";
+							key = "p" + i1 + "streak";
 							
 							if (hand == 14 || hand < 3) {
 								(playerPanel[i1].transform.Find("AllInEffectHalo").GetComponent(typeof(ParticleSystem)) as ParticleSystem).Stop();
@@ -535,23 +528,23 @@ public partial class scenePoker : MonoBehaviour
 								(GameObject.Find(playerDealCard2[i1].name).GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 							}
 						
-							playerName = "p" + i1+ "status";
+							key = "p" + i1+ "status";
 							
 							// Another seat's positive status shows "Sitting Out". The user's own
 							// seat is handled near the top of the method.
-							if (UnityBuiltins.parseInt(r[playerName].ToString()) > 0 && i1 != myPos - 1) {
+							if (UnityBuiltins.parseInt(r[key].ToString()) > 0 && i1 != myPos - 1) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "Sitting Out";
 							}
 							
 							// Folded or joined seats that are not sitting out get the overlay
 							// without any text.
-							if (r["p" + i1+ "bet" ].ToString().IndexOf("F") != -1 || r["p" + i1 + "bet"].ToString().IndexOf("J") != -1) if (UnityBuiltins.parseInt(r[playerName].ToString()) == 0) {
+							if (r["p" + i1+ "bet" ].ToString().IndexOf("F") != -1 || r["p" + i1 + "bet"].ToString().IndexOf("J") != -1) if (UnityBuiltins.parseInt(r[key].ToString()) == 0) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 1;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							}
 							
-							if (r["p" + i1+ "bet"].ToString().IndexOf("F") == -1 && r["p" + i1 + "bet"].ToString().IndexOf("J") == -1 && UnityBuiltins.parseInt(r[playerName].ToString()) == 0) {
+							if (r["p" + i1+ "bet"].ToString().IndexOf("F") == -1 && r["p" + i1 + "bet"].ToString().IndexOf("J") == -1 && UnityBuiltins.parseInt(r[key].ToString()) == 0) {
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold").GetComponent(typeof(UISprite)) as UISprite).alpha = 0;
 								(playerPanel[i1].transform.Find("pnlFrame/imgFold/Status").GetComponent(typeof(UILabel)) as UILabel).text = "";
 							}
@@ -624,21 +617,19 @@ public partial class scenePoker : MonoBehaviour
 						// "blankBet". It slides up over 2 seconds and fades in after 1.7 seconds.
 						if ((GameObject.Find("pnlTable/lblRake").GetComponent(typeof(UILabel)) as UILabel).text != r["rake"].ToString() && r["blankBet"].ToString() != r["rake"].ToString()) {
 							
-							TweenPosition ti;
-							ti = TweenPosition.Begin(GameObject.Find("pnlTable/lblRake"), 0.5f, new Vector3(0,0,0));
-							ti.delay = 0.00f;
-							ti.duration = 2.0f;
-							ti.from = new Vector3(24.0f, 162.0f, 0.0f);
-							ti.to = new Vector3(24.0f, 220.00f, 0.0f);
-							ti.Play(true);
+							TweenPosition rakeMove = TweenPosition.Begin(GameObject.Find("pnlTable/lblRake"), 0.5f, new Vector3(0,0,0));
+							rakeMove.delay = 0.00f;
+							rakeMove.duration = 2.0f;
+							rakeMove.from = new Vector3(24.0f, 162.0f, 0.0f);
+							rakeMove.to = new Vector3(24.0f, 220.00f, 0.0f);
+							rakeMove.Play(true);
 							
 							(GameObject.Find("pnlTable/lblRake").GetComponent(typeof(UILabel)) as UILabel).text = r["rake"].ToString();
 
-							TweenAlpha tu;
-							tu = TweenAlpha.Begin(GameObject.Find("pnlTable/lblRake"), 0.3f, 1.0F, 0);
-							tu.delay = 1.7f;
-							tu.duration = 0.3f;
-							tu.Play(true);
+							TweenAlpha rakeFade = TweenAlpha.Begin(GameObject.Find("pnlTable/lblRake"), 0.3f, 1.0F, 0);
+							rakeFade.delay = 1.7f;
+							rakeFade.duration = 0.3f;
+							rakeFade.Play(true);
 						}
 						
 						foreach (string splitVal in winners)
@@ -672,8 +663,7 @@ public partial class scenePoker : MonoBehaviour
 			// Example payload: 'a','b','c','d','e', with ,'f' and ,'g' appended for turn and
 			// river.
 			if (myPos != -1 && hand > 3 && r["cards" + (myPos - 1) + "a"].ToString() != "" && cleanCard(r["tablecards0"].ToString()) != "") {
-				string rt;
-				rt = "'" + cleanCard(
+				string rankCards = "'" + cleanCard(
 				r[ "cards" + (myPos - 1) + "a" ].ToString()
 				) + "','" + cleanCard(
 				r[ "cards" + (myPos - 1) + "b" ].ToString()
@@ -684,13 +674,13 @@ public partial class scenePoker : MonoBehaviour
 				) + "','" + cleanCard(
 				r["tablecards2"].ToString()
 				) + "'";
-				if (cleanCard( r["tablecards3"].ToString() ) != "") rt += ",'" + cleanCard(
+				if (cleanCard( r["tablecards3"].ToString() ) != "") rankCards += ",'" + cleanCard(
 				r["tablecards3"].ToString()
 				) + "'";
-				if (cleanCard( r["tablecards4"].ToString() ) != "") rt += ",'" + cleanCard(
+				if (cleanCard( r["tablecards4"].ToString() ) != "") rankCards += ",'" + cleanCard(
 				r["tablecards4"].ToString()
 				) + "'";
-				usr.SetField("data", rt);
+				usr.SetField("data", rankCards);
 				socket.Emit("get_rank", usr);
 				
 			}

@@ -8,13 +8,12 @@ using SocketIO;
 
 	public partial class scenePoker : MonoBehaviour
 	{
-   public void ResetAction(object i)
+   public void ResetAction(int i)
    {
-      playerAction[Convert.ToInt32(i)].name.ToString();
-      GameObject.Find(playerAction[Convert.ToInt32(i)].name + "/imgAction").GetComponent<UISprite>().spriteName = "";
-      GameObject.Find(playerAction[Convert.ToInt32(i)].name + "/widget/lblAmount").GetComponent<UILabel>().text = "";
+      GameObject.Find(playerAction[i].name + "/imgAction").GetComponent<UISprite>().spriteName = "";
+      GameObject.Find(playerAction[i].name + "/widget/lblAmount").GetComponent<UILabel>().text = "";
       // A 0.01 s tween moves the chip marker back to its seat's action spot almost at once.
-      TweenPosition.Begin(GameObject.Find(playerAction[Convert.ToInt32(i)].name), 0.01f, new Vector3(GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actionx, GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actiony, 0));
+      TweenPosition.Begin(GameObject.Find(playerAction[i].name), 0.01f, new Vector3(GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actionx, GameObject.Find("btnSit"+i).GetComponent<tableObjPosController>().actiony, 0));
    }
    public void PayoutAction(int i)
    {
@@ -64,16 +63,15 @@ using SocketIO;
    		if(e.data == null){
    			return;
 	  	}
-	  	var Response = e.data;
-   		updateRank(Response);
+   		updateRank(e.data);
    }
    public void gotJoinGame(SocketIOEvent e){
 		Debug.Log("[SocketIO] gotJoinGame received: " + e.name + " " + e.data);
 		try
 		{
-			var xml = LitJson.JsonMapper.ToObject(e.data.ToString());
-			if(xml["response"]["error"].ToString() != ""){
-				showMSG(xml["response"]["error"].ToString());
+			var json = LitJson.JsonMapper.ToObject(e.data.ToString());
+			if(json["response"]["error"].ToString() != ""){
+				showMSG(json["response"]["error"].ToString());
 			}
 	  } catch (System.Exception) {
 
@@ -274,7 +272,7 @@ using SocketIO;
         NGUITools.SetActive(vBuyIn, false);
    }
 
-   public void btnBuyIn(object i)
+   public void btnBuyIn(int i)
    {
         // The buy-in dialog does not open once a tournament has started.
         if (tournamentStarted==1) return;
@@ -296,7 +294,7 @@ using SocketIO;
         }
 
         // The clicked seat index is kept for btnBuyInOK, which sends it as a 1-based seat.
-        clickPos = Convert.ToInt32(i);
+        clickPos = i;
         NGUITools.SetActive(vBuyIn, true);
    }
 
@@ -394,9 +392,7 @@ using SocketIO;
 
     }
     public void sendAction(string action, float amount){
-        bool clean = true;
-
-        hideControls(clean);
+        hideControls(true);
         resetWaitControls();
         // The panel index is myPos-1 because seats are 1-based; the check skips players who are
         // not seated.
@@ -498,11 +494,11 @@ using SocketIO;
     }
 
     public void updateRank(object response) {
-  		var xml = LitJson.JsonMapper.ToObject(response.ToString());
-    	float al_rank = float.Parse(xml["value"].ToString(), CultureInfo.InvariantCulture);
+  		var json = LitJson.JsonMapper.ToObject(response.ToString());
+    	float rank = float.Parse(json["value"].ToString(), CultureInfo.InvariantCulture);
     	// The rank value is scaled against 20000 into a fill fraction and capped just below full,
     	// for example 5000 gives 0.25 and 25000 gives 0.99.
-    	float scaleRank = al_rank / 20000;
+    	float scaleRank = rank / 20000;
     	if (scaleRank >= 1) {
             scaleRank = 0.99f;
         }
@@ -512,23 +508,23 @@ using SocketIO;
 		// Seat positions are 1-based while pnlPlayer panels are 0-based, hence myPos-1.
 		TweenAlpha.Begin(GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank"), 0.5f, 1, 0);
         GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/HandMeter").GetComponent<UISprite>().fillAmount = scaleRank;
-        GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/Rank").GetComponent<UILabel>().text=xml["name"].ToString();
+        GameObject.Find("pnlPlayer"+(myPos-1)+"/HandRank/Rank").GetComponent<UILabel>().text=json["name"].ToString();
     }
 
     public void syncServerResponse(object response) {
     	if ( response != null ) {
-          	var xml = LitJson.JsonMapper.ToObject(response.ToString());
+          	var json = LitJson.JsonMapper.ToObject(response.ToString());
 			try
 			{
-			  if(xml["sitout"].ToString() == "sitout"){
-		                StartCoroutine(poker.GetLang(xml["message"].ToString(),"pnlNotify/StaticText"));
+			  if(json["sitout"].ToString() == "sitout"){
+		                StartCoroutine(poker.GetLang(json["message"].ToString(),"pnlNotify/StaticText"));
 		                TweenAlpha.Begin(GameObject.Find("pnlNotify"), 0.3f, 1, 0);
 			  }
 
 			  if (activePlayerPanel==""){
-		          GameObject.Find("lblDebug").GetComponent<UILabel>().text ="No active " + xml["xtplayer"].ToString();
+		          GameObject.Find("lblDebug").GetComponent<UILabel>().text ="No active " + json["xtplayer"].ToString();
 			  } else {
-			 	int stime = strToInt(xml["xttime"].ToString());
+			 	int stime = strToInt(json["xttime"].ToString());
 			    // A turn timer starts only when the reported time is between 1 and 45 s.
 			    if (stime <= 45 && stime > 0) {
 				  StartCoroutine(startTimer("0"));
