@@ -15,22 +15,22 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void resetWaitControls()
 	{
 		this.callamount = 0;
-		((UIPanel)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting").GetComponent(typeof(UIPanel))).alpha = 0f;
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
-		((UILabel)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall/Label").GetComponent(typeof(UILabel))).text = string.Empty;
+		((UIPanel)GameObject.Find("pnlControls/pnlWaiting").GetComponent(typeof(UIPanel))).alpha = 0f;
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
+		((UILabel)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall/Label").GetComponent(typeof(UILabel))).text = string.Empty;
 		// The same button acts as auto check when there is nothing to call, and as auto call
 		// otherwise; callamount decides which sprite set it uses.
-		if ((double)this.callamount == 0.0)
+		if (this.callamount == 0)
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
 		}
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
-		((UIWidget)((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite)))).alpha = 1f;
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).alpha = 1f;
 	}
 
 	/// <summary>
@@ -40,79 +40,79 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void btnWaitCheckFold()
 	{
 		this.PlaySoundFile("button2");
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
-		if ((double)this.callamount == 0.0)
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
+		if (this.callamount == 0)
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
 		}
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
 		// The sprite name is the only record of whether this option is on.
-		if (((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName == "btnAutoCheckFoldOff")
+		if (((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName == "btnAutoCheckFoldOff")
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFold";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFold";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
 		}
 	}
 
 	public virtual void btnWaitFold(object @event)
 	{
 		this.PlaySoundFile("button2");
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
-		if ((double)this.callamount == 0.0)
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
+		if (this.callamount == 0)
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
 		}
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
 		// Toggles auto fold on or off after the other options have been cleared.
-		if (((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName == "btnAutoFoldOff")
+		if (((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName == "btnAutoFoldOff")
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFold";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFold";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
 		}
 	}
 
 	public virtual void btnWaitCall(object @event)
 	{
 		this.PlaySoundFile("button2");
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
 		// With nothing to call, the button only toggles auto check and autoCall is left unchanged.
-		if ((double)this.callamount == 0.0)
+		if (this.callamount == 0)
 		{
-			if (((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName == "btnAutoCheckOff")
+			if (((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName == "btnAutoCheckOff")
 			{
-				((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheck";
+				((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheck";
 			}
 			else
 			{
-				((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
+				((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
 			}
 		}
-		else if (((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName == "btnAutoCallOff")
+		else if (((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName == "btnAutoCallOff")
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCall";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCall";
 			// The call amount is taken now. If the bet changes later, the stored value may differ
 			// from callamount.
 			this.autoCall = this.callamount;
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
 			// 0 means no auto call is armed.
 			this.autoCall = 0f;
 		}
@@ -121,24 +121,24 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void btnWaitCallAny(object @event)
 	{
 		this.PlaySoundFile("button2");
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
-		((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
-		if ((double)this.callamount == 0.0)
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoFoldOff";
+		((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCheckFold").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckFoldOff";
+		if (this.callamount == 0)
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCheckOff";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCall").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallOff";
 		}
 		// Call-any does not depend on callamount; it only toggles its own sprite.
-		if (((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName == "btnAutoCallAnyOff")
+		if (((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName == "btnAutoCallAnyOff")
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAny";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAny";
 		}
 		else
 		{
-			((UISprite)(UnityEngine.Object)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
+			((UISprite)GameObject.Find("pnlControls/pnlWaiting/btnAutoCallAny").GetComponent(typeof(UISprite))).spriteName = "btnAutoCallAnyOff";
 		}
 	}
 
@@ -158,7 +158,7 @@ public partial class scenePoker : MonoBehaviour
 			this.unbindSocket();
 			// Players who came from a season table return to the Season scene. Everyone else goes
 			// to the Lobby.
-			if (string.Empty + PlayerPrefs.GetString("season") == "1")
+			if (PlayerPrefs.GetString("season") == "1")
 			{
 				Application.LoadLevel("Season");
 			}
@@ -194,7 +194,7 @@ public partial class scenePoker : MonoBehaviour
 		}
 		catch (Exception)
 		{
-			Debug.Log((object)"Error in TRY");
+			Debug.Log("Error in TRY");
 		}
 	}
 
@@ -206,7 +206,7 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void btnPlayerSitout()
 	{
 		this.usr.SetField("data", "&pos=" + this.myPos);
-		if (((UILabel)(UnityEngine.Object)GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel))).text == "I'm Back")
+		if (((UILabel)GameObject.Find("pnlTable/btnSitout/Label").GetComponent(typeof(UILabel))).text == "I'm Back")
 		{
 			this.socket.Emit("returnTable", this.usr);
 		}
@@ -218,13 +218,13 @@ public partial class scenePoker : MonoBehaviour
 
 	public virtual void btnAddon()
 	{
-		Debug.Log((object)"Add on");
+		Debug.Log("Add on");
 		// Cash tables reuse the buy-in view with a slider starting at 0. Other table types show a
 		// fixed add-on price and chip count.
 		if (this.tableType == "tables")
 		{
 			((UILabel)vBuyIn.transform.Find("lblTitle").GetComponent(typeof(UILabel))).text = "ADD ON";
-			((UIWidget)vBuyIn.transform.Find("sldBuyInAmount").GetComponent(typeof(UISprite))).alpha = 1f;
+			((UISprite)vBuyIn.transform.Find("sldBuyInAmount").GetComponent(typeof(UISprite))).alpha = 1f;
 			((UILabel)vBuyIn.transform.Find("lblInfo").GetComponent(typeof(UILabel))).text = "Select add-on amount.";
 			NGUITools.SetActive(this.vBuyIn, true);
 			((UISlider)vBuyIn.transform.Find("sldBuyInAmount").GetComponent(typeof(UISlider))).sliderValue = 0f;
@@ -234,7 +234,7 @@ public partial class scenePoker : MonoBehaviour
 		else
 		{
 			NGUITools.SetActive(this.vAddon, true);
-			this.StartCoroutine((IEnumerator)this.poker.GetLang("Add On Price: " + PlayerPrefs.GetInt("addOnPrice") + "\nAdd On Chips: " + PlayerPrefs.GetInt("addOnChips"), "pnlAddon/lblAddonInfo"));
+			this.StartCoroutine(this.poker.GetLang("Add On Price: " + PlayerPrefs.GetInt("addOnPrice") + "\nAdd On Chips: " + PlayerPrefs.GetInt("addOnChips"), "pnlAddon/lblAddonInfo"));
 		}
 	}
 
@@ -257,17 +257,17 @@ public partial class scenePoker : MonoBehaviour
 		NGUITools.SetActive(this.vGift, true);
 		// The chosen gift is kept in purchaseGiftId until the confirm or close button is pressed.
 		// clickPos selects the receiving seat's panel for its name and avatar.
-		this.purchaseGiftId = (int)UnityBuiltins.parseInt(((giftProperty)go.GetComponent(typeof(giftProperty))).id);
-		((UILabel)vGift.transform.Find("lblGiftInfo").GetComponent(typeof(UILabel))).text = "Confirm to buy " + ((giftProperty)go.GetComponent(typeof(giftProperty))).giftName + "(" + ((giftProperty)go.GetComponent(typeof(giftProperty))).giftPriceChips + " Chips) to " + ((UILabel)(UnityEngine.Object)GameObject.Find(((UnityEngine.Object)this.playerPanel[this.clickPos]).name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text;
+		this.purchaseGiftId = UnityBuiltins.parseInt(((giftProperty)go.GetComponent(typeof(giftProperty))).id);
+		((UILabel)vGift.transform.Find("lblGiftInfo").GetComponent(typeof(UILabel))).text = "Confirm to buy " + ((giftProperty)go.GetComponent(typeof(giftProperty))).giftName + "(" + ((giftProperty)go.GetComponent(typeof(giftProperty))).giftPriceChips + " Chips) to " + ((UILabel)GameObject.Find(this.playerPanel[this.clickPos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text;
 		((UITexture)vGift.transform.Find("giftPic").GetComponent(typeof(UITexture))).mainTexture = ((UITexture)go.transform.Find("Texture").GetComponent(typeof(UITexture))).mainTexture;
 		((UITexture)vGift.transform.Find("giftPic").GetComponent(typeof(UITexture))).material = ((UITexture)go.transform.Find("Texture").GetComponent(typeof(UITexture))).material;
-		((UITexture)vGift.transform.Find("playerAvatar").GetComponent(typeof(UITexture))).mainTexture = ((UITexture)(UnityEngine.Object)GameObject.Find(((UnityEngine.Object)this.playerPanel[this.clickPos]).name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture;
-		((UITexture)vGift.transform.Find("playerAvatar").GetComponent(typeof(UITexture))).material = ((UITexture)(UnityEngine.Object)GameObject.Find(((UnityEngine.Object)this.playerPanel[this.clickPos]).name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).material;
+		((UITexture)vGift.transform.Find("playerAvatar").GetComponent(typeof(UITexture))).mainTexture = ((UITexture)GameObject.Find(this.playerPanel[this.clickPos].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).mainTexture;
+		((UITexture)vGift.transform.Find("playerAvatar").GetComponent(typeof(UITexture))).material = ((UITexture)GameObject.Find(this.playerPanel[this.clickPos].name + "/pnlFrame/imgAvatar").GetComponent(typeof(UITexture))).material;
 	}
 
 	public virtual void btnGiftViewClose()
 	{
-		(purchaseGiftId) = -1;
+		this.purchaseGiftId = -1;
 		NGUITools.SetActive(this.vGift, false);
 	}
 
@@ -275,7 +275,7 @@ public partial class scenePoker : MonoBehaviour
 	{
 		// toPos is sent 1-based (clickPos + 1), matching the fromPos/toPos numbering that
 		// tableGiftAnimation converts back.
-		this.usr.SetField("data", "&action=buyGift&gameID=" + this.gameID + "&gameNo=" + PlayerPrefs.GetString("gameNo") + "&giftId=" + this.purchaseGiftId + "&toName=" + ((UILabel)(UnityEngine.Object)GameObject.Find(((UnityEngine.Object)this.playerPanel[this.clickPos]).name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text + "&fromPos=" + this.myPos + "&toPos=" + (this.clickPos + 1));
+		this.usr.SetField("data", "&action=buyGift&gameID=" + this.gameID + "&gameNo=" + PlayerPrefs.GetString("gameNo") + "&giftId=" + this.purchaseGiftId + "&toName=" + ((UILabel)GameObject.Find(this.playerPanel[this.clickPos].name + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).text + "&fromPos=" + this.myPos + "&toPos=" + (this.clickPos + 1));
 		this.socket.Emit("get_gifts", this.usr);
 		NGUITools.SetActive(this.vGift, false);
 		// The gift panel is closed after the purchase request is sent.
@@ -313,32 +313,32 @@ public partial class scenePoker : MonoBehaviour
 				// 100 = 0.5.
 				float data = (float)UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) % 100;
 				data /= 100f;
-				((UIProgressBar)((UISlider)vResult.transform.Find("prgBar").GetComponent(typeof(UISlider)))).value = data;
+				((UISlider)vResult.transform.Find("prgBar").GetComponent(typeof(UISlider))).value = data;
 			}
 			else if ((a == "tableGiftAnimation"))
 			{
 				appendDealerTxt("[bafc8b]" + jsonData["response"]["toName"].ToString() + "[-] recieved a " + jsonData["response"]["giftName"].ToString() + " from [fc8bfc]" + jsonData["response"]["fromName"].ToString() + "[-]");
 				// Seat positions from the server count from 1, and the btnSit objects count from
 				// 0, so 1 is subtracted. For example, fromPos 3 uses btnSit2.
-				int fromIndex = ((int)UnityBuiltins.parseInt(jsonData["response"]["fromPos"].ToString()) - 1);
-				int toIndex = ((int)UnityBuiltins.parseInt(jsonData["response"]["toPos"].ToString()) - 1);
+				int fromIndex = UnityBuiltins.parseInt(jsonData["response"]["fromPos"].ToString()) - 1;
+				int toIndex = UnityBuiltins.parseInt(jsonData["response"]["toPos"].ToString()) - 1;
 				// Each animation clones the hidden pnlGiftAnimation template under pnlTable, so
 				// several gifts can be in flight at the same time.
 				GameObject gameObject = NGUITools.AddChild(GameObject.Find("pnlTable"), GameObject.Find("pnlTable/pnlGiftAnimation"));
-				((UnityEngine.Object)gameObject).name = "giftObj";
+				gameObject.name = "giftObj";
 				string imagePath = Application.persistentDataPath + "/gifts/" + jsonData["response"]["giftId"].ToString() + ".png";
 				// The picture is read from the local gift cache. If the file is not there yet,
 				// setTexture only logs a message and the clone keeps the template's texture.
-				setTexture(imagePath, ((UnityEngine.Component)gameObject.transform.Find("texture")).gameObject);
+				setTexture(imagePath, gameObject.transform.Find("texture").gameObject);
 				// The clone starts at the sender seat's gift anchor before AnimateGiftProcess
 				// moves it toward the receiver.
-				gameObject.transform.localPosition = new Vector3((float)((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).giftx, (float)((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).gifty, (float)0);
-				AnimateGiftProcess(fromIndex, toIndex, gameObject, (int)UnityBuiltins.parseInt(jsonData["response"]["expireGameNo"].ToString()), (int)UnityBuiltins.parseInt(jsonData["response"]["giftId"].ToString()));
+				gameObject.transform.localPosition = new Vector3(((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).giftx, ((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).gifty, 0f);
+				AnimateGiftProcess(fromIndex, toIndex, gameObject, UnityBuiltins.parseInt(jsonData["response"]["expireGameNo"].ToString()), UnityBuiltins.parseInt(jsonData["response"]["giftId"].ToString()));
 			}
 		}
 		catch (Exception)
 		{
-			Debug.Log((object)"Error in TRY");
+			Debug.Log("Error in TRY");
 		}
 	}
 
@@ -352,7 +352,7 @@ public partial class scenePoker : MonoBehaviour
 
 	public virtual void btnCloseMSG()
 	{
-		((UILabel)(UnityEngine.Object)GameObject.Find("viewMSG/lblInfo").GetComponent(typeof(UILabel))).text = string.Empty;
+		((UILabel)GameObject.Find("viewMSG/lblInfo").GetComponent(typeof(UILabel))).text = string.Empty;
 		NGUITools.SetActive(this.vMSG, false);
 	}
 
@@ -361,7 +361,7 @@ public partial class scenePoker : MonoBehaviour
 		NGUITools.SetActive(this.vMSG, true);
 		// The text is filled in later by a GetLang coroutine, so the label may be briefly empty
 		// after the view opens.
-		this.StartCoroutine((IEnumerator)this.poker.GetLang(msg, (string)"viewMSG/lblInfo"));
+		this.StartCoroutine(this.poker.GetLang(msg, "viewMSG/lblInfo"));
 	}
 
 	public virtual IEnumerator downLoadGiftImages(string imageId, string category, string name, int priceChips, int priceDiamonds)
@@ -375,13 +375,13 @@ public partial class scenePoker : MonoBehaviour
 		// whose name only starts with "gifts" does not pass the prefix test.
 		if (!filepath.StartsWith(giftsFolder + Path.DirectorySeparatorChar, StringComparison.Ordinal))
 		{
-			Debug.Log((object)("downLoadGiftImages invalid gift id: " + imageId));
+			Debug.Log("downLoadGiftImages invalid gift id: " + imageId);
 			yield break;
 		}
 		Directory.CreateDirectory(giftsFolder);
 		string url = PlayerPrefs.GetString("server") + "gift_download.php?id=" + imageId + "&key=" + PlayerPrefs.GetString("key");
 		WWW www = new WWW(url);
-		yield return (object)www;
+		yield return www;
 		// The server's reply body is base64 text, decoded here into the PNG bytes that are written
 		// to disk.
 		byte[] bytes = Convert.FromBase64String(www.text);
@@ -402,36 +402,36 @@ public partial class scenePoker : MonoBehaviour
 		if ((giftCategory == "drink"))
 		{
 			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/drinksList/drinksGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/drinksList").GetComponent<UIScrollView>();
+			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/drinksList").GetComponent<UIScrollView>();
 		}
 		else if ((giftCategory == "food"))
 		{
 			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/foodsList/foodsGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/foodsList").GetComponent<UIScrollView>();
+			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/foodsList").GetComponent<UIScrollView>();
 		}
 		else if ((giftCategory == "emoji"))
 		{
 			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/emojisList/emojisGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/emojisList").GetComponent<UIScrollView>();
+			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/emojisList").GetComponent<UIScrollView>();
 		}
-		((giftProperty)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(giftProperty))).id = imageId;
-		((giftProperty)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(giftProperty))).giftName = name;
-		((giftProperty)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(giftProperty))).giftPriceChips = priceChips;
-		((giftProperty)(UnityEngine.Object)((UnityEngine.Component)gameObject.transform).GetComponent(typeof(giftProperty))).giftPriceDiamonds = priceDiamonds;
-		((UILabel)((UILabel)gameObject.transform.Find("Label").GetComponent(typeof(UILabel)))).text = priceChips.ToString();
+		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).id = imageId;
+		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftName = name;
+		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftPriceChips = priceChips;
+		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftPriceDiamonds = priceDiamonds;
+		((UILabel)gameObject.transform.Find("Label").GetComponent(typeof(UILabel))).text = priceChips.ToString();
 		// Clicking a grid item opens the purchase view for that gift.
 		UIEventListener.Get(gameObject).onClick = new UIEventListener.VoidDelegate(this.btnGiftPurchase);
 		string imagePath = Application.persistentDataPath + "/gifts/" + imageId + ".png";
-		this.setTexture(imagePath, ((UnityEngine.Component)gameObject.transform.Find("Texture")).gameObject);
+		this.setTexture(imagePath, gameObject.transform.Find("Texture").gameObject);
 
 	}
 
 	public virtual void setTexture(string imagePath, GameObject frame)
 	{
 		// A missing file or a null frame leaves the widget unchanged rather than throwing.
-		if (!((bool)File.Exists(imagePath)) || ((UnityEngine.Object)frame == (UnityEngine.Object)null))
+		if (!File.Exists(imagePath) || frame == null)
 		{
-			Debug.Log((object)"setTexture failed");
+			Debug.Log("setTexture failed");
 		}
 		else
 		{
@@ -440,21 +440,21 @@ public partial class scenePoker : MonoBehaviour
 			// PNG.
 			Texture2D texture2D = new Texture2D(1, 1);
 			UnityEngine.ImageConversion.LoadImage(texture2D, data);
-			((UITexture)frame.transform.GetComponent(typeof(UITexture))).mainTexture = (Texture)texture2D;
+			((UITexture)frame.transform.GetComponent(typeof(UITexture))).mainTexture = texture2D;
 			Shader shader = ((UITexture)frame.transform.GetComponent(typeof(UITexture))).shader;
 			// A fresh material is made only when the widget has a shader, so _MainTex on that
 			// material carries the new picture.
-			if ((UnityEngine.Object)shader != (UnityEngine.Object)null)
+			if (shader != null)
 			{
 				Material material = new Material(shader);
-				if ((UnityEngine.Object)texture2D != (UnityEngine.Object)null)
+				if (texture2D != null)
 				{
-					material.SetTexture("_MainTex", (Texture)texture2D);
+					material.SetTexture("_MainTex", texture2D);
 				}
 				else
 				{
 					// Falls back to the fail_pic resource when no texture is available.
-					material.SetTexture("_MainTex", (Texture)UnityEngine.Resources.Load<Texture2D>("fail_pic"));
+					material.SetTexture("_MainTex", UnityEngine.Resources.Load<Texture2D>("fail_pic"));
 				}
 				((UITexture)frame.transform.GetComponent(typeof(UITexture))).material = material;
 			}
@@ -463,7 +463,7 @@ public partial class scenePoker : MonoBehaviour
 
 	public virtual void gotTableGifts(SocketIOEvent e)
 	{
-		Debug.Log((object)(string)null + "[SocketIO] gotTableGifts received: " + e.name + " " + e.data);
+		Debug.Log("[SocketIO] gotTableGifts received: " + e.name + " " + e.data);
 		JsonData jsonData = JsonMapper.ToObject(e.data.ToString());
 		try
 		{
@@ -481,13 +481,13 @@ public partial class scenePoker : MonoBehaviour
 				// so their grid items are added later, in whatever order the downloads finish.
 				if (!File.Exists(Application.persistentDataPath + "/gifts/" + currentItem["giftId"].ToString() + ".png"))
 				{
-					this.StartCoroutine((IEnumerator)this.downLoadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), (int)UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), (int)UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString())));
-					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)currentItem);
+					this.StartCoroutine(this.downLoadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString())));
+					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, currentItem);
 				}
 				else
 				{
-					this.loadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), (int)UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), (int)UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString()));
-					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, (object)currentItem);
+					this.loadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString()));
+					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, currentItem);
 				}
 			}
 			// Stored for initTableGifts, which runs from RepositionGiftGrid once the wait is over.
@@ -495,11 +495,11 @@ public partial class scenePoker : MonoBehaviour
 
 			// The grids are re-laid out after a delay rather than here, because downloaded items
 			// are still being added by their coroutines.
-			this.StartCoroutine((IEnumerator)this.RepositionGiftGrid());
+			this.StartCoroutine(this.RepositionGiftGrid());
 		}
 		catch (System.Exception ex)
 		{
-			Debug.Log((object)(string)null + "gotTableGifts error: " + ex);
+			Debug.Log("gotTableGifts error: " + ex);
 		}
 	}
 
@@ -507,10 +507,10 @@ public partial class scenePoker : MonoBehaviour
 	{
 		// The fixed 1.5 s wait gives pending downloads time to add their items before Reposition.
 		// An item that arrives after this is not placed by this pass.
-		yield return (object)new WaitForSeconds(1.5f);
-		((UIGrid)(UnityEngine.Object)GameObject.Find("wdgGift/pnlGift/drinksList/drinksGrid").GetComponent(typeof(UIGrid))).Reposition();
-		((UIGrid)(UnityEngine.Object)GameObject.Find("wdgGift/pnlGift/foodsList/foodsGrid").GetComponent(typeof(UIGrid))).Reposition();
-		((UIGrid)(UnityEngine.Object)GameObject.Find("wdgGift/pnlGift/emojisList/emojisGrid").GetComponent(typeof(UIGrid))).Reposition();
+		yield return new WaitForSeconds(1.5f);
+		((UIGrid)GameObject.Find("wdgGift/pnlGift/drinksList/drinksGrid").GetComponent(typeof(UIGrid))).Reposition();
+		((UIGrid)GameObject.Find("wdgGift/pnlGift/foodsList/foodsGrid").GetComponent(typeof(UIGrid))).Reposition();
+		((UIGrid)GameObject.Find("wdgGift/pnlGift/emojisList/emojisGrid").GetComponent(typeof(UIGrid))).Reposition();
 		// Table gifts are applied after the grids are laid out. The data for this step is stored
 		// in initTableGift before this coroutine starts.
 		this.initTableGifts();

@@ -122,11 +122,9 @@ public partial class scenePoker : MonoBehaviour
 		// Reads the socket speed saved by an earlier screen. If nothing was saved, GetFloat
 		// returns 0.
 		speed = PlayerPrefs.GetFloat("socketSpeed");
-		GameObject SocketIO;
-        SocketIO = GameObject.Find ("SocketIO");
         // Needs a GameObject named "SocketIO" in the scene. If it is missing, Find returns null
         // and this line throws.
-        socket = SocketIO.GetComponent("SocketIOComponent") as SocketIOComponent;
+        socket = GameObject.Find ("SocketIO").GetComponent("SocketIOComponent") as SocketIOComponent;
 		
 		(GameObject.Find("pnlWinPot").GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 		(GameObject.Find("pnlPlayer").GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
@@ -136,7 +134,7 @@ public partial class scenePoker : MonoBehaviour
 		(GameObject.Find("pnlAllinAction").GetComponent(typeof(UIPanel)) as UIPanel).alpha = 0;
 
 		string loadVocab = PlayerPrefs.GetString("loadVocab");
-		string[] loadVocabArray = loadVocab.Split(","[0]);
+		string[] loadVocabArray = loadVocab.Split(',');
 		// Picks one entry at random from the comma-separated "loadVocab" preference. An empty
 		// preference still splits into one empty entry, so Range(0,1) always returns 0.
 		StartCoroutine(poker.GetLang(loadVocabArray[UnityEngine.Random.Range(0,loadVocabArray.Length)],"pnlNotify/StaticText"));
@@ -151,7 +149,7 @@ public partial class scenePoker : MonoBehaviour
 		gameRunning = true;
 		// On iPad the table panel is given a fixed rect and scaled to 0.8 straight away (duration
 		// 0) to fit the screen shape.
-		if (SystemInfo.deviceModel.ToString().IndexOf("iPad") > -1)
+		if (SystemInfo.deviceModel.IndexOf("iPad") > -1)
 		{
 			(GameObject.Find("pnlTable").GetComponent(typeof(UIPanel)) as UIPanel).SetRect(-612,-250,1224,650);
 			TweenScale.Begin(GameObject.Find("pnlTable"),0,new Vector3(0.8f,0.8f,0.8f));

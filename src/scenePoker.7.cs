@@ -194,8 +194,8 @@ public partial class scenePoker : MonoBehaviour
 						// The panel is snapped to the seat panel. Seat panels are numbered from 0,
 						// so myPos 3 places it on pnlPlayer2.
 						TweenAlpha.Begin(GameObject.Find("pnlPoints"), 1f, 1f, 0f);
-						((Component)((UIPanel)GameObject.Find("pnlPoints").GetComponent(typeof(UIPanel)))).transform.position = ((Component)((UIPanel)GameObject.Find(RuntimeServices.op_Addition("pnlPlayer", owner.myPos - 1)).GetComponent(typeof(UIPanel)))).transform.position;
-						((UILabel)GameObject.Find("pnlPoints/lblPoints").GetComponent(typeof(UILabel))).text = RuntimeServices.op_Addition(RuntimeServices.op_Addition("+", owner.points - owner.lastPoints), " points");
+						((UIPanel)GameObject.Find("pnlPoints").GetComponent(typeof(UIPanel))).transform.position = ((UIPanel)GameObject.Find("pnlPlayer" + (owner.myPos - 1)).GetComponent(typeof(UIPanel))).transform.position;
+						((UILabel)GameObject.Find("pnlPoints/lblPoints").GetComponent(typeof(UILabel))).text = "+" + (owner.points - owner.lastPoints) + " points";
 						GameObject.Find("pnlPoints/EffectStreaks").GetComponent<ParticleSystem>().Play(true);
 						// The 1.6 s wait lets the streak effect play before the burn and the move
 						// start.
@@ -264,26 +264,26 @@ public partial class scenePoker : MonoBehaviour
 						}
 						((UIButton)GameObject.Find(owner.activePlayerPanel).transform.parent.gameObject.GetComponent(typeof(UIButton))).isEnabled = false;
 						((UISprite)GameObject.Find(owner.activePlayerPanel).transform.parent.gameObject.GetComponent(typeof(UISprite))).spriteName = string.Empty;
-						((UIWidget)(UILabel)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/lblName")).GetComponent(typeof(UILabel))).alpha = 0f;
-						((UIWidget)(UILabel)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/lblLevel")).GetComponent(typeof(UILabel))).alpha = 0f;
-						((UIWidget)(UISprite)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/imgFlag")).GetComponent(typeof(UISprite))).alpha = 0f;
+						((UILabel)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).alpha = 0f;
+						((UILabel)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel))).alpha = 0f;
+						((UISprite)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/imgFlag").GetComponent(typeof(UISprite))).alpha = 0f;
 						// The 0.15 s hidden pause gives the scale tween time to finish before the
 						// details come back.
 						return Yield(4, new WaitForSeconds(0.15f));
 					case 4:
 						((UISprite)GameObject.Find(owner.activePlayerPanel).transform.parent.gameObject.GetComponent(typeof(UISprite))).spriteName = "sit";
 						((UIButton)GameObject.Find(owner.activePlayerPanel).transform.parent.gameObject.GetComponent(typeof(UIButton))).isEnabled = true;
-						((UIWidget)(UILabel)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/lblName")).GetComponent(typeof(UILabel))).alpha = 1f;
-						((UIWidget)(UILabel)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/lblLevel")).GetComponent(typeof(UILabel))).alpha = 1f;
-						((UIWidget)(UISprite)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/imgFlag")).GetComponent(typeof(UISprite))).alpha = 1f;
-						((UITweener)(TweenColor)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/timer")).GetComponent(typeof(TweenColor))).ResetToBeginning();
-						((Behaviour)(TweenColor)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/timer")).GetComponent(typeof(TweenColor))).enabled = true;
-						((UISprite)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/pnlFrame/imgBg")).GetComponent(typeof(UISprite))).spriteName = "backAvatar";
+						((UILabel)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/lblName").GetComponent(typeof(UILabel))).alpha = 1f;
+						((UILabel)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/lblLevel").GetComponent(typeof(UILabel))).alpha = 1f;
+						((UISprite)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/imgFlag").GetComponent(typeof(UISprite))).alpha = 1f;
+						((TweenColor)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(TweenColor))).ResetToBeginning();
+						((TweenColor)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(TweenColor))).enabled = true;
+						((UISprite)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/imgBg").GetComponent(typeof(UISprite))).spriteName = "backAvatar";
 						if (flag == "0")
 						{
-							((CircularTimer)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/timer")).GetComponent(typeof(CircularTimer))).Run();
+							((CircularTimer)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(CircularTimer))).Run();
 						}
-						TweenAlpha.Begin(GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/timer")), 0.5f, 1f, 0f);
+						TweenAlpha.Begin(GameObject.Find(owner.activePlayerPanel + "/timer"), 0.5f, 1f, 0f);
 						if (owner.activePlayerName == owner.myUsername)
 						{
 							// Ticks are 100 ns, so dividing by 10,000,000 gives seconds. A second
@@ -360,7 +360,7 @@ public partial class scenePoker : MonoBehaviour
 						{
 							return false;
 						}
-						if (!(((UIBasicSprite)(UISprite)GameObject.Find(RuntimeServices.op_Addition(owner.activePlayerPanel, "/timer")).GetComponent(typeof(UISprite))).fillAmount <= 0f))
+						if (!(((UISprite)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(UISprite))).fillAmount <= 0f))
 						{
 							return false;
 						}
@@ -370,7 +370,7 @@ public partial class scenePoker : MonoBehaviour
 						}
 						// The local player's own seat pulses larger (1.4 against 1.0) so their
 						// turn stands out.
-						if (owner.myPos != -1 && owner.activePlayerPanel == RuntimeServices.op_Addition("pnlPlayer", owner.myPos - 1))
+						if (owner.myPos != -1 && owner.activePlayerPanel == "pnlPlayer" + (owner.myPos - 1))
 						{
 							TweenScale.Begin(GameObject.Find(owner.activePlayerPanel), 0.05f, new Vector3(1.4f, 1.4f, 1.4f));
 							return Yield(2, new WaitForSeconds(0.1f));
@@ -476,26 +476,26 @@ public partial class scenePoker : MonoBehaviour
 							// Each winCards entry is a comma-separated list of sprite names. Empty
 							// items come from doubled or trailing commas and must not match empty
 							// card sprites.
-							string[] cards = cardSet.Split(","[0]);
+							string[] cards = cardSet.Split(',');
 							for (int i = 0; i < cards.Length; i++)
 							{
 								if (((UISprite)owner.playerPanel[index].transform.Find("pnlCards/cardA").GetComponent(typeof(UISprite))).spriteName == cards[i] && cards[i] != string.Empty)
 								{
-									TweenAlpha.Begin(GameObject.Find(RuntimeServices.op_Addition(owner.playerPanel[index].name, "/pnlCards/cardA")), 0.3f, 1f, 0f);
-									TweenAlpha.Begin(GameObject.Find(RuntimeServices.op_Addition(owner.playerPanel[index].name, "/pnlCards/cardA/win")), 0.3f, 1f, 0f);
+									TweenAlpha.Begin(GameObject.Find(owner.playerPanel[index].name + "/pnlCards/cardA"), 0.3f, 1f, 0f);
+									TweenAlpha.Begin(GameObject.Find(owner.playerPanel[index].name + "/pnlCards/cardA/win"), 0.3f, 1f, 0f);
 								}
 								if (((UISprite)owner.playerPanel[index].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite))).spriteName == cards[i] && cards[i] != string.Empty)
 								{
-									TweenAlpha.Begin(GameObject.Find(RuntimeServices.op_Addition(owner.playerPanel[index].name, "/pnlCards/cardB")), 0.3f, 1f, 0f);
-									TweenAlpha.Begin(GameObject.Find(RuntimeServices.op_Addition(owner.playerPanel[index].name, "/pnlCards/cardB/win")), 0.3f, 1f, 0f);
+									TweenAlpha.Begin(GameObject.Find(owner.playerPanel[index].name + "/pnlCards/cardB"), 0.3f, 1f, 0f);
+									TweenAlpha.Begin(GameObject.Find(owner.playerPanel[index].name + "/pnlCards/cardB/win"), 0.3f, 1f, 0f);
 								}
 							}
 						}
 						// winTypes is indexed by winnerCount, which goes up once per run. Each
 						// call therefore takes the next win type, and winTypes must have more
 						// entries than the number of runs.
-						Debug.Log((object)RuntimeServices.op_Addition("WIN TYPE: ", owner.winTypes[owner.winnerCount].ToString()));
-						((UISprite)GameObject.Find(RuntimeServices.op_Addition(owner.playerPanel[index].name, "/imgWinner")).GetComponent(typeof(UISprite))).spriteName = RuntimeServices.op_Addition("winner-", owner.winTypes[owner.winnerCount].ToString());
+						Debug.Log("WIN TYPE: " + owner.winTypes[owner.winnerCount].ToString());
+						((UISprite)GameObject.Find(owner.playerPanel[index].name + "/imgWinner").GetComponent(typeof(UISprite))).spriteName = "winner-" + owner.winTypes[owner.winnerCount].ToString();
 						tween = TweenAlpha.Begin(owner.playerPanel[index], 0.3f, 1f, 0f);
 						tween.delay = 0.3f;
 						tween.duration = 0.3f;
@@ -739,7 +739,7 @@ public partial class scenePoker : MonoBehaviour
 						// The gifts folder must already exist, because WriteAllBytes does not
 						// create folders. The same id overwrites the earlier file; a failed download
 						// writes nothing and leaves it as it was.
-						filePath = Path.Combine(RuntimeServices.op_Addition(Application.persistentDataPath, "/gifts"), RuntimeServices.op_Addition(imageId, ".png"));
+						filePath = Path.Combine(Application.persistentDataPath + "/gifts", imageId + ".png");
 						if (string.IsNullOrEmpty(request.error))
 							File.WriteAllBytes(filePath, imageBytes);
 						owner.loadGiftImages(imageId, category, name, priceChips, priceDiamonds);
@@ -748,7 +748,7 @@ public partial class scenePoker : MonoBehaviour
 					default:
 						// The server base is read from stored preferences and must end with a
 						// slash, since the script name is added directly after it.
-						url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(PlayerPrefs.GetString("server"), "gift_download.php?id="), imageId), "&key="), PlayerPrefs.GetString("key").ToString());
+						url = PlayerPrefs.GetString("server") + "gift_download.php?id=" + imageId + "&key=" + PlayerPrefs.GetString("key");
 						request = new WWW(url);
 						return Yield(2, request);
 				}

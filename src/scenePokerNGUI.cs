@@ -378,8 +378,7 @@ public partial class scenePoker : MonoBehaviour {
 	} 
 	public virtual void setBetAmount(){
 		
-		float currentValue = 0;
-		currentValue = UIProgressBar.current.value;
+		float currentValue = UIProgressBar.current.value;
 		showBetAmount(currentValue);
 	}
 	public virtual void showBetAmount(float currentValue){
@@ -453,9 +452,8 @@ public partial class scenePoker : MonoBehaviour {
 	}
 
 	public virtual void setVibrate(){
-		bool state = true;
 		// A checked toggle stores 0 and an unchecked one stores 1.
-		if (GameObject.Find(  "chkVibrate").GetComponent<UIToggle>().value == state) {
+		if (GameObject.Find(  "chkVibrate").GetComponent<UIToggle>().value) {
 			PlayerPrefs.SetInt("Vibrate", 0);
 		}else{
 			PlayerPrefs.SetInt("Vibrate", 1);
@@ -463,8 +461,7 @@ public partial class scenePoker : MonoBehaviour {
 	}
 	
 	public virtual void TextToSpeech( string sentence){
-		bool state = true;
-		if (GameObject.Find(  "chkVoice").GetComponent<UIToggle>().value != state || sentence == string.Empty) return;
+		if (!GameObject.Find(  "chkVoice").GetComponent<UIToggle>().value || sentence == string.Empty) return;
 		if (lastStatus == sentence) return;
 		
 		lastStatus = sentence;
