@@ -467,27 +467,17 @@ public partial class scenePoker : MonoBehaviour
 		JsonData jsonData = JsonMapper.ToObject(e.data.ToString());
 		try
 		{
-			// The gift list is walked through UnityScript runtime helpers, so each element is
-			// coerced to JsonData before use.
-			System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices
-				.GetEnumerator(jsonData["giftList"]);
-			while (enumerator.MoveNext())
+			foreach (JsonData gift in jsonData["giftList"])
 			{
-				object currentItem1 = enumerator.Current;
-				if (!(currentItem1 is LitJson.JsonData))
-					currentItem1 = Boo.Lang.Runtime.RuntimeServices.Coerce(currentItem1, typeof(LitJson.JsonData));
-				JsonData currentItem = (LitJson.JsonData)currentItem1;
 				// Gifts already cached on disk are loaded at once. Missing ones are fetched first,
 				// so their grid items are added later, in whatever order the downloads finish.
-				if (!File.Exists(Application.persistentDataPath + "/gifts/" + currentItem["giftId"].ToString() + ".png"))
+				if (!File.Exists(Application.persistentDataPath + "/gifts/" + gift["giftId"].ToString() + ".png"))
 				{
-					this.StartCoroutine(this.downLoadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString())));
-					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, currentItem);
+					this.StartCoroutine(this.downLoadGiftImages(gift["giftId"].ToString(), gift["giftCategory"].ToString(), gift["giftName"].ToString(), UnityBuiltins.parseInt(gift["giftPriceChips"].ToString()), UnityBuiltins.parseInt(gift["giftPriceDiamonds"].ToString())));
 				}
 				else
 				{
-					this.loadGiftImages(currentItem["giftId"].ToString(), currentItem["giftCategory"].ToString(), currentItem["giftName"].ToString(), UnityBuiltins.parseInt(currentItem["giftPriceChips"].ToString()), UnityBuiltins.parseInt(currentItem["giftPriceDiamonds"].ToString()));
-					UnityScript.Lang.UnityRuntimeServices.Update(enumerator, currentItem);
+					this.loadGiftImages(gift["giftId"].ToString(), gift["giftCategory"].ToString(), gift["giftName"].ToString(), UnityBuiltins.parseInt(gift["giftPriceChips"].ToString()), UnityBuiltins.parseInt(gift["giftPriceDiamonds"].ToString()));
 				}
 			}
 			// Stored for initTableGifts, which runs from RepositionGiftGrid once the wait is over.
