@@ -294,8 +294,8 @@ public partial class scenePoker : MonoBehaviour
 		JsonData jsonData = JsonMapper.ToObject(e.data.ToString());
 		try
 		{
-			string a = jsonData["type"].ToString();
-			if ((a == "seasonTableResult"))
+			string noticeType = jsonData["type"].ToString();
+			if (noticeType == "seasonTableResult")
 			{
 				NGUITools.SetActive(this.vResult, true);
 				// winFlag 1 shows the win title; any other value shows the failed title.
@@ -311,11 +311,11 @@ public partial class scenePoker : MonoBehaviour
 				((UILabel)vResult.transform.Find("lblLevel").GetComponent(typeof(UILabel))).text = "Season lvl. " + (1 + UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) / 100).ToString();
 				// The bar shows progress within the current hundred. For example, 250 gives 50 /
 				// 100 = 0.5.
-				float data = (float)UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) % 100;
-				data /= 100f;
-				((UISlider)vResult.transform.Find("prgBar").GetComponent(typeof(UISlider))).value = data;
+				float progress = (float)UnityBuiltins.parseInt(jsonData["response"]["points"].ToString()) % 100;
+				progress /= 100f;
+				((UISlider)vResult.transform.Find("prgBar").GetComponent(typeof(UISlider))).value = progress;
 			}
-			else if ((a == "tableGiftAnimation"))
+			else if (noticeType == "tableGiftAnimation")
 			{
 				appendDealerTxt("[bafc8b]" + jsonData["response"]["toName"].ToString() + "[-] recieved a " + jsonData["response"]["giftName"].ToString() + " from [fc8bfc]" + jsonData["response"]["fromName"].ToString() + "[-]");
 				// Seat positions from the server count from 1, and the btnSit objects count from
@@ -324,16 +324,16 @@ public partial class scenePoker : MonoBehaviour
 				int toIndex = UnityBuiltins.parseInt(jsonData["response"]["toPos"].ToString()) - 1;
 				// Each animation clones the hidden pnlGiftAnimation template under pnlTable, so
 				// several gifts can be in flight at the same time.
-				GameObject gameObject = NGUITools.AddChild(GameObject.Find("pnlTable"), GameObject.Find("pnlTable/pnlGiftAnimation"));
-				gameObject.name = "giftObj";
+				GameObject giftObj = NGUITools.AddChild(GameObject.Find("pnlTable"), GameObject.Find("pnlTable/pnlGiftAnimation"));
+				giftObj.name = "giftObj";
 				string imagePath = Application.persistentDataPath + "/gifts/" + jsonData["response"]["giftId"].ToString() + ".png";
 				// The picture is read from the local gift cache. If the file is not there yet,
 				// setTexture only logs a message and the clone keeps the template's texture.
-				setTexture(imagePath, gameObject.transform.Find("texture").gameObject);
+				setTexture(imagePath, giftObj.transform.Find("texture").gameObject);
 				// The clone starts at the sender seat's gift anchor before AnimateGiftProcess
 				// moves it toward the receiver.
-				gameObject.transform.localPosition = new Vector3(((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).giftx, ((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).gifty, 0f);
-				AnimateGiftProcess(fromIndex, toIndex, gameObject, UnityBuiltins.parseInt(jsonData["response"]["expireGameNo"].ToString()), UnityBuiltins.parseInt(jsonData["response"]["giftId"].ToString()));
+				giftObj.transform.localPosition = new Vector3(((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).giftx, ((tableObjPosController)GameObject.Find("btnSit" + fromIndex).GetComponent(typeof(tableObjPosController))).gifty, 0f);
+				AnimateGiftProcess(fromIndex, toIndex, giftObj, UnityBuiltins.parseInt(jsonData["response"]["expireGameNo"].ToString()), UnityBuiltins.parseInt(jsonData["response"]["giftId"].ToString()));
 			}
 		}
 		catch (Exception)
@@ -395,34 +395,33 @@ public partial class scenePoker : MonoBehaviour
 
 	public virtual void loadGiftImages(string imageId, string category, string name, int priceChips, int priceDiamonds)
 	{
-		GameObject gameObject = null;
-		string giftCategory = category;
-		// Only drink, food and emoji have grids. Any other category leaves gameObject null, and
+		GameObject giftItem = null;
+		// Only drink, food and emoji have grids. Any other category leaves giftItem null, and
 		// the lines after this block will throw.
-		if ((giftCategory == "drink"))
+		if (category == "drink")
 		{
-			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/drinksList/drinksGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/drinksList").GetComponent<UIScrollView>();
+			giftItem = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/drinksList/drinksGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
+			((UIDragScrollView)giftItem.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/drinksList").GetComponent<UIScrollView>();
 		}
-		else if ((giftCategory == "food"))
+		else if (category == "food")
 		{
-			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/foodsList/foodsGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/foodsList").GetComponent<UIScrollView>();
+			giftItem = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/foodsList/foodsGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
+			((UIDragScrollView)giftItem.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/foodsList").GetComponent<UIScrollView>();
 		}
-		else if ((giftCategory == "emoji"))
+		else if (category == "emoji")
 		{
-			gameObject = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/emojisList/emojisGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
-			((UIDragScrollView)gameObject.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/emojisList").GetComponent<UIScrollView>();
+			giftItem = NGUITools.AddChild(GameObject.Find("wdgGift/pnlGift/emojisList/emojisGrid"), GameObject.Find("wdgGift/pnlGift/giftImage"));
+			((UIDragScrollView)giftItem.transform.GetComponent(typeof(UIDragScrollView))).scrollView = GameObject.Find("wdgGift/pnlGift/emojisList").GetComponent<UIScrollView>();
 		}
-		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).id = imageId;
-		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftName = name;
-		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftPriceChips = priceChips;
-		((giftProperty)gameObject.transform.GetComponent(typeof(giftProperty))).giftPriceDiamonds = priceDiamonds;
-		((UILabel)gameObject.transform.Find("Label").GetComponent(typeof(UILabel))).text = priceChips.ToString();
+		((giftProperty)giftItem.transform.GetComponent(typeof(giftProperty))).id = imageId;
+		((giftProperty)giftItem.transform.GetComponent(typeof(giftProperty))).giftName = name;
+		((giftProperty)giftItem.transform.GetComponent(typeof(giftProperty))).giftPriceChips = priceChips;
+		((giftProperty)giftItem.transform.GetComponent(typeof(giftProperty))).giftPriceDiamonds = priceDiamonds;
+		((UILabel)giftItem.transform.Find("Label").GetComponent(typeof(UILabel))).text = priceChips.ToString();
 		// Clicking a grid item opens the purchase view for that gift.
-		UIEventListener.Get(gameObject).onClick = new UIEventListener.VoidDelegate(this.btnGiftPurchase);
+		UIEventListener.Get(giftItem).onClick = new UIEventListener.VoidDelegate(this.btnGiftPurchase);
 		string imagePath = Application.persistentDataPath + "/gifts/" + imageId + ".png";
-		this.setTexture(imagePath, gameObject.transform.Find("Texture").gameObject);
+		this.setTexture(imagePath, giftItem.transform.Find("Texture").gameObject);
 
 	}
 

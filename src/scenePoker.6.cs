@@ -14,7 +14,7 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void initTableGifts()
 	{
 		int pos;
-		foreach (JsonData dt in initTableGift)
+		foreach (JsonData tableGift in initTableGift)
 		{
 			for (pos=0;pos<9;pos++)
 			{
@@ -22,11 +22,11 @@ public partial class scenePoker : MonoBehaviour
 				continue;
 				// Expiry example: with gameNo 40, a gift with giftExpire 41 is shown and one with
 				// giftExpire 40 is not.
-				if (((playerPanel[pos].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == dt["playerName"].ToString())&&(int.Parse(dt["giftExpire"].ToString()) > int.Parse(PlayerPrefs.GetString("gameNo"))))
+				if (((playerPanel[pos].transform.Find("pnlFrame/lblName").GetComponent(typeof(UILabel)) as UILabel).text == tableGift["playerName"].ToString())&&(int.Parse(tableGift["giftExpire"].ToString()) > int.Parse(PlayerPrefs.GetString("gameNo"))))
 				{
-					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).giftExpireGameNo = int.Parse(dt["giftExpire"].ToString());
-					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).id = dt["giftId"].ToString();
-					setTexture(Application.persistentDataPath+"/gifts/"+dt["giftId"].ToString()+".png",playerPanel[pos].transform.Find("lastGift").gameObject);
+					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).giftExpireGameNo = int.Parse(tableGift["giftExpire"].ToString());
+					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).id = tableGift["giftId"].ToString();
+					setTexture(Application.persistentDataPath+"/gifts/"+tableGift["giftId"].ToString()+".png",playerPanel[pos].transform.Find("lastGift").gameObject);
 					// Each gift entry goes to at most one seat: the first seat whose name matches.
 					break;
 				}
@@ -41,15 +41,15 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void assignTableGiftForNewPlayer(int pos, string playerName)
 	{
 		
-		foreach (JsonData dt in initTableGift)
+		foreach (JsonData tableGift in initTableGift)
 		{
-			if (playerName == dt["playerName"].ToString())
+			if (playerName == tableGift["playerName"].ToString())
 			{
-				if (int.Parse(dt["giftExpire"].ToString()) > int.Parse(PlayerPrefs.GetString("gameNo")))
+				if (int.Parse(tableGift["giftExpire"].ToString()) > int.Parse(PlayerPrefs.GetString("gameNo")))
 				{
-					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).giftExpireGameNo = int.Parse(dt["giftExpire"].ToString());
-					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).id = dt["giftId"].ToString();
-					setTexture(Application.persistentDataPath+"/gifts/"+dt["giftId"].ToString()+".png",playerPanel[pos].transform.Find("lastGift").gameObject);
+					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).giftExpireGameNo = int.Parse(tableGift["giftExpire"].ToString());
+					(playerPanel[pos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).id = tableGift["giftId"].ToString();
+					setTexture(Application.persistentDataPath+"/gifts/"+tableGift["giftId"].ToString()+".png",playerPanel[pos].transform.Find("lastGift").gameObject);
 				}
 				// Stops at the first entry with this player's name, even when that entry has
 				// expired. Later entries for the same player are never looked at.
@@ -66,9 +66,9 @@ public partial class scenePoker : MonoBehaviour
 	public virtual void gotGiftPurchase(SocketIOEvent e)
 	{
 		Debug.Log("[SocketIO] gotGiftPurchase received: " + e.name + " " + e.data);
-		JsonData dt = JsonMapper.ToObject( e.data.ToString() );
-		if (dt["msg"].ToString() != "The gift purchase successful!")
-			showMSG (dt["msg"].ToString());
+		JsonData jsonData = JsonMapper.ToObject( e.data.ToString() );
+		if (jsonData["msg"].ToString() != "The gift purchase successful!")
+			showMSG (jsonData["msg"].ToString());
 	}
 	
 	/// <summary>
@@ -77,7 +77,7 @@ public partial class scenePoker : MonoBehaviour
 	/// </summary>
 	public virtual void AnimateGiftProcess(int fromPos, int toPos, GameObject giftObj, int expireGameNo, int giftId)
 	{
-		Vector3 targetPostion;
+		Vector3 targetPosition;
 		
 		(playerPanel[toPos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).giftExpireGameNo = expireGameNo;
 		(playerPanel[toPos].transform.Find("lastGift").GetComponent(typeof(giftProperty)) as giftProperty).id = giftId.ToString();
@@ -88,7 +88,7 @@ public partial class scenePoker : MonoBehaviour
 		
 		// First stop: 70 units above the sender's gift spot, in the local space of the seat
 		// controllers.
-		targetPostion = new Vector3((GameObject.Find("btnSit"+fromPos).GetComponent(typeof(tableObjPosController)) as tableObjPosController).giftx,
+		targetPosition = new Vector3((GameObject.Find("btnSit"+fromPos).GetComponent(typeof(tableObjPosController)) as tableObjPosController).giftx,
 									(GameObject.Find("btnSit"+fromPos).GetComponent(typeof(tableObjPosController)) as tableObjPosController).gifty+70,
 									0);
 		var newPos = new Vector3((GameObject.Find("btnSit"+toPos).GetComponent(typeof(tableObjPosController)) as tableObjPosController).giftx,
@@ -96,7 +96,7 @@ public partial class scenePoker : MonoBehaviour
 									0);
 		// Second leg starts only after the first tween finishes, so the two moves run one after
 		// the other: 0.8 s, then 1.5 s.
-		TweenPosition tween = TweenPosition.Begin(giftObj, 0.8f, targetPostion);
+		TweenPosition tween = TweenPosition.Begin(giftObj, 0.8f, targetPosition);
 		EventDelegate.Add (tween.onFinished, delegate()
 		{
 			tween.delay = 1;

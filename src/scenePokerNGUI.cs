@@ -114,8 +114,8 @@ public partial class scenePoker : MonoBehaviour {
 			GameObject.Find(pnlPlayer.name + "/timer").GetComponent<TweenColor>().ResetToBeginning();
 		}
 		GameObject.Find(pnlPlayer.name + "/tracker").GetComponent<ParticleSystem>().Stop();
-		var o = (Orbit)GameObject.Find(pnlPlayer.name + "/tracker").GetComponent("Orbit");
-		o.resetFuture();
+		var orbit = (Orbit)GameObject.Find(pnlPlayer.name + "/tracker").GetComponent("Orbit");
+		orbit.resetFuture();
 	}
 	public virtual IEnumerator markWinner( string winner,   JsonData data){
 		yield return new WaitForSeconds(0.5f ); 
@@ -146,29 +146,29 @@ public partial class scenePoker : MonoBehaviour {
 		}
 		
 		GameObject.Find(  UITweener.current.name + "/WinnerEffectChips").GetComponent<ParticleSystem>().Play(true);
-		foreach (string w in (IEnumerable)winCards) {
+		foreach (string cardSet in (IEnumerable)winCards) {
 			// Each winCards entry is a comma-separated list of card sprite names. Empty pieces,
 			// such as those from a trailing comma, are skipped.
-			string[] wc = w.Split(","[0]);
-			foreach (string wccSprites in wc) {
-				if (wccSprites != string.Empty) {
-					if (GameObject.Find("pnlTable/imgCard1").GetComponent<UISprite>().spriteName == wccSprites) {
+			string[] cards = cardSet.Split(","[0]);
+			foreach (string card in cards) {
+				if (card != string.Empty) {
+					if (GameObject.Find("pnlTable/imgCard1").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard1"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard1/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard2").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard2").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard2"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard2/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard3").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard3").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard3"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard3/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard4").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard4").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard4"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard4/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard5").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard5").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard5"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard5/win"), 0.3f, 1, 0);
 					}
