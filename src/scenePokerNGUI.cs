@@ -149,7 +149,7 @@ public partial class scenePoker : MonoBehaviour {
 		foreach (string cardSet in (IEnumerable)winCards) {
 			// Each winCards entry is a comma-separated list of card sprite names. Empty pieces,
 			// such as those from a trailing comma, are skipped.
-			string[] cards = cardSet.Split(","[0]);
+			string[] cards = cardSet.Split(',');
 			foreach (string card in cards) {
 				if (card != string.Empty) {
 					if (GameObject.Find("pnlTable/imgCard1").GetComponent<UISprite>().spriteName == card) {
