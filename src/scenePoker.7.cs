@@ -19,9 +19,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public SyncRoutine(scenePoker self_)
+		public SyncRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
@@ -34,9 +34,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			/// <summary>
@@ -85,9 +85,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public PollRoutine(scenePoker self_)
+		public PollRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<YieldInstruction> GetEnumerator()
@@ -100,9 +100,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -141,9 +141,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public PointsRoutine(scenePoker self_)
+		public PointsRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -158,9 +158,9 @@ public partial class scenePoker : MonoBehaviour
 
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -207,38 +207,38 @@ public partial class scenePoker : MonoBehaviour
 
 	/// <summary>
 	/// Pulses the active player's seat when their timer has run out, restores the seat display,
-	/// restarts the timer, and shows the action controls if it is the local player's turn. flag "0"
-	/// means the circular timer should be started.
+	/// restarts the timer, and shows the action controls if it is the local player's turn.
+	/// playerStatus "0" means the circular timer should be started.
 	/// </summary>
 	[Serializable]
 	internal sealed class TurnRoutine : GenericGenerator<WaitForSeconds>
 	{
-		internal string flag;
+		internal string playerStatus;
 
 		internal scenePoker owner;
 
-		public TurnRoutine(string flag, scenePoker self_)
+		public TurnRoutine(string playerStatus, scenePoker owner)
 		{
-			this.flag = flag;
-			owner = self_;
+			this.playerStatus = playerStatus;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
 		{
-			return new Enumerator(flag, owner);
+			return new Enumerator(playerStatus, owner);
 		}
 
 		[Serializable]
 		internal sealed class Enumerator : GenericGeneratorEnumerator<WaitForSeconds>, IEnumerator
 		{
-			internal string flag;
+			internal string playerStatus;
 
 			internal scenePoker owner;
 
-			public Enumerator(string flag, scenePoker self_)
+			public Enumerator(string playerStatus, scenePoker owner)
 			{
-				this.flag = flag;
-				owner = self_;
+				this.playerStatus = playerStatus;
+				this.owner = owner;
 			}
 
 			/// <summary>
@@ -279,7 +279,7 @@ public partial class scenePoker : MonoBehaviour
 						((TweenColor)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(TweenColor))).ResetToBeginning();
 						((TweenColor)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(TweenColor))).enabled = true;
 						((UISprite)GameObject.Find(owner.activePlayerPanel + "/pnlFrame/imgBg").GetComponent(typeof(UISprite))).spriteName = "backAvatar";
-						if (flag == "0")
+						if (playerStatus == "0")
 						{
 							((CircularTimer)GameObject.Find(owner.activePlayerPanel + "/timer").GetComponent(typeof(CircularTimer))).Run();
 						}
@@ -394,10 +394,10 @@ public partial class scenePoker : MonoBehaviour
 
 		internal scenePoker owner;
 
-		public WinnersRoutine(string winner, scenePoker self_)
+		public WinnersRoutine(string winner, scenePoker owner)
 		{
 			this.winner = winner;
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -416,10 +416,10 @@ public partial class scenePoker : MonoBehaviour
 
 			internal scenePoker owner;
 
-			public Enumerator(string winner, scenePoker self_)
+			public Enumerator(string winner, scenePoker owner)
 			{
 				this.winner = winner;
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -520,9 +520,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public FlopRoutine(scenePoker self_)
+		public FlopRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -535,9 +535,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -573,9 +573,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public TurnCardRoutine(scenePoker self_)
+		public TurnCardRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -588,9 +588,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -620,9 +620,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public RiverRoutine(scenePoker self_)
+		public RiverRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -635,9 +635,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -678,14 +678,14 @@ public partial class scenePoker : MonoBehaviour
 
 		internal scenePoker owner;
 
-		public GiftDownloadRoutine(string imageId, string category, string name, int priceChips, int priceDiamonds, scenePoker self_)
+		public GiftDownloadRoutine(string imageId, string category, string name, int priceChips, int priceDiamonds, scenePoker owner)
 		{
 			this.imageId = imageId;
 			this.category = category;
 			this.name = name;
 			this.priceChips = priceChips;
 			this.priceDiamonds = priceDiamonds;
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WWW> GetEnumerator()
@@ -716,14 +716,14 @@ public partial class scenePoker : MonoBehaviour
 
 			internal scenePoker owner;
 
-			public Enumerator(string imageId, string category, string name, int priceChips, int priceDiamonds, scenePoker self_)
+			public Enumerator(string imageId, string category, string name, int priceChips, int priceDiamonds, scenePoker owner)
 			{
 				this.imageId = imageId;
 				this.category = category;
 				this.name = name;
 				this.priceChips = priceChips;
 				this.priceDiamonds = priceDiamonds;
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()
@@ -765,9 +765,9 @@ public partial class scenePoker : MonoBehaviour
 	{
 		internal scenePoker owner;
 
-		public GiftGridRoutine(scenePoker self_)
+		public GiftGridRoutine(scenePoker owner)
 		{
-			owner = self_;
+			this.owner = owner;
 		}
 
 		public override IEnumerator<WaitForSeconds> GetEnumerator()
@@ -780,9 +780,9 @@ public partial class scenePoker : MonoBehaviour
 		{
 			internal scenePoker owner;
 
-			public Enumerator(scenePoker self_)
+			public Enumerator(scenePoker owner)
 			{
-				owner = self_;
+				this.owner = owner;
 			}
 
 			public override bool MoveNext()

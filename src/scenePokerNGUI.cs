@@ -6,7 +6,7 @@ using LitJson;
 
 public partial class scenePoker : MonoBehaviour {
 
-	public virtual IEnumerator startTimer( string flag){
+	public virtual IEnumerator startTimer( string playerStatus){
 		// Other players' turns hide the local controls without the noWaiting flag, so the
 		// pre-action waiting panel can still show.
 		if (activePlayerName != myUsername) {
@@ -54,9 +54,9 @@ public partial class scenePoker : MonoBehaviour {
 		GameObject.Find(activePlayerPanel + "/timer").GetComponent<TweenColor>().enabled = true;
 		GameObject.Find(activePlayerPanel + "/pnlFrame/imgBg").GetComponent<UISprite>().spriteName = "backAvatar";
 		
-		// Only flag "0" starts the countdown. Other flags still reset the colour tween and fade
-		// the timer in.
-		if (flag == "0")
+		// Only playerStatus "0" starts the countdown. Other values still reset the colour tween
+		// and fade the timer in.
+		if (playerStatus == "0")
 			GameObject.Find(activePlayerPanel + "/timer").GetComponent<CircularTimer>().Run();
 		TweenAlpha.Begin(GameObject.Find(activePlayerPanel + "/timer"), 0.5f, 1, 0);
 		if (activePlayerName == myUsername) {
