@@ -419,7 +419,7 @@ public partial class scenePoker : MonoBehaviour
 		((giftProperty)giftItem.transform.GetComponent(typeof(giftProperty))).giftPriceDiamonds = priceDiamonds;
 		((UILabel)giftItem.transform.Find("Label").GetComponent(typeof(UILabel))).text = priceChips.ToString();
 		// Clicking a grid item opens the purchase view for that gift.
-		UIEventListener.Get(giftItem).onClick = new UIEventListener.VoidDelegate(this.btnGiftPurchase);
+		UIEventListener.Get(giftItem).onClick = this.btnGiftPurchase;
 		string imagePath = Application.persistentDataPath + "/gifts/" + imageId + ".png";
 		this.setTexture(imagePath, giftItem.transform.Find("Texture").gameObject);
 
@@ -438,7 +438,7 @@ public partial class scenePoker : MonoBehaviour
 			// The 1x1 size is only a placeholder; LoadImage resizes the texture to the decoded
 			// PNG.
 			Texture2D texture2D = new Texture2D(1, 1);
-			UnityEngine.ImageConversion.LoadImage(texture2D, data);
+			texture2D.LoadImage(data);
 			((UITexture)frame.transform.GetComponent(typeof(UITexture))).mainTexture = texture2D;
 			Shader shader = ((UITexture)frame.transform.GetComponent(typeof(UITexture))).shader;
 			// A fresh material is made only when the widget has a shader, so _MainTex on that

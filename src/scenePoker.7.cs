@@ -1,11 +1,9 @@
 using Boo.Lang;
-using Boo.Lang.Runtime;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityScript.Lang;
 
 public partial class scenePoker : MonoBehaviour
 {
@@ -364,7 +362,7 @@ public partial class scenePoker : MonoBehaviour
 						{
 							return false;
 						}
-						if (!(owner.activePlayerPanel != string.Empty))
+						if (owner.activePlayerPanel == string.Empty)
 						{
 							return false;
 						}
@@ -452,7 +450,7 @@ public partial class scenePoker : MonoBehaviour
 						}
 						resumed = false;
 						// A pot shown as "0" means this seat gets no payout animation.
-						if (!RuntimeServices.EqualityOperator(owner.winPots[index], "0"))
+						if (!"0".Equals(owner.winPots[index]))
 						{
 							owner.PayoutAction(index);
 						}
@@ -464,15 +462,8 @@ public partial class scenePoker : MonoBehaviour
 						{
 							((UISprite)owner.playerPanel[index].transform.Find("pnlCards/cardB").GetComponent(typeof(UISprite))).spriteName = string.Empty;
 						}
-						IEnumerator winCardSets = UnityRuntimeServices.GetEnumerator(owner.winCards);
-						while (winCardSets.MoveNext())
+						foreach (string cardSet in (IEnumerable)owner.winCards)
 						{
-							object current = winCardSets.Current;
-							if (!(current is string))
-							{
-								current = RuntimeServices.Coerce(current, typeof(string));
-							}
-							string cardSet = (string)current;
 							// Each winCards entry is a comma-separated list of sprite names. Empty
 							// items come from doubled or trailing commas and must not match empty
 							// card sprites.
