@@ -6,7 +6,7 @@ using LitJson;
 
 public partial class scenePoker : MonoBehaviour {
 
-	public virtual IEnumerator startTimer( string flag){
+	public virtual IEnumerator startTimer( string playerStatus){
 		// Other players' turns hide the local controls without the noWaiting flag, so the
 		// pre-action waiting panel can still show.
 		if (activePlayerName != myUsername) {
@@ -54,9 +54,9 @@ public partial class scenePoker : MonoBehaviour {
 		GameObject.Find(activePlayerPanel + "/timer").GetComponent<TweenColor>().enabled = true;
 		GameObject.Find(activePlayerPanel + "/pnlFrame/imgBg").GetComponent<UISprite>().spriteName = "backAvatar";
 		
-		// Only flag "0" starts the countdown. Other flags still reset the colour tween and fade
-		// the timer in.
-		if (flag == "0")
+		// Only playerStatus "0" starts the countdown. Other values still reset the colour tween
+		// and fade the timer in.
+		if (playerStatus == "0")
 			GameObject.Find(activePlayerPanel + "/timer").GetComponent<CircularTimer>().Run();
 		TweenAlpha.Begin(GameObject.Find(activePlayerPanel + "/timer"), 0.5f, 1, 0);
 		if (activePlayerName == myUsername) {
@@ -114,8 +114,8 @@ public partial class scenePoker : MonoBehaviour {
 			GameObject.Find(pnlPlayer.name + "/timer").GetComponent<TweenColor>().ResetToBeginning();
 		}
 		GameObject.Find(pnlPlayer.name + "/tracker").GetComponent<ParticleSystem>().Stop();
-		var o = (Orbit)GameObject.Find(pnlPlayer.name + "/tracker").GetComponent("Orbit");
-		o.resetFuture();
+		var orbit = (Orbit)GameObject.Find(pnlPlayer.name + "/tracker").GetComponent("Orbit");
+		orbit.resetFuture();
 	}
 	public virtual IEnumerator markWinner( string winner,   JsonData data){
 		yield return new WaitForSeconds(0.5f ); 
@@ -146,29 +146,29 @@ public partial class scenePoker : MonoBehaviour {
 		}
 		
 		GameObject.Find(  UITweener.current.name + "/WinnerEffectChips").GetComponent<ParticleSystem>().Play(true);
-		foreach (string w in (IEnumerable)winCards) {
+		foreach (string cardSet in (IEnumerable)winCards) {
 			// Each winCards entry is a comma-separated list of card sprite names. Empty pieces,
 			// such as those from a trailing comma, are skipped.
-			string[] wc = w.Split(","[0]);
-			foreach (string wccSprites in wc) {
-				if (wccSprites != string.Empty) {
-					if (GameObject.Find("pnlTable/imgCard1").GetComponent<UISprite>().spriteName == wccSprites) {
+			string[] cards = cardSet.Split(',');
+			foreach (string card in cards) {
+				if (card != string.Empty) {
+					if (GameObject.Find("pnlTable/imgCard1").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard1"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard1/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard2").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard2").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard2"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard2/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard3").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard3").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard3"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard3/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard4").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard4").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard4"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard4/win"), 0.3f, 1, 0);
 					}
-					if (GameObject.Find("pnlTable/imgCard5").GetComponent<UISprite>().spriteName == wccSprites) {
+					if (GameObject.Find("pnlTable/imgCard5").GetComponent<UISprite>().spriteName == card) {
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard5"), 0.3f, 1, 0);
 						TweenAlpha.Begin(GameObject.Find("pnlTable/imgCard5/win"), 0.3f, 1, 0);
 					}
@@ -378,8 +378,7 @@ public partial class scenePoker : MonoBehaviour {
 	} 
 	public virtual void setBetAmount(){
 		
-		float currentValue = 0;
-		currentValue = UIProgressBar.current.value;
+		float currentValue = UIProgressBar.current.value;
 		showBetAmount(currentValue);
 	}
 	public virtual void showBetAmount(float currentValue){
@@ -453,9 +452,8 @@ public partial class scenePoker : MonoBehaviour {
 	}
 
 	public virtual void setVibrate(){
-		bool state = true;
 		// A checked toggle stores 0 and an unchecked one stores 1.
-		if (GameObject.Find(  "chkVibrate").GetComponent<UIToggle>().value == state) {
+		if (GameObject.Find(  "chkVibrate").GetComponent<UIToggle>().value) {
 			PlayerPrefs.SetInt("Vibrate", 0);
 		}else{
 			PlayerPrefs.SetInt("Vibrate", 1);
@@ -463,8 +461,7 @@ public partial class scenePoker : MonoBehaviour {
 	}
 	
 	public virtual void TextToSpeech( string sentence){
-		bool state = true;
-		if (GameObject.Find(  "chkVoice").GetComponent<UIToggle>().value != state || sentence == string.Empty) return;
+		if (!GameObject.Find(  "chkVoice").GetComponent<UIToggle>().value || sentence == string.Empty) return;
 		if (lastStatus == sentence) return;
 		
 		lastStatus = sentence;
