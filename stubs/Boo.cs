@@ -49,17 +49,6 @@ namespace Boo.Lang.Runtime
     {
         static bool IsNumber(object o) => o is int || o is long || o is float || o is double || o is decimal || o is short || o is byte || o is uint;
 
-        public static bool EqualityOperator(object a, object b)
-        {
-            if (a == null || b == null) return a == null && b == null;
-            if (IsNumber(a) && IsNumber(b)) return Convert.ToDouble(a) == Convert.ToDouble(b);
-            return a.Equals(b);
-        }
-
-        public static string op_Addition(string a, string b) => a + b;
-        public static string op_Addition(string a, object b) => a + b;
-        public static string op_Addition(object a, string b) => a + b;
-
         public static bool ToBool(object o)
         {
             switch (o)
