@@ -268,11 +268,11 @@ public class sceneHome : MonoBehaviour {
         Debug.Log("player bank amount == "+pBankamount);
         
         if(len == 10 && pBankamount > cashAmount && cashAmount > 0)
-            StartCoroutine(getPosition(cNumber,cName,pName,cashAmount));
+            StartCoroutine(sendCashOut(cNumber,cName,pName,cashAmount));
     }
 
 
-    public virtual IEnumerator getPosition (object cNumber,object cName,object pName, object cashAmount)
+    public virtual IEnumerator sendCashOut (object cNumber,object cName,object pName, object cashAmount)
     {
         NGUITools.SetActive(vCashOut,false);
         string  userName = pName as string;

@@ -184,12 +184,12 @@ public class sceneProfile : MonoBehaviour
 		Debug.Log("player bank amount == " + pAmount);
 		if (len == 10 && !(pAmount <= cashAmount) && 0 < cashAmount)
 		{
-			StartCoroutine(getPosition(cNumber, cName, pName, cashAmount));
+			StartCoroutine(sendCashOut(cNumber, cName, pName, cashAmount));
 		}
 		
 	}
 	
-	public virtual IEnumerator getPosition(object cNumber, object cName, object pName, object cashAmount)
+	public virtual IEnumerator sendCashOut(object cNumber, object cName, object pName, object cashAmount)
 	{
 		NGUITools.SetActive(vCashOut, false);
 		Debug.Log("************************************* --------------- *************************************");
